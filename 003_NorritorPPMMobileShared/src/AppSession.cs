@@ -4,6 +4,7 @@ namespace Norritor.PPM.Mobile.Shared
     using System.IO;
     using System.Linq;
     using System.Threading.Tasks;
+    using Norritor.PPM.Mobile.Shared.Config;
     using Norritor.PPM.Mobile.Shared.DataAccess;
     using Norritor.PPM.Mobile.Shared.Formulas;
     using Norritor.PPM.Mobile.Shared.Helpers;
@@ -53,7 +54,7 @@ namespace Norritor.PPM.Mobile.Shared
         {
             // Holds the literal "{0}" placeholder until InitializeCountry formats it with a
             // country code.
-            this.APIBaseUrl = "https://pest-app.example/api/{0}";
+            this.APIBaseUrl = EnvironmentSettings.GetAPIBaseUrlFormat("https://pest-app.example/api/{0}");
 
             this.dictionary = new Dictionary<string, object>();
         }
@@ -176,7 +177,7 @@ namespace Norritor.PPM.Mobile.Shared
         /// <param name="waitOnTranslations">Wait for translations to complete</param>
         public void InitializeCountry(string countryCode, bool waitOnTranslations)
         {
-            this.APIBaseUrl = string.Format("https://pest-app.example/api/{0}", countryCode);
+            this.APIBaseUrl = string.Format(EnvironmentSettings.GetAPIBaseUrlFormat("https://pest-app.example/api/{0}"), countryCode);
             Task task = null;
             // Ordinal, case-sensitive match, so "global" takes the country branch.
             if (countryCode == this.global)

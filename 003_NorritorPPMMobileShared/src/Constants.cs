@@ -161,7 +161,12 @@ namespace Norritor.PPM.Mobile.Shared
             /// <summary>
             /// N/A
             /// </summary>
-            NA = 1
+            NA = 1,
+
+            /// <summary>
+            /// US: the same country as NA (id 1), under the name the feature checks use
+            /// </summary>
+            US = NA
         }
 
         /// <summary>
@@ -401,7 +406,12 @@ namespace Norritor.PPM.Mobile.Shared
             /// <summary>
             /// Result
             /// </summary>
-            Result = 30
+            Result = 30,
+
+            /// <summary>
+            /// CalculatedRates: the result field, which shows "RTU" when the rate has no formula
+            /// </summary>
+            CalculatedRates = Result
         }
     }
 }

@@ -41,7 +41,7 @@ namespace Norritor.PPM.Mobile.Shared.CalculationFields
                 // "N/A".
                 if (string.IsNullOrWhiteSpace(calculationFieldItems[0].Key))
                 {
-                    if(calculationField.CalculationFieldId == Constants.CalculationField.CalculatedRates)
+                    if(calculationField.CalculationFieldId == (int)Constants.CalculationField.CalculatedRates)
                         calculationFieldItems[0].DisplayText = "RTU";
                     else
                         calculationFieldItems[0].DisplayText = "N/A";

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
-using Norritor.PPM.Mobile.Shared.Constants;
+using CalculationFieldType = Norritor.PPM.Mobile.Shared.Constants.CalculationFieldType;
 using Norritor.PPM.Mobile.Shared.Models;
 
 namespace Norritor.PPM.Mobile.Shared.CalculationFields

@@ -32,7 +32,7 @@ namespace Norritor.PPM.Mobile.Shared.CalculationFields
         public override List<CalculationFieldItem> GetFields(List<CalculationField> allCalculationFields, CalculationField calculationField, List<ApplicationCalculationRate> allApplicationCalculationRates, List<ApplicationCalculationRate> filteredApplicationCalculationRates)
         {
             List<CalculationFieldItem> calculationFieldItems = new List<CalculationFieldItem>();
-            if (calculationField.CalculationFieldId == Constants.CalculationField.TankSize)
+            if (calculationField.CalculationFieldId == (int)Constants.CalculationField.TankSize)
             {
                 // Item id is 0 because these items are not tied to an application rate.
                 calculationFieldItems = MasterService.Instance.GetTankSizes()

@@ -14,5 +14,15 @@ namespace Norritor.PPM.Mobile.Shared.Config
         /// Minutes between background data synchronisations.
         /// </summary>
         public const int DataSyncTimeIntervalInMinutes = 30;
+
+        /// <summary>
+        /// The API base URL format: the environment variable PPM_API_BASE_URL when it is set,
+        /// else the given format.
+        /// </summary>
+        public static string GetAPIBaseUrlFormat(string format)
+        {
+            string value = System.Environment.GetEnvironmentVariable("PPM_API_BASE_URL");
+            return string.IsNullOrEmpty(value) ? format : value;
+        }
     }
 }

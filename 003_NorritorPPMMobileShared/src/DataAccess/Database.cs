@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Norritor.PPM.Mobile.Shared.Models;
 using SQLite;
 

@@ -34,7 +34,7 @@ namespace Norritor.PPM.Mobile.Shared.Models
     /// This is a plain shape with no primary key attribute, which joins a country to one language
     /// for display.
     /// </summary>
-    public class SelectedCountryLanguage
+    public class UserPreference
     {
         public int CountryId { get; set; }
         public string Name { get; set; }

@@ -479,6 +479,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
                         while (true)
                         {
                             CheckForUpdates();
+                            Task.Delay(TimeSpan.FromMinutes(Config.EnvironmentSettings.DataSyncTimeIntervalInMinutes)).Wait();
                         }
                     });
 

@@ -1,3 +1,5 @@
+using static Norritor.PPM.Mobile.Shared.Constants;
+
 namespace Norritor.PPM.Mobile.Shared.Service
 {
     /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using SQLite;
 using System.Linq;
 using Norritor.PPM.Mobile.Shared.Models;
-using DallaLia.Utilities.Portable;
 
 namespace Norritor.PPM.Mobile.Shared.Service
 {
@@ -32,7 +31,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
             Execute((SQLiteConnection database) =>
                 {
-                    result = database.Table<Pest>().FirstOrDefault(i => i.PestId == id);
+                    result = database.Table<Pest>().FirstOrDefault(i => i.Id == id);
                 });
 
             // The account-type filter only narrows Products to those linked to this pest in
@@ -46,7 +45,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     productIds = database.Table<ProductPest>().Where(i => i.PestId == id).Select(x => x.ProductId).ToList();
                 });
 
-                result.Products = result.Products.Where(i => productIds.Contains(i.ProductId)).ToList();
+                result.Products = result.Products.Where(i => productIds.Contains(i.Id)).ToList();
             }
 
             // Runs the same ProductPest lookup as the account-type block, so when both filter
@@ -60,7 +59,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     productIds = database.Table<ProductPest>().Where(i => i.PestId == id).Select(x => x.ProductId).ToList();
                 });
 
-                result.Products = result.Products.Where(i => productIds.Contains(i.ProductId)).ToList();
+                result.Products = result.Products.Where(i => productIds.Contains(i.Id)).ToList();
             }
 
             // Products are always returned sorted by Name, whether or not filters applied.
@@ -142,7 +141,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             {
                 Execute((SQLiteConnection database) =>
                     {
-                        database.Table<ProductType>().Where(i => i.ProductTypeId == productTypeId).Delete();
+                        database.Table<ProductType>().Where(i => i.Id == productTypeId).Delete();
                     });
             }
             else
@@ -225,7 +224,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             {
                 Execute((SQLiteConnection database) =>
                     {
-                        database.Table<State>().Where(i => i.StateId == stateId).Delete();
+                        database.Table<State>().Where(i => i.Id == stateId).Delete();
                     });
             }
             else
@@ -314,7 +313,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             var result = new LabelMarket();
             Execute((SQLiteConnection database) =>
                 {
-                    result = database.Table<LabelMarket>().FirstOrDefault(i => i.MarketId == id);
+                    result = database.Table<LabelMarket>().FirstOrDefault(i => i.Id == id);
                 });
             return result;
         }
@@ -330,7 +329,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             {
                 Execute((SQLiteConnection database) =>
                     {
-                        database.Table<LabelMarket>().Where(i => i.MarketId == marketId).Delete();
+                        database.Table<LabelMarket>().Where(i => i.Id == marketId).Delete();
                     });
             }
             else
@@ -415,7 +414,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             var result = new LabelledPest();
             Execute((SQLiteConnection database) =>
                 {
-                    result = database.Table<LabelledPest>().FirstOrDefault(i => i.PestId == id);
+                    result = database.Table<LabelledPest>().FirstOrDefault(i => i.Id == id);
                 });
             return result;
         }
@@ -431,7 +430,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             {
                 Execute((SQLiteConnection database) =>
                     {
-                        database.Table<LabelledPest>().Where(i => i.PestId == pestId).Delete();
+                        database.Table<LabelledPest>().Where(i => i.Id == pestId).Delete();
                     });
             }
             else

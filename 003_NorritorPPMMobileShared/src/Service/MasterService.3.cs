@@ -44,7 +44,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             if (territoryId > 0)
                 Execute((database) =>
                 {
-                    database.Table<Territory>().Delete(x => x.TerritoryId == territoryId);
+                    database.Table<Territory>().Delete(x => x.Id == territoryId);
                 });
             else
                 Execute((database) =>
@@ -138,7 +138,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             if (territoryManagerId > 0)
                 Execute((database) =>
                 {
-                    database.Table<TerritoryManager>().Delete(x => x.TerritoryManagerId == territoryManagerId);
+                    database.Table<TerritoryManager>().Delete(x => x.Id == territoryManagerId);
                     database.Table<TerritoryManagerState>().Delete(x => x.TerritoryManagerId == territoryManagerId);
                 });
             else
@@ -159,7 +159,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             // id removes only matching rows, never the whole table.
             Execute((database) =>
                     {
-                        database.Table<TerritoryManager>().Delete(x => x.TerritoryManagerId == managerId);
+                        database.Table<TerritoryManager>().Delete(x => x.Id == managerId);
                         database.Table<TerritoryManagerState>().Delete(x => x.TerritoryManagerId == managerId);
                     });
         }
@@ -227,7 +227,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
         /// <param name="accountTypeId">Account type identifier.</param>
         public void DeleteAccountType(int accountTypeId)
         {
-            Execute((database) => database.Table<AccountType>().Delete(x => x.AccountTypeId == accountTypeId));
+            Execute((database) => database.Table<AccountType>().Delete(x => x.Id == accountTypeId));
         }
         #endregion
 
@@ -294,7 +294,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             if (tankSizeId > 0)
                 Execute((database) =>
                 {
-                    database.Table<TankSize>().Delete(x => x.TankSizeId == tankSizeId);
+                    database.Table<TankSize>().Delete(x => x.Id == tankSizeId);
                 });
             else
                 Execute((database) =>
@@ -364,7 +364,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
         /// <param name="venueId">Venue identifier.</param>
         public void DeleteVenue(int venueId)
         {
-            Execute((database) => database.Table<Venue>().Delete(x => x.VenueId == venueId));
+            Execute((database) => database.Table<Venue>().Delete(x => x.Id == venueId));
         }
         #endregion
 
@@ -502,7 +502,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             if (indicationId > 0)
                 Execute((database) =>
                  {
-                     database.Table<IndicationType>().Delete(x => x.IndicationId == indicationId);
+                     database.Table<IndicationType>().Delete(x => x.Id == indicationId);
                  });
             else
                 Execute((database) =>

@@ -115,6 +115,9 @@ namespace Norritor.PPM.Mobile.Shared.Service
 		#endregion
 
 		#region Infestation Level
+		// Left out of the build: MasterService.cs defines this member too, and its copy, which never
+		// returns null, is the one built.
+#if false
 		public InfestationLevel GetInfestationLevelById(int id)
 		{
 			InfestationLevel result = null;
@@ -125,6 +128,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
 			return result;
 		}
+#endif
 
 		public void DeleteInfestationLevelById(int level)
 		{
@@ -164,6 +168,9 @@ namespace Norritor.PPM.Mobile.Shared.Service
 		#endregion
 
 		#region Label Market
+		// Left out of the build: MasterService.2.cs defines this member too, with the same lookup by
+		// Id, and its documented copy is the one built.
+#if false
 		public LabelMarket GetLabelMarketById(int id)
 		{
 			LabelMarket result = null;
@@ -174,6 +181,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
 			return result;
 		}
+#endif
 
 		public void DeleteLabelMarketById(int marketId)
 		{
@@ -184,6 +192,9 @@ namespace Norritor.PPM.Mobile.Shared.Service
 		#endregion
 
 		#region Labelled Pest
+		// Left out of the build: MasterService.2.cs defines this member too, with the same lookup by
+		// Id, and its documented copy is the one built.
+#if false
 		public LabelledPest GetLabelledPestById(int id)
 		{
 			LabelledPest result = null;
@@ -194,6 +205,21 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
 			return result;
 		}
+#endif
 		#endregion
+
+		/// <summary>
+		/// The data access the methods in this file use: the main database, as
+		/// BaseService.Execute opens it.
+		/// </summary>
+		private MasterService dataLayer => this;
+
+		/// <summary>
+		/// Runs the query through Execute, so it has finished when this returns.
+		/// </summary>
+		private void SafeExecuteQueryAsync(Action<SQLite.SQLiteConnection> action)
+		{
+			Execute(action);
+		}
 	}
 }

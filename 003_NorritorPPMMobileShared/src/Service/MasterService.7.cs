@@ -142,6 +142,9 @@ namespace Norritor.PPM.Mobile.Shared.Service
         }
         #endregion INDICATION
         #region PEST
+        // Left out of the build: MasterService.6.cs defines this member too, and its copy, which
+        // deletes from the Pest table the name refers to, is the one built.
+#if false
         public void DeletePestById(int pestId)
         {
             SQLiteConnection((database) =>
@@ -149,6 +152,15 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 database.Table<LabelledPest>().Delete(x => x.Id == pestId);
             });
         }
+#endif
         #endregion
+
+        /// <summary>
+        /// Runs the action on a connection to the main database, as BaseService.Execute does.
+        /// </summary>
+        private void SQLiteConnection(System.Action<SQLite.SQLiteConnection> action)
+        {
+            Execute(action);
+        }
     }
 }

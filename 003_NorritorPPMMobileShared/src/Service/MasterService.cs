@@ -1,4 +1,3 @@
-using DallaLia.Rest.Client;
 using SQLite;
 using Norritor.PPM.Mobile.Shared.Models;
 using System.Collections.Generic;

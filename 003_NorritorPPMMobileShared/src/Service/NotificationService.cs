@@ -1,6 +1,5 @@
 using System;
 using Newtonsoft.Json;
-using DallaLia.RestClient;
 using Xamarin.Forms;
 using System.Net.Http;
 
@@ -45,7 +44,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 {
                     foreach (var todayNotification in notificationGroup.TodayNotifications)
                     {
-                        if (todayNotification.NotificationTypeId == (int)NotificationType.Products)
+                        if (todayNotification.NotificationTypeId == (int)Constants.NotificationType.Product)
                         {
                             // Reset before the lookup so a product-type notification counts as
                             // synced only if a local product with a non-empty name exists.
@@ -62,7 +61,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     // Same sync check as for today's notifications, applied to the earlier ones.
                     foreach (var previousNotification in notificationGroup.PreviousNotifications)
                     {
-                        if (previousNotification.NotificationTypeId == (int)NotificationType.Products)
+                        if (previousNotification.NotificationTypeId == (int)Constants.NotificationType.Product)
                         {
                             previousNotification.IsProductSynced = false;
                             var product = ProductService.Instance.GetProductById(previousNotification.ProductId.Value);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Norritor.PPM.Mobile.Shared.Models;
-using Norritor.PPM.Mobile.Shared.Models.Enums;
 
 namespace Norritor.PPM.Mobile.Shared.Service
 {

@@ -169,16 +169,18 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
 		/// <summary>
 		/// Does the same as GetTranslationsByLanguage without the empty-table check, so it always
-		/// downloads when online and replaces what is stored.
+		/// downloads when online and replaces what is stored. Returns the downloaded list, or null
+		/// when offline or when nothing came back.
 		/// </summary>
-		public void GetTranslationsByLangCode(string languageCode)
+		public List<Translation> GetTranslationsByLangCode(string languageCode)
 		{
+			List<Translation> translation = null;
 			try {
 				if (!AppSession.Instance.Platform.IsOnline ()) {
-					return;
+					return translation;
 				}
 
-				var translation = HttpClient.GetJson<List<Norritor.PPM.Mobile.Shared.Models.Translation>> ($"/Translation/ByLanguage?code={languageCode}");
+				translation = HttpClient.GetJson<List<Norritor.PPM.Mobile.Shared.Models.Translation>> ($"/Translation/ByLanguage?code={languageCode}");
 				if (translation != null) {
 					Add (translation);
 				} else {
@@ -188,7 +190,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 			}
 
 			Load ();
-
+			return translation;
 		}
 
 		/// <summary>
