@@ -10,6 +10,7 @@ using Firebase.Analytics;
 using ICSharpCode.SharpZipLib.Zip;
 using Norritor.PPM.Mobile.Android.Activities;
 using Norritor.PPM.Mobile.Shared;
+using AppSession = Norritor.PPM.Mobile.Shared.AppSession;
 using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;
 using Norritor.PPM.Mobile.Android.Utilities;

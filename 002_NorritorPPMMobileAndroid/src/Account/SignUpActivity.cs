@@ -13,7 +13,6 @@ using Android.Widget;
 using Firebase.Analytics;
 using Newtonsoft.Json;
 using Norritor.PPM.Mobile.Android.Activities;
-using Norritor.PPM.Mobile.Android.Activities.Account;
 using Norritor.PPM.Mobile.Shared;
 using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;

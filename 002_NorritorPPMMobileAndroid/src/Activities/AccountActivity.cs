@@ -13,6 +13,7 @@ using Newtonsoft.Json;
 using Norritor.PPM.Mobile.Android.Account;
 using Norritor.PPM.Mobile.Android.Utilities;
 using Norritor.PPM.Mobile.Shared;
+using AppSession = Norritor.PPM.Mobile.Shared.AppSession;
 using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;
 using Android.Runtime;

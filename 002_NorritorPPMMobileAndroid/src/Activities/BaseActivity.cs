@@ -24,6 +24,7 @@ using Java.Lang.Reflect;
 using Norritor.PPM.Mobile.Android.Adapters;
 using Norritor.PPM.Mobile.Android.Utilities;
 using Norritor.PPM.Mobile.Shared;
+using AppSession = Norritor.PPM.Mobile.Shared.AppSession;
 using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;
 using Xamarin.Essentials;

@@ -12,7 +12,6 @@ using Android.Views;
 using Android.Widget;
 using Norritor.PPM.Mobile.Android.Utilities;
 using Norritor.PPM.Mobile.Shared;
-using Norritor.PPM.Mobile.Shared.Extensions;
 using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;
 

@@ -10,7 +10,6 @@ using AndroidX.Core.Widget;
 using Google.Android.Material.BottomNavigation;
 using Norritor.PPM.Mobile.Android.Fragments;
 using Norritor.PPM.Mobile.Android.Utilities;
-using Norritor.PPM.Mobile.Android.Views;
 using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;
 using System.Threading.Tasks;
@@ -158,7 +157,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             string applicationMethodName = (treatmentReport.ApplicationMethodId != null) ? MasterService.Instance.GetApplicationMethodById((int)treatmentReport.ApplicationMethodId).Name : string.Empty;
             selectMethod.Text = (string.IsNullOrEmpty(applicationMethodName)) ? TranslationService.Instance.GetByKey("treatmentReport.method") : applicationMethodName;
             labourHrEt.Text = treatmentReport.LabourHours;
-            var pest = MasterService.Instance.GetPestById(treatmentReport.TargetPestId, true);
+            var pest = MasterService.Instance.GetPestById(treatmentReport.TargetPestId, null, null);
             if (pest != null)
             {
                 selectedPestId = pest.Id;
@@ -294,7 +293,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             Pest pestModel = pests[eventArgs.Position];
             selectPest.Text = pestModel.Name;
             selectedPestId = pestModel.Id;
-            pestProducts = MasterService.Instance.GetPestById(pestModel.Id, true).Products;
+            pestProducts = MasterService.Instance.GetPestById(pestModel.Id, null, null).Products;
             if (pestProducts.Count == 0)
             {
                 pestProductsLL.Visibility = ViewStates.Gone;

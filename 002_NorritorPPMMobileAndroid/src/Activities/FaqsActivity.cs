@@ -5,7 +5,6 @@ using Android.Widget;
 using Android.Content;
 
 using Norritor.PPM.Mobile.Android.Adapters;
-using Norritor.PPM.Mobile.Android.Customizations.ExpandableListViews;
 using Norritor.PPM.Mobile.Android.Model;
 using Norritor.PPM.Mobile.Android.Utilities;
 using Norritor.PPM.Mobile.Shared.Service;

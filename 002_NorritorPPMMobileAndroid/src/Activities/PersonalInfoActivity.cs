@@ -18,7 +18,6 @@ using Norritor.PPM.Mobile.Shared.Service;
 using AlertDialog = Android.App.AlertDialog;
 using Console = System.Console;
 using Object = Java.Lang.Object;
-using Norritor.PPM.Mobile.Shared.Communication;
 
 namespace Norritor.PPM.Mobile.Android.Activities
 {

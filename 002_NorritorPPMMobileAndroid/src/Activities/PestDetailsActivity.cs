@@ -76,10 +76,10 @@ namespace Norritor.PPM.Mobile.Android.Activities
             int pestId = Intent.GetIntExtra("pestId", 0);
             // The pest is loaded twice, with true and false. The instance loaded with false is the
             // one whose Products decide whether filtering is offered.
-            pest = MasterService.Instance.GetPestById(pestId, true);
+            pest = MasterService.Instance.GetPestById(pestId, null, null);
 
             secureChoiceAssurance = pest.SecureChoiceAssurance;
-            Pest pestWithProduct = MasterService.Instance.GetPestById(pestId, false);
+            Pest pestWithProduct = MasterService.Instance.GetPestById(pestId, null, null);
             if (FeatureService.Instance.IsDecisionTreeForPestProductsEnabled())
             {
                 // When the feature is on but the pest has no products, no filter icon is set and
@@ -199,8 +199,8 @@ namespace Norritor.PPM.Mobile.Android.Activities
         public void OnClick()
         {
             int pestId = Intent.GetIntExtra("pestId", 0);
-            pest = MasterService.Instance.GetPestById(pestId, true);
-            Pest pestWithProduct = MasterService.Instance.GetPestById(pestId, false);
+            pest = MasterService.Instance.GetPestById(pestId, null, null);
+            Pest pestWithProduct = MasterService.Instance.GetPestById(pestId, null, null);
             if (FeatureService.Instance.IsDecisionTreeForPestProductsEnabled() &&  pestWithProduct.Products.Count > 0)
             {
                 var intent = new Intent(this, typeof(PestFilterActivity));

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Widget;
 using Android.Gms.Common;
 using Firebase.Iid;
-using Norritor.PPM.Mobile.Android.Task;
 using Norritor.PPM.Mobile.Android.Utilities;
 using Norritor.PPM.Mobile.Android.Fragments;
 using Android.Graphics;

@@ -7,7 +7,6 @@ using Google.Android.Material.BottomNavigation;
 using Norritor.PPM.Mobile.Android.Adapters;
 using Norritor.PPM.Mobile.Android.Utilities;
 using System.Collections.Generic;
-using Norritor.PPM.Mobile.Android.R;
 using Norritor.PPM.Mobile.Shared.Service;
 using Norritor.PPM.Mobile.Shared.Models;
 

@@ -12,7 +12,6 @@ using Google.Android.Material.Tabs;
 using Norritor.PPM.Mobile.Android.Adapters;
 using Norritor.PPM.Mobile.Android.Fragments;
 using Norritor.PPM.Mobile.Android.Model;
-using Norritor.PPM.Mobile.Android.R;
 using Norritor.PPM.Mobile.Android.Utilities;
 using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;

@@ -97,7 +97,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
         private void OnSectionImageClick(object sender, ProgramImageClickEventArgs eventArgs)
         {
             var intent = new Intent(this, typeof(ImageViewActivity));
-            intent.PutExtra("image_list_type", (int)AppConstants.IMAGE_LIST_TYPE.SECTION_IMAGE);
+            intent.PutExtra("image_list_type", (int)AppConstants.ImageListType.ProgramOverview);
             // The image viewer gets the overview id and tapped position instead of the images
             // themselves, so it must look the list up again the same way.
             intent.PutExtra("program_overview_id", ProgramOverview.Id);

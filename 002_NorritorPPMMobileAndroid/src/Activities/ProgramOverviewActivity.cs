@@ -129,7 +129,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
         void OnBannerClick(object sender, EventArgs eventArgs)
         {
             var intent = new Intent(this, typeof(ImageViewActivity));
-            intent.PutExtra("image_list_type", (int)AppConstants.IMAGE_LIST_TYPE.BANNER_IMAGE);
+            intent.PutExtra("image_list_type", (int)AppConstants.ImageListType.Banner);
             // The partner id goes under the "program_overview_id" key; with BANNER_IMAGE as the
             // list type, the viewer reads it as a partner id.
             intent.PutExtra("program_overview_id", pestPartnerId);

@@ -11,13 +11,13 @@ using Norritor.PPM.Mobile.Android.Utilities;
 using System;
 using System.Threading.Tasks;
 using Norritor.PPM.Mobile.Shared;
+using AppSession = Norritor.PPM.Mobile.Shared.AppSession;
 using Norritor.PPM.Mobile.Shared.Service;
 using Android.Widget;
 using Xamarin.Essentials;
 using Norritor.PPM.Mobile.Android.Account;
 using AndroidX.Core.Content;
 using Norritor.PPM.Mobile.Shared.Models;
-using Norritor.PPM.Mobile.Shared.Storage;
 using static Android.Provider.Settings;
 
 namespace Norritor.PPM.Mobile.Android.Activities

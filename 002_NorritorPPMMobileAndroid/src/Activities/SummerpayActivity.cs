@@ -116,7 +116,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             var data = new Intent(this, typeof(ImageViewActivity));
             // The viewer gets only the list type and the tapped position, not the images, so it
             // has to find the same list again from that type.
-            data.PutExtra("image_list_type", (int)ImageListType.SummerPay);
+            data.PutExtra("image_list_type", (int)ImageListType.Summerpay);
             data.PutExtra("image_position", eventArgs.Position);
             StartActivity(data);
         }

@@ -507,7 +507,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             // The products of the report's pest are shown. The saved product selections are
             // attached before SetPestProducts runs, because that method marks the matching rows as
             // checked.
-            var pestObj = MasterService.Instance.GetPestById(treatmentReport.TargetPestId, true);
+            var pestObj = MasterService.Instance.GetPestById(treatmentReport.TargetPestId, null, null);
             if (pestObj != null)
             {
                 selectedPestId = (int)pestObj.Id;
@@ -789,7 +789,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             var selectedPest = pests[eventArgs.Position];
             selectPest.Text = selectedPest.Name;
             this.selectedPestId = selectedPest.Id;
-            this.pestProducts = MasterService.Instance.GetPestById(selectedPest.Id, true).Products;
+            this.pestProducts = MasterService.Instance.GetPestById(selectedPest.Id, null, null).Products;
             // When the pest has no products, the product section is hidden and product validation
             // is turned off. The earlier product selections are not cleared in this case.
             if (pestProducts.Count == 0)

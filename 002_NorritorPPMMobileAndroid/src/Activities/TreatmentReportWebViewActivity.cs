@@ -11,6 +11,7 @@ using Android.Webkit;
 using Android.Widget;
 using Norritor.PPM.Mobile.Android.Utilities;
 using Norritor.PPM.Mobile.Shared;
+using AppSession = Norritor.PPM.Mobile.Shared.AppSession;
 using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;
 
@@ -241,7 +242,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
                     text = text.Replace("#LABOURHR#", WebUtility.HtmlEncode(treatmentReport.LabourHours));
                     // The pest lookup is not null-checked; a missing pest throws and the whole
                     // page falls back to empty.
-                    text = text.Replace("#PESTNAME#", WebUtility.HtmlEncode(MasterService.Instance.GetPestById(treatmentReport.TargetPestId, true).Name));
+                    text = text.Replace("#PESTNAME#", WebUtility.HtmlEncode(MasterService.Instance.GetPestById(treatmentReport.TargetPestId, null, null).Name));
                     text = text.Replace("#METHODNAME#", WebUtility.HtmlEncode(applicationMethodName));
                     text = text.Replace("#INSPECTIONFINDINGS#", WebUtility.HtmlEncode(inspectionFindings));
                     text = text.Replace("#ACTIONTAKEN#", WebUtility.HtmlEncode(actionTaken));

@@ -21,6 +21,7 @@ using Microsoft.AppCenter.Analytics;
 using Norritor.PPM.Mobile.Android.Adapters;
 using Norritor.PPM.Mobile.Android.Utilities;
 using Norritor.PPM.Mobile.Shared;
+using AppSession = Norritor.PPM.Mobile.Shared.AppSession;
 using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;
 using Uri = Android.Net.Uri;

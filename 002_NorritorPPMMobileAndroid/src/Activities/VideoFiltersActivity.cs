@@ -12,7 +12,6 @@ using AndroidX.RecyclerView.Widget;
 using Firebase.Analytics;
 using Microsoft.AppCenter.Analytics;
 using Norritor.PPM.Mobile.Android.Adapters;
-using Norritor.PPM.Mobile.Android.CoreExtensions;
 using Norritor.PPM.Mobile.Android.Utilities;
 using Norritor.PPM.Mobile.Shared;
 using Norritor.PPM.Mobile.Shared.Models;

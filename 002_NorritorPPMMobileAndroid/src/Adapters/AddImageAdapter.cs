@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Bumptech.Glide;
-using Norritor.PPM.Mobile.Shared.Dependency;
 using Norritor.PPM.Mobile.Shared.Models;
 using Java.IO;
 

@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using Norritor.PPM.Mobile.Android.Utilities;
 using Norritor.PPM.Mobile.Shared.Models;
-using Norritor.PPM.Mobile.Shared.TranslationKeys;
+using static Norritor.PPM.Mobile.Shared.TranslationKeys;
 using Norritor.PPM.Mobile.Shared.Service;
 
 namespace Norritor.PPM.Mobile.Android.Adapters

@@ -4,11 +4,9 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
-using Norritor.PPM.Mobile.Android.Activity;
 using Norritor.PPM.Mobile.Android.Fragments;
 using Norritor.PPM.Mobile.Shared;
 using Norritor.PPM.Mobile.Shared.Models;
-using Norritor.PPM.Mobile.Shared.Services;
 
 namespace Norritor.PPM.Mobile.Android.Adapters
 {

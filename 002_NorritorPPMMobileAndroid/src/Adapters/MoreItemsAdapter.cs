@@ -10,7 +10,6 @@ using Android.Widget;
 using Android.Preferences;
 using Bumptech.Glide;
 using Norritor.PPM.Mobile.Shared.Models;
-using Norritor.PPM.Mobile.Shared.Business;
 using Norritor.PPM.Mobile.Android.Model;
 
 namespace Norritor.PPM.Mobile.Android.Adapters

@@ -159,7 +159,6 @@ namespace Norritor.PPM.Mobile.Android.Adapters
     using global::System.Collections.Generic;
     using global::System.Linq;
     using Norritor.PPM.Mobile.Android.Model;
-    using Norritor.PPM.Mobile.Shared.Dialog;
     using Norritor.PPM.Mobile.Shared.Models;
     using Norritor.PPM.Mobile.Shared.Service;
     using static global::Android.Views.ViewGroup;

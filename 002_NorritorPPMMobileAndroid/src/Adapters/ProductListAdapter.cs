@@ -6,7 +6,6 @@ namespace Norritor.PPM.Mobile.Android.Adapters
     using AndroidX.RecyclerView.Widget;
     using Norritor.PPM.Mobile.Shared;
     using Norritor.PPM.Mobile.Shared.Models;
-    using Norritor.PPM.Mobile.Shared.Services;
     using System;
     using System.Collections.Generic;
 

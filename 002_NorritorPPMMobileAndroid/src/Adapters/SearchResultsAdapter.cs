@@ -12,7 +12,6 @@ using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;
 using System;
 using AndroidResourceHelper = Norritor.PPM.Mobile.Android.Resource;
-using Norritor.PPM.Mobile.Android.Helpers;
 using AndroidX.AppCompat.App;
 
 namespace Norritor.PPM.Mobile.Android.Adapters

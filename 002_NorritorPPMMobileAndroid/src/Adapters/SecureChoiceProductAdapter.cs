@@ -7,7 +7,6 @@ using Android.Widget;
 using Android.Preferences;
 using Norritor.PPM.Mobile.Shared.Models;
 using Bumptech.Glide;
-using Norritor.PPM.Mobile.Shared.Business;
 using Android.Net;
 using Norritor.PPM.Mobile.Android.Model;
 using Norritor.PPM.Mobile.Shared.Service;

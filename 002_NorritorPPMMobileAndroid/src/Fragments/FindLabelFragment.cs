@@ -12,7 +12,6 @@ using AndroidX.ConstraintLayout.Widget;
 using AndroidX.CardView.Widget;
 using AndroidX.Fragment.App;
 using Norritor.PPM.Mobile.Android.Model;
-using Norritor.PPM.Mobile.Shared.Enums;
 using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;
 

@@ -14,14 +14,12 @@ using Android.Util;
 using AndroidX.RecyclerView.Widget;
 
 using Norritor.PPM.Mobile.Android.Adapters;
-using Norritor.PPM.Mobile.Android.ViewHolders;
 using Norritor.PPM.Mobile.Android.Activities;
 using Norritor.PPM.Mobile.Android.Model;
 using Norritor.PPM.Mobile.Shared.Models;
 
 using Norritor.PPM.Mobile.Shared;
 using Norritor.PPM.Mobile.Shared.Service;
-using Norritor.PPM.Mobile.Shared.Repository;
 using Android.Net;
 using Android.Provider;
 using System.Timers;

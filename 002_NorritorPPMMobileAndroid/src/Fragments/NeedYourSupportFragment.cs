@@ -7,7 +7,6 @@ using Android.Widget;
 using Firebase.Analytics;
 using Newtonsoft.Json;
 using Norritor.PPM.Mobile.Android.Activities;
-using Norritor.PPM.Mobile.Shared.Data;
 using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;
 using System;

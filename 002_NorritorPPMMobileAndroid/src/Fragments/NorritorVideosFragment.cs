@@ -42,6 +42,11 @@ namespace Norritor.PPM.Mobile.Android.Fragments
             set { fromMixingVideo = value; }
         }
 
+        /// <summary>
+        /// Set to show the videos of one category instead of the general list.
+        /// </summary>
+        public int? VideoCategoryId { get; set; }
+
         public int MixinVideosProductId
         {
             get { return mMixingVideosProductId; }
@@ -105,7 +110,7 @@ namespace Norritor.PPM.Mobile.Android.Fragments
             }
 			else
 			{
-				videoDetails = VideosService.Instance.GetVideos(true);
+				videoDetails = VideoCategoryId.HasValue ? VideosService.Instance.GetVideosByCatogaryId(VideoCategoryId.Value) : VideosService.Instance.GetVideos(true);
 				// A null list falls through and is handed to the adapter unchanged; only an empty
 				// list shows the "no videos" text.
 				if (videoDetails != null && videoDetails.Count == 0)

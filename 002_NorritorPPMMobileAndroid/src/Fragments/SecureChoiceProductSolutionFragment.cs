@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Norritor.PPM.Mobile.Android.Activities;
 using Norritor.PPM.Mobile.Android.Adapters;
 using Norritor.PPM.Mobile.Android.Utilities;
-using Norritor.PPM.Mobile.Shared.Interface;
 using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;
 using Android.Views;

@@ -7,7 +7,6 @@ using AndroidX.Core.App;
 using Firebase.Iid;
 using Norritor.PPM.Mobile.Android.Utilities;
 using Norritor.PPM.Mobile.Shared;
-using Norritor.PPM.Mobile.Shared.Factories;
 using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;
 using System;

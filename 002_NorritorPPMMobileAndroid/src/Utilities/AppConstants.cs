@@ -36,7 +36,9 @@ namespace Norritor.PPM.Mobile.Android.Utilities
         {
             FirstLaunch,
 
-            NotFirstLaunch
+            NotFirstLaunch,
+
+            Created
         }
 
 
