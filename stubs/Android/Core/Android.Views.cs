@@ -73,7 +73,18 @@ namespace Android.Views
 
         public Context Context { get; }
         public virtual int Id { get; set; } = NoId;
-        public ViewStates Visibility { get; set; }
+        ViewStates visibility;
+
+        public ViewStates Visibility
+        {
+            get => visibility;
+            set
+            {
+                if (visibility == value) { return; }
+                visibility = value;
+                Screen.RequestLayout();
+            }
+        }
         public virtual bool Enabled { get; set; } = true;
         public bool Clickable { get; set; }
         public bool LongClickable { get; set; }
@@ -356,6 +367,7 @@ namespace Android.Views
             child.LayoutParameters ??= GenerateDefaultLayoutParams();
             child.ParentView = this;
             if (index < 0 || index > children.Count) { children.Add(child); } else { children.Insert(index, child); }
+            Screen.RequestLayout();
         }
         public virtual void AddView(View child, LayoutParams lp) { child.LayoutParameters = lp; AddView(child, -1); }
         public virtual void AddView(View child, int width, int height) => AddView(child, GenerateLayoutParams(width, height));
@@ -375,9 +387,10 @@ namespace Android.Views
 
         public void RequestDisallowInterceptTouchEvent(bool disallowIntercept) { }
 
+        /// <summary>Gone views are not laid out (their lists are not asked for items), as on Android.</summary>
         internal override void Layout()
         {
-            foreach (var c in children.ToList()) { c.Layout(); }
+            foreach (var c in children.ToList()) { if (c.Visibility != ViewStates.Gone) { c.Layout(); } }
         }
 
         internal virtual LayoutParams GenerateDefaultLayoutParams() => new MarginLayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);

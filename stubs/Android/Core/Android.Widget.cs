@@ -493,15 +493,11 @@ namespace Android.Widget
         }
 
         internal virtual void OnAdapterSet() { }
-        bool layoutPosted;
-
-        /// <summary>The items are asked for again at the next layout pass (posted, as Android lays out after a change).</summary>
+        /// <summary>The items are asked for again at the next layout pass (scheduled, as Android lays out after a change).</summary>
         internal void MarkDirty()
         {
             dirty = true;
-            if (layoutPosted) { return; }
-            layoutPosted = true;
-            Host.Post(() => { layoutPosted = false; Layout(); });
+            Screen.RequestLayout();
         }
 
         public int Count => adapter?.Count ?? 0;

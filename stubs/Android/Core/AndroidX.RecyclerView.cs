@@ -18,7 +18,6 @@ namespace AndroidX.RecyclerView.Widget
 
         Adapter adapter;
         bool dirty;
-        bool layoutPosted;
         readonly List<ViewHolder> holders = new List<ViewHolder>();
 
         public RecyclerView(Context context) : base(context) { }
@@ -59,9 +58,7 @@ namespace AndroidX.RecyclerView.Widget
         void MarkDirty()
         {
             dirty = true;
-            if (layoutPosted) { return; }
-            layoutPosted = true;
-            Host.Post(() => { layoutPosted = false; Layout(); });
+            Screen.RequestLayout();
         }
 
         internal override void Layout()

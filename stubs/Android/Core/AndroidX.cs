@@ -558,7 +558,7 @@ namespace AndroidX.ViewPager.Widget
         void OnDataChanged()
         {
             dirty = true;
-            Host.Post(Layout);
+            Screen.RequestLayout();
             AdapterChanged?.Invoke();
         }
 

@@ -17,14 +17,34 @@ namespace Android.StandIn
             var roots = new List<View>();
             var activity = Host.CurrentActivity;
             if (activity != null) { roots.Add(activity.ContentRoot); }
-            roots.AddRange(Host.Dialogs.Select(d => (View)d.Content));
+            roots.AddRange(Host.ShownDialogs.Select(d => (View)d.Content));
             return roots;
+        }
+
+        static int layoutPending;
+
+        /// <summary>What a finger reaches: the top open dialog (dialogs are modal), else the activity's content.</summary>
+        public static IReadOnlyList<View> TouchRoots()
+        {
+            var roots = Roots();
+            return roots.Count == 0 ? roots : new[] { roots[roots.Count - 1] };
         }
 
         /// <summary>Lets every list on screen ask its adapter for its items (must run on the UI thread).</summary>
         public static void Layout()
         {
             foreach (var root in Roots()) { root.Layout(); }
+        }
+
+        /// <summary>Schedules one layout pass of the screen (after a list's data, a visibility or the view tree changed).</summary>
+        internal static void RequestLayout()
+        {
+            if (System.Threading.Interlocked.Exchange(ref layoutPending, 1) == 1) { return; }
+            Host.Post(() =>
+            {
+                System.Threading.Interlocked.Exchange(ref layoutPending, 0);
+                Layout();
+            });
         }
 
         /// <summary>The views shown under the root, depth first (hidden and gone subtrees left out).</summary>
@@ -43,12 +63,12 @@ namespace Android.StandIn
 
         public static string IdName(View v) => v.Id > 0 ? ResourceTable.Name(v.Id) : null;
 
-        /// <summary>The n-th shown view with that id name, the top dialog searched first; null when none.</summary>
+        /// <summary>The n-th shown view with that id name in the top dialog, or in the activity when no dialog is open; null when none.</summary>
         public static View Find(string idName, int n = 0)
         {
             int id = ResourceTable.Id("Id", idName);
             if (id == 0) { return null; }
-            foreach (var root in Roots().Reverse())
+            foreach (var root in TouchRoots())
             {
                 var hits = Visible(root).Where(v => v.Id == id).ToList();
                 if (hits.Count > n) { return hits[n]; }
@@ -80,11 +100,8 @@ namespace Android.StandIn
         /// <summary>Taps a dialog button, or else the shown view with that text (case-insensitive).</summary>
         public static bool TapText(string text)
         {
-            foreach (var d in Host.Dialogs.Reverse())
-            {
-                if (d is AlertDialog a && a.ClickButton(text)) { return true; }
-            }
-            foreach (var root in Roots().Reverse())
+            if (Host.ShownDialogs.LastOrDefault() is AlertDialog a && a.ClickButton(text)) { return true; }
+            foreach (var root in TouchRoots())
             {
                 var hit = Visible(root).OfType<TextView>().FirstOrDefault(t => string.Equals(t.Text?.Trim(), text, StringComparison.OrdinalIgnoreCase))
                     ?? Visible(root).OfType<TextView>().FirstOrDefault(t => string.Equals(t.Hint?.Trim(), text, StringComparison.OrdinalIgnoreCase));
@@ -130,14 +147,31 @@ namespace Android.StandIn
             }
         }
 
-        static View Row(ViewGroup list, int n) =>
-            list.Children.FirstOrDefault(c => c.ListItemPosition == n) ?? throw new ArgumentOutOfRangeException(nameof(n), "the list shows " + list.ChildCount + " items");
+        static bool Listens(View v) => v.HasClickHandler || v.HasTouchHandler;
+
+        /// <summary>
+        /// A finger on the middle of row n: down through the children that fill the row's width, the deepest
+        /// one that listens for clicks takes it; else the first listening view in the row; else the row (the list's item click).
+        /// </summary>
+        static View Row(ViewGroup list, int n)
+        {
+            var row = list.Children.FirstOrDefault(c => c.ListItemPosition == n) ?? throw new ArgumentOutOfRangeException(nameof(n), "the list shows " + list.ChildCount + " items");
+            View hit = Listens(row) ? row : null;
+            for (var v = row; v is ViewGroup g;)
+            {
+                var filling = g.Children.Where(c => c.Visibility == ViewStates.Visible && c.LayoutParameters?.Width == ViewGroup.LayoutParams.MatchParent).ToList();
+                if (filling.Count != 1) { break; }
+                v = filling[0];
+                if (Listens(v)) { hit = v; }
+            }
+            return hit ?? Visible(row).FirstOrDefault(Listens) ?? row;
+        }
 
         /// <summary>Selects the bottom-navigation item with that id name, else the activity's options-menu item.</summary>
         public static bool Menu(string idName)
         {
             int id = ResourceTable.Id("Id", idName);
-            foreach (var root in Roots().Reverse())
+            foreach (var root in TouchRoots())
             {
                 foreach (var nav in Visible(root).OfType<Google.Android.Material.BottomNavigation.BottomNavigationView>())
                 {

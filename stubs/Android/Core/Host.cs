@@ -122,6 +122,16 @@ namespace Android.StandIn
         public static IReadOnlyList<Activity> Activities { get { lock (gate) { return stack.ToList(); } } }
         public static Activity CurrentActivity { get { lock (gate) { return stack.LastOrDefault(); } } }
         public static IReadOnlyList<Dialog> Dialogs { get { lock (gate) { return dialogs.ToList(); } } }
+
+        /// <summary>The open dialogs of the current activity (a dialog shows in its own activity's window).</summary>
+        public static IReadOnlyList<Dialog> ShownDialogs
+        {
+            get
+            {
+                var current = CurrentActivity;
+                lock (gate) { return dialogs.Where(d => d.Context == current || !(d.Context is Activity)).ToList(); }
+            }
+        }
         public static IReadOnlyList<Intent> OutgoingIntents { get { lock (gate) { return outgoing.ToList(); } } }
         public static IReadOnlyList<PendingRequest> PendingRequests { get { lock (gate) { return requests.ToList(); } } }
         public static IReadOnlyList<string> Notifications { get { lock (gate) { return notifications.Select(n => n.ToString()).ToList(); } } }
@@ -196,9 +206,11 @@ namespace Android.StandIn
             {
                 lock (gate)
                 {
-                    if (requestCode >= 0 && intent.Action != null && pickActions.Contains(intent.Action))
+                    // A chooser asks the user for an app that handles the intent inside it.
+                    var asked = intent.Action == Intent.ActionChooser ? intent.GetParcelableExtra(Intent.ExtraIntent) as Intent ?? intent : intent;
+                    if (requestCode >= 0 && asked.Action != null && pickActions.Contains(asked.Action))
                     {
-                        requests.Add(new PendingRequest(resultTarget ?? from, requestCode, intent));
+                        requests.Add(new PendingRequest(resultTarget ?? from, requestCode, asked));
                     }
                     else
                     {
@@ -335,7 +347,7 @@ namespace Android.StandIn
         {
             RunOnUi(() =>
             {
-                var dialog = Dialogs.LastOrDefault();
+                var dialog = ShownDialogs.LastOrDefault();
                 if (dialog != null)
                 {
                     if (dialog.Cancelable) { dialog.Cancel(); }
@@ -390,7 +402,23 @@ namespace Android.StandIn
 
         // ---- broadcasts, connectivity, pushes ----
 
-        internal static void Register(BroadcastReceiver receiver, IntentFilter filter) { lock (gate) { receivers.Add((receiver, filter)); } }
+        /// <summary>
+        /// Registers the receiver; when the filter names CONNECTIVITY_ACTION, the current (sticky) connectivity
+        /// broadcast reaches it at once, as on Android, and is returned.
+        /// </summary>
+        internal static Intent Register(BroadcastReceiver receiver, IntentFilter filter)
+        {
+            lock (gate) { receivers.Add((receiver, filter)); }
+            if (!filter.Actions.Contains(ConnectivityAction)) { return null; }
+            var sticky = new Intent(ConnectivityAction);
+            Post(() =>
+            {
+                bool registered;
+                lock (gate) { registered = receivers.Any(r => r.Receiver == receiver); }
+                if (registered) { receiver.OnReceive((Context)CurrentActivity ?? Application, sticky); }
+            });
+            return sticky;
+        }
         internal static void Unregister(BroadcastReceiver receiver) { lock (gate) { receivers.RemoveAll(r => r.Receiver == receiver); } }
 
         /// <summary>Delivers the intent to every registered receiver whose filter names its action, on the UI thread.</summary>
