@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using Norritor.PPM.Mobile.Shared;
 using Norritor.PPM.Device;
 
 namespace Norritor.PPM.Tests
@@ -13,6 +15,9 @@ namespace Norritor.PPM.Tests
 
         public AppTestHost()
         {
+            // A new process on a device: the shared library's session starts empty.
+            typeof(AppSession).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static)
+                .SetValue(null, Activator.CreateInstance(typeof(AppSession), true));
             this.Server = new ServerTestHost();
             this.Device = new DeviceCommands(this.dataFolder);
             this.Device.Start();
