@@ -435,7 +435,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
                 new Task(() =>
                 {
                     FirebaseInstanceId.Instance.DeleteInstanceId();
-                });
+                }).Start();
             }
             catch (Exception ex)
             {
