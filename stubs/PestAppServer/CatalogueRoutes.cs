@@ -242,7 +242,8 @@ namespace PestAppServer
             using var memory = new MemoryStream();
             using (var zip = new ZipArchive(memory, ZipArchiveMode.Create))
             {
-                foreach (var file in Directory.GetFiles(root, "*", SearchOption.AllDirectories))
+                // Images only: documents (PDFs) are fetched one by one when the user downloads them.
+                foreach (var file in Directory.GetFiles(root, "*", SearchOption.AllDirectories).Where(x => !x.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase)))
                 {
                     var entry = zip.CreateEntry(Path.GetRelativePath(root, file).Replace('\\', '/').ToLowerInvariant());
                     using var target = entry.Open();

@@ -253,15 +253,15 @@ namespace Norritor.PPM.Mobile.Android.Fragments
             var button = clickEventArgs.InfoButton;
             switch (button.Id)
             {
-                case Resource.Id.ibDownload:
+                case Resource.Id.addDocDownload:
                     // Additional documents pass 0 as the label position and pick their entry by
                     // additionalDocPosition. The position switch is skipped for them.
                     DownloadPDF(0,true,position);
                     break;
-                case Resource.Id.ibEmail:
+                case Resource.Id.addDocmail:
                     MailPDF(0,true, position);
                     break; 
-                case Resource.Id.ivThumbnail:
+                case Resource.Id.addDocView:
                     ViewPDFAsync(0, true, position);
                     break;
                 default:
@@ -275,13 +275,13 @@ namespace Norritor.PPM.Mobile.Android.Fragments
             var button = clickEventArgs.InfoButton;
             switch (button.Id)
             {
-                case Resource.Id.ibDownload:
+                case Resource.Id.downloadButton:
                     DownloadPDF(position);
                     break;
-                case Resource.Id.ibEmail:
+                case Resource.Id.mailButton:
                         MailPDF(position);
                     break;
-                case Resource.Id.ivThumbnail:
+                case Resource.Id.viewButton:
                     ViewPDFAsync(position);
                     break;
                 default:
@@ -295,13 +295,13 @@ namespace Norritor.PPM.Mobile.Android.Fragments
             var button = clickEventArgs.InfoButton;
             switch (button.Id)
             {
-                case Resource.Id.ibDownload:
+                case Resource.Id.downloadButton:
                     DownloadSpecialLabelPDF(position);
                     break;
-                case Resource.Id.ibEmail:
+                case Resource.Id.mailButton:
                     MailSpecialLabelPDF(position);
                     break;
-                case Resource.Id.ivThumbnail:
+                case Resource.Id.viewButton:
                     ViewSpecialLabelPDF(position);
                     break;
                 default:

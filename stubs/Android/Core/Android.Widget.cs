@@ -641,8 +641,22 @@ namespace Android.Widget
             Host.Post(() =>
             {
                 if (Adapter != adapter) { return; }
+                // A gone spinner is not laid out, so (as on Android) it selects its first item only once shown.
+                for (View v = this; v != null; v = v.ParentView) { if (v.Visibility == ViewStates.Gone) { firstSelectionPending = true; return; } }
                 if (SelectedItemPosition < 0 && Count > 0) { SetSelection(0); }
             });
+        }
+
+        bool firstSelectionPending;
+
+        internal override void Layout()
+        {
+            base.Layout();
+            if (firstSelectionPending)
+            {
+                firstSelectionPending = false;
+                OnAdapterSet();
+            }
         }
 
         internal override void Populate()
