@@ -274,11 +274,11 @@ namespace Norritor.PPM.Mobile.Android.Activities
 
         private void SetPerimeterOnTankSelected()
         {
-            // The perimeter list is always requested with the first application rate, not
+            // The perimeter list is requested with the chosen application rate,
             // applicationRateValue. The list is rebuilt and the adapter replaced, so the spinner
             // falls back to position 0 and raises its own selection event, which resets
             // squareFeetValue.
-            squareFeet = MixingApplicationService.Instance.GetSquareFeetsByProductIdAndRate(currentProductId, applicationRates.First(), TankSizes.FirstOrDefault(i => i.Key == tankValue).Key);
+            squareFeet = MixingApplicationService.Instance.GetSquareFeetsByProductIdAndRate(currentProductId, applicationRateValue, TankSizes.FirstOrDefault(i => i.Key == tankValue).Key);
             mPerimeterValuesAdapter = new ArrayAdapter<string>(this, Resource.Layout.item_spinner, squareFeet);
             mPerimeterValuesSpinner.Adapter = mPerimeterValuesAdapter;
         }

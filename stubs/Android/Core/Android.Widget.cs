@@ -516,6 +516,9 @@ namespace Android.Widget
             FireSelected();
         }
 
+        /// <summary>A new adapter starts with nothing selected (Android's setAdapter forgets the old selection).</summary>
+        internal void ForgetSelection() => SelectedItemPosition = -1;
+
         internal void FireSelected()
         {
             int position = SelectedItemPosition;
@@ -638,6 +641,7 @@ namespace Android.Widget
         internal override void OnAdapterSet()
         {
             var adapter = Adapter;
+            ForgetSelection();
             Host.Post(() =>
             {
                 if (Adapter != adapter) { return; }
