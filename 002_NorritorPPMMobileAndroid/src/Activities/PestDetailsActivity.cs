@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -76,7 +77,9 @@ namespace Norritor.PPM.Mobile.Android.Activities
             int pestId = Intent.GetIntExtra("pestId", 0);
             // The pest is loaded twice, with true and false. The instance loaded with false is the
             // one whose Products decide whether filtering is offered.
-            pest = MasterService.Instance.GetPestById(pestId, null, null);
+            var accountTypes = FilterService.Instance.GetPestAccountTypeFilters(pestId).Where(i => i.IsSelected).ToList();
+            var venues = FilterService.Instance.GetPestVenueFilters(pestId).Where(i => i.IsSelected).ToList();
+            pest = MasterService.Instance.GetPestById(pestId, accountTypes.Any() ? accountTypes : null, venues.Any() ? venues : null);
 
             secureChoiceAssurance = pest.SecureChoiceAssurance;
             Pest pestWithProduct = MasterService.Instance.GetPestById(pestId, null, null);
