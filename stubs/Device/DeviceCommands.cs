@@ -88,6 +88,16 @@ namespace Norritor.PPM.Device
                 case "back":
                     Host.Back();
                     return Settle();
+                case "ime":
+                    Need(args, 1, "ime ID");
+                    // The keyboard's action key pressed in the field: its imeOptions action, Done when none is set.
+                    Host.RunOnUi(() =>
+                    {
+                        Screen.Layout();
+                        var field = FindOrThrow(args[0].Text) as TextView ?? throw new ArgumentException(args[0].Text + " is not a text field");
+                        field.OnEditorAction(field.ImeOptions == Android.Views.InputMethods.ImeAction.Unspecified ? Android.Views.InputMethods.ImeAction.Done : field.ImeOptions);
+                    });
+                    return Settle();
                 case "start":
                     Need(args, 1, "start Activity [key=value…]");
                     Host.StartByName(args[0].Text, Pairs(args.Skip(1)));
