@@ -62,11 +62,14 @@ namespace Norritor.PPM.Device
                     });
                     return Settle();
                 case "type":
-                    Need(args, 2, "type ID TEXT");
+                    Need(args, 2, "type ID [N \"TEXT\"] | type ID TEXT");
+                    // type ID N "TEXT": the n-th field with that id (the text quoted, so a leading number stays text).
+                    bool nth = args.Count == 3 && args[2].Quoted && int.TryParse(args[1].Text, out _);
                     Host.RunOnUi(() =>
                     {
                         Screen.Layout();
-                        Screen.Type(FindOrThrow(args[0].Text), string.Join(" ", args.Skip(1).Select(a => a.Text)));
+                        Screen.Type(nth ? FindOrThrow(args[0].Text, int.Parse(args[1].Text, CultureInfo.InvariantCulture)) : FindOrThrow(args[0].Text),
+                            nth ? args[2].Text : string.Join(" ", args.Skip(1).Select(a => a.Text)));
                     });
                     return Settle();
                 case "item":
@@ -124,7 +127,7 @@ namespace Norritor.PPM.Device
             if (args.Count < count) { throw new ArgumentException("usage: " + usage); }
         }
 
-        static View FindOrThrow(string idName) => Screen.Find(idName) ?? throw new ArgumentException("no view " + idName + " on screen");
+        static View FindOrThrow(string idName, int n = 0) => Screen.Find(idName, n) ?? throw new ArgumentException("no view " + idName + " on screen");
 
         static Dictionary<string, string> Pairs(IEnumerable<(string Text, bool Quoted)> args)
         {

@@ -193,6 +193,8 @@ namespace Norritor.PPM.Mobile.Android.Activities
 
             editIconIv = FindViewById<ImageView>(Resource.Id.EditIcon);
             saveCheckIconIv = FindViewById<ImageView>(Resource.Id.SaveCheckdIcon);
+            editIconIv.Click += EditIconClick;
+            saveCheckIconIv.Click += SaveCheckIconClick;
             treatmentAboutNameEt = FindViewById<EditText>(Resource.Id.TreatmentAboutNameEditText);
             treatmentAboutNameError = FindViewById<TextView>(Resource.Id.TreatmentAboutNameErrorText);
             phoneNoEt = FindViewById<EditText>(Resource.Id.phone_no_et);

@@ -311,7 +311,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
                         string strPattern = "<img class=\"customer-img\" src=\"#OPERATORIMAGE#\" height=\"100\" width=\"100\" alt=\"Logo\">";
                         // The result of Replace is discarded, so the logo img tag stays in the
                         // page.
-                        text.Replace(strPattern, string.Empty);
+                        text = text.Replace(strPattern, string.Empty);
                     }
                 }
             }

@@ -88,7 +88,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             new Task(() =>
             {
                 this.RunOnUiThread(ShowProgress);
-                if (eventArgs.View.Id == Resource.Id.treatment_more_details_btn)
+                if (eventArgs.View.Id == Resource.Id.edit_iconview)
                 {
                     this.RunOnUiThread(HideProgress);
                     Intent intent = new Intent(this, typeof(TreatmentReportActivity));
@@ -99,7 +99,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
                     // activity reloads the list.
                     this.StartActivityForResult(intent, 111);
                 }
-                else if (eventArgs.View.Id == Resource.Id.treatment_delete_btn)
+                else if (eventArgs.View.Id == Resource.Id.delete_iconview)
                 {
                     this.RunOnUiThread(() =>
                     {
