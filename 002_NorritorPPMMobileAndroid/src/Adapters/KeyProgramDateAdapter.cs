@@ -59,9 +59,6 @@ namespace Norritor.PPM.Mobile.Android.Adapters
             if (convertView == null)
             {
                 convertView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.call_key_program_date_card_item, parent, false);
-                // The holder's own listener captures the group position at inflate time (the
-                // childPosition argument is always 0), so a recycled view can report a stale
-                // group.
                 holder = new ChildViewHolder(convertView, childPosition, OnClick);
                 convertView.Tag = holder;
                 dateClick = new DateClickEventArgs { Position = groupPosition };
@@ -73,9 +70,8 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                 dateClick = new DateClickEventArgs { Position = groupPosition };
             }
 
-            // A new handler is added on every call and none are removed, so after rebinds one tap
-            // raises ItemClick several times, with positions from each bind.
-            holder.addEventToCalendarView.Click += (sender, e) => { ItemClick?.Invoke(this, dateClick); };
+            // The holder's one listener reports the group bound now.
+            holder.Position = groupPosition;
 
             holder.SetData(KeyProgramDateList[groupPosition]);
 
@@ -155,6 +151,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
 
             public TextView eventNameTv, eventDateTv, eventDescTv, addEventToCalendarTv;
             public View addEventToCalendarView;
+            public int Position;
 
 
             public ChildViewHolder(View view, int adapterPosition, Action<DateClickEventArgs> clickListener)
@@ -166,7 +163,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
 
                 addEventToCalendarView = view.FindViewById(Resource.Id.addEventToCalendar);
 
-                addEventToCalendarView.Click += (sender, e) => clickListener(new DateClickEventArgs { Position = adapterPosition });
+                addEventToCalendarView.Click += (sender, e) => clickListener(new DateClickEventArgs { Position = Position });
 
             }
 

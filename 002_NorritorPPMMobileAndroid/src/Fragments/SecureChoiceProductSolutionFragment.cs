@@ -157,13 +157,13 @@ namespace Norritor.PPM.Mobile.Android.Fragments
 					// Document rows carry three buttons; the clicked view's id picks the action.
 					switch (clickedView.Id)
 					{
-						case Resource.Id.viewButton:
+						case Resource.Id.view_llt:
 							ViewDocument(documentDetails);
 							break;
-						case Resource.Id.mailIconIv:
+						case Resource.Id.mail_llt:
 							CheckDocumentForMail(documentDetails);
 							break;
-						case Resource.Id.downLoadIconIv:
+						case Resource.Id.download_llt:
 							DownloadPDF(documentDetails);
 							break;
 					}
