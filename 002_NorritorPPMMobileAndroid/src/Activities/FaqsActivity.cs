@@ -48,6 +48,8 @@ namespace Norritor.PPM.Mobile.Android.Activities
 
             mFaqExpandableListView = FindViewById<ExpandableListView>(Resource.Id.faq_expandable_list_view);
             mFaqExpandableListAdapter = new PestPartnerRebateExpandableListAdapter();
+            // No FAQ entries are delivered to the app; the list starts empty.
+            mFaqExpandableListAdapter.PestPartner365List = new System.Collections.Generic.List<PestPartnerRebetCategoryProduct>();
             bottomNavigation = FindViewById<BottomNavigationView>(Resource.Id.bottom_Navigation);
 
             mFaqExpandableListView.SetAdapter(mFaqExpandableListAdapter);

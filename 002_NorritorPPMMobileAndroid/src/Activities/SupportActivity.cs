@@ -36,9 +36,9 @@ namespace Norritor.PPM.Mobile.Android.Activities
         private NeedYourSupportFragment mNeedYourSupportFragment;
         /// <summary>
         /// Field initialiser runs at construction, before OnCreate, and reads the current user's
-        /// country code; with no current user construction fails.
+        /// country code; with no current user it is null.
         /// </summary>
-        string countryCode = AccountService.Instance.GetCurrentUser().CountryCode;
+        string countryCode = AccountService.Instance.GetCurrentUser()?.CountryCode;
         private Google.Android.Material.BottomNavigation.BottomNavigationView bottomNavigation;
         private string ScreenName = "Support Screen";
         private string support;
@@ -73,9 +73,9 @@ namespace Norritor.PPM.Mobile.Android.Activities
             mSupportFragment = new SupportFragment();
             mTerritoryManagerFragment = new TerritoryManagerFragment();
             mDistributorFragment = new DistributorFragment();
-            // The need-your-support fragment is created only outside country "NA"; it receives the
-            // "obj" extra read in OnCreate.
-            if (countryCode != "NA")
+            // The need-your-support fragment is created under the same feature flag that adds its
+            // tab; it receives the "obj" extra read in OnCreate.
+            if (FeatureService.Instance.IsNeedYourSupportEnabled())
             {
                 Bundle pestsBundle = new Bundle();
                 pestsBundle.PutString("supportobj", support);
@@ -93,9 +93,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             mViewPagerAdapter.AddFragment(mSupportFragment, "SupportFragment");
             mViewPagerAdapter.AddFragment(mTerritoryManagerFragment, "TerritoryManagerFragment");
             mViewPagerAdapter.AddFragment(mDistributorFragment, "DistributorFragment");
-            // The fourth tab is added by feature flag, while its fragment and tab title depend on
-            // country code; both conditions must agree or a null fragment is added or tab 3 is
-            // missing.
+            // The fourth tab, its fragment and its title all follow the same feature flag.
             if (FeatureService.Instance.IsNeedYourSupportEnabled())
             {
                 mViewPagerAdapter.AddFragment(mNeedYourSupportFragment, "NeedYourSupportFragment");
@@ -127,7 +125,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             mTabLayout.GetTabAt(0).SetText(Norritor.PPM.Mobile.Shared.Service.TranslationService.Instance.GetByKey("support.navigationTitle"));
             mTabLayout.GetTabAt(1).SetText(Norritor.PPM.Mobile.Shared.Service.TranslationService.Instance.GetByKey("support.teritoryManager"));
             mTabLayout.GetTabAt(2).SetText(Norritor.PPM.Mobile.Shared.Service.TranslationService.Instance.GetByKey("support.distributorText"));
-            if (countryCode != "NA")
+            if (FeatureService.Instance.IsNeedYourSupportEnabled())
             {
                 mTabLayout.GetTabAt(3).SetText(Norritor.PPM.Mobile.Shared.Service.TranslationService.Instance.GetByKey("support.needYourSupport"));
             }

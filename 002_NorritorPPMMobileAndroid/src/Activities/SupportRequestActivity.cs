@@ -72,8 +72,11 @@ namespace Norritor.PPM.Mobile.Android.Activities
                             // Clearing Intent stops SetData from reading the notification extras
                             // again, so it falls through to reloading the full list after a
                             // successful delete.
-                            Intent = null;
-                            SetData();
+                            RunOnUiThread(() =>
+                            {
+                                Intent = null;
+                                SetData();
+                            });
                         }
                     }).Start();
                 });

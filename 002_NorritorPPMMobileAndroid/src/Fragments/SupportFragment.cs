@@ -101,8 +101,6 @@ namespace Norritor.PPM.Mobile.Android.Fragments
                     htmlString = htmlString.Replace("#NORRITOR_CUSTOMER_CENTER#", TranslationService.Instance.GetByKey("support.customerCenter"));
                     htmlString = htmlString.Replace("#FOR_PRODUCT_SUPPORT#", TranslationService.Instance.GetByKey("support.forProductSupport"));
                     htmlString = htmlString.Replace("#FOR_EMERGENCIES#", TranslationService.Instance.GetByKey("support.forEmergencies"));
-                    htmlString = htmlString.Replace("#SEND_MAIL_TO#", TranslationService.Instance.GetByKey("support.sendMail"));
-                    htmlString = htmlString.Replace("#SEND_EMAIL_TO#", TranslationService.Instance.GetByKey("support.sendEmailTo"));
 
                     if (!string.IsNullOrEmpty(supportContact.Contact))
                     {
@@ -150,6 +148,8 @@ namespace Norritor.PPM.Mobile.Android.Fragments
                         htmlString = htmlString.Replace("#SEND_MAIL_TO#", "");
                         htmlString = htmlString.Replace("#MAILADDRESS#", "");
                     }
+                    htmlString = htmlString.Replace("#SEND_MAIL_TO#", TranslationService.Instance.GetByKey("support.sendMail"));
+                    htmlString = htmlString.Replace("#SEND_EMAIL_TO#", TranslationService.Instance.GetByKey("support.sendEmailTo"));
                 }
                 return htmlString;
             }

@@ -66,6 +66,9 @@ namespace Norritor.PPM.Mobile.Shared.Service
             Execute((database) =>
             {
                 territoryScheduleConfigs = database.Table<TerritoryManager>().ToList<TerritoryManager>();
+                // The search: an empty code or state id 0 does not narrow the list.
+                var stateManagerIds = database.Table<TerritoryManagerState>().Where(x => x.StateId == stateId).ToList().Select(x => x.TerritoryManagerId).ToList();
+                territoryScheduleConfigs = territoryScheduleConfigs.Where(x => (string.IsNullOrEmpty(zipcode) || x.ZipCode == zipcode) && (stateId == 0 || stateManagerIds.Contains(x.Id))).ToList();
             });
 
             // Language filter used by every Get method below: country 1 gets every row unfiltered;

@@ -315,6 +315,11 @@ namespace Norritor.PPM.Mobile.Shared.Service
                             database.Table<SupportRequestForm>().Delete(x => x.UniqueId.ToLower() == result.UniqueId.ToLower());
                         });
                     }
+                    else
+                    {
+                        // No confirmation (offline or refused): the row stays for the next sync.
+                        break;
+                    }
                 }
             });
             return true;
@@ -483,6 +488,11 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     {
                         result.IsSynced = true;
                         this.UpdateSupportRequest(result);
+                    }
+                    else
+                    {
+                        // Not accepted (offline or refused): the row stays saved for the next sync.
+                        break;
                     }
                 }
             });

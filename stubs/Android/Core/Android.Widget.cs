@@ -467,6 +467,7 @@ namespace Android.Widget
     {
         IAdapter adapter;
         bool dirty;
+        bool populating;
 
         protected AdapterView(Context context) : base(context) { }
         protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -496,6 +497,8 @@ namespace Android.Widget
         /// <summary>The items are asked for again at the next layout pass (scheduled, as Android lays out after a change).</summary>
         internal void MarkDirty()
         {
+            // A change raised by the adapter while it hands out its views is already seen by this pass.
+            if (populating) { return; }
             dirty = true;
             Screen.RequestLayout();
         }
@@ -544,7 +547,8 @@ namespace Android.Widget
             if (dirty)
             {
                 dirty = false;
-                Populate();
+                populating = true;
+                try { Populate(); } finally { populating = false; }
             }
             base.Layout();
         }
