@@ -160,6 +160,7 @@ namespace PestAppServer
                 var password = "Tmp" + RandomNumberGenerator.GetInt32(100000, 999999) + "x";
                 SetPassword(store, user, password);
                 user["MustChangePassword"] = true;
+                user["TemporaryPassword"] = password;
                 Console.WriteLine($"[PestAppServer] temporary password for {user["EmailAddress"]}: {password}");
                 return Json.Of(Json.Response(true, "A temporary password has been sent to " + user["EmailAddress"]));
             });
@@ -398,6 +399,7 @@ namespace PestAppServer
             user["PasswordHash"] = Hash(password);
             user["MustChangePassword"] = false;
             user.Remove("TemporaryCode");
+            user.Remove("TemporaryPassword");
             Touch(store, user);
         }
 

@@ -44,6 +44,9 @@ namespace Norritor.PPM.Tests
             (JsonNode.Parse(File.ReadAllText(Path.Combine(app.Server.StateDir, "state.json")))["devices"]?.AsArray() ?? new JsonArray())
             .Count(x => (string)x["RegistrationId"] == email);
 
+        // A password as the server keeps it.
+        private static string Hash(string password) => System.Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(password)));
+
         private static string[] LogIn(string email, string password = Password) =>
             ToNaStart.Concat(new[] { "tap loginbtn", "type emailEtext " + email, "type passwordEtext " + password, "tap loginbtn", "wait 3000" }).ToArray();
 
@@ -127,6 +130,97 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("products_navigation  TextView  \"Products\"", screen);
                 Assert.Contains("\"Ann Martin\"", app.Run("tap ic_user_account_icon", "wait", "screen"));
                 Assert.True(Devices(app, "bob@example.com") > 0);
+            }
+        }
+
+        [Fact]
+        public void SignUpOutsideNaAsksASecurityQuestionAndGoesStraightToTheDataDownload()
+        {
+            using (var app = new AppTestHost())
+            {
+                app.Run(ToFrStart);
+                var screen = app.Run("tap registerbtn", "wait", "type emailEt ann@", "type passwordEt abc", "tap signupBtn", "screen");
+                Assert.Contains("emailError  TextView  \"Please enter a valid email address.\"", screen);
+                Assert.Contains("securityQuestionError  TextView  \"Please select a security question.\"", screen);
+                Assert.Contains("Your password and confirmation password do not match.", screen);
+                app.Run("type firstNameEt Ann", "type lastNameEt Martin", "type emailEt ann@example.fr", "type zipcodeEt 75001", "tap businessTypeTv", "item listview 0",
+                    "tap businessMarketTv 0", "type passwordEt Secret123", "type confirmPasswordEt Secret123", "tap securityQuestionTv", "item listview 0", "type securityQuestionEt Rex");
+                screen = app.Run("tap signupBtn", "tap btnDisAgree", "screen");
+                Assert.Contains("message: By disagreeing with the Norritor Terms", screen);
+                screen = app.Run("tap \"OK\"", "tap signupBtn", "tap btnTerms", "wait", "screen");
+                Assert.Contains("activity: TermsAndPrivacyActivity", screen);
+                Assert.Contains("tv_title  TextView  \"Terms of Use\"", screen);
+                screen = app.Run("back", "tap signupBtn", "tap btnAgree", "wait 3000", "screen");
+                Assert.Contains("activity: HomeActivity", screen);
+                var user = app.Server.User("ann@example.fr");
+                Assert.True((bool)user["IsVerified"]);
+                Assert.Equal("Rex", (string)user["SecurityAnswers"][0]["Answer"]);
+                Assert.True(Devices(app, "ann@example.fr") > 0);
+            }
+        }
+
+        [Fact]
+        public void ForgotPasswordOutsideNaAnswersTheQuestionThenTheTemporaryPasswordMustBeChanged()
+        {
+            using (var app = new AppTestHost())
+            {
+                Register(app, "ann@example.fr", 2);
+                app.Run(ToFrStart);
+                var screen = app.Run("tap loginbtn", "tap forgotpasswordLabel", "wait", "type forgotPwdEmail nobody@example.fr", "tap submitBtn", "wait", "screen");
+                Assert.Contains("toast: Email Does Not Exist", screen);
+                screen = app.Run("type forgotPwdEmail ann@example.fr", "tap submitBtn", "wait", "screen");
+                Assert.Contains("\"Security Question: What was the name of your first pet?\"", screen);
+                Assert.Contains("toast: Security Answer Failure", app.Run("type forgotPwdEmail Max", "tap submitBtn", "wait", "screen"));
+                screen = app.Run("type forgotPwdEmail Rex", "tap submitBtn", "wait", "screen");
+                Assert.Contains("toast: Password Sent", screen);
+                Assert.Contains("activity: LoginActivity", screen);
+                var temporary = (string)app.Server.User("ann@example.fr")["TemporaryPassword"];
+                screen = app.Run("type emailEtext ann@example.fr", "type passwordEtext " + temporary, "tap loginbtn", "wait", "screen");
+                Assert.Contains("message: Your password does not meet the current requirements.", screen);
+                screen = app.Run("tap \"OK\"", "wait", "type changePasswordCurrentPasswordEt " + temporary, "type changePasswordNewPasswordEt NewPass123",
+                    "type changepasswordconfirmpasswordcurrentpasswordEt NewPass123", "tap updatepasswordBtn", "wait", "screen");
+                Assert.Contains("message: Passwordchangedsuccessfully", screen);
+                Assert.False((bool)app.Server.User("ann@example.fr")["MustChangePassword"]);
+                Assert.Equal(Hash("NewPass123"), (string)app.Server.User("ann@example.fr")["PasswordHash"]);
+            }
+        }
+
+        [Fact]
+        public void ForgotPasswordInNaSetsTheNewPasswordWithTheMailedCode()
+        {
+            using (var app = new AppTestHost())
+            {
+                Register(app, "bob@example.com", 1);
+                app.Run(ToNaStart);
+                var screen = app.Run("tap loginbtn", "tap forgotpasswordLabel", "wait", "type forgotPwdEmail bob@example.com", "tap submitBtn", "wait",
+                    "type temporaryCodeET 123", "type newPasswordET abc", "tap submitBtn", "screen");
+                Assert.Contains("temporaryCodeError  TextView  \"The code is invalid or has expired.\"", screen);
+                Assert.Contains("newPasswordError  TextView  \"The password needs at least 8 characters", screen);
+                var code = (string)app.Server.User("bob@example.com")["TemporaryCode"];
+                screen = app.Run("type temporaryCodeET " + code, "type newPasswordET NewPass123", "type confirmPasswordET NewPass123", "tap submitBtn", "wait", "screen");
+                Assert.Contains("message: Your password has been changed.", screen);
+                Assert.Contains("activity: LoginActivity", app.Run("tap \"OK\"", "screen"));
+                Assert.Contains("activity: HomeActivity", app.Run("type emailEtext bob@example.com", "type passwordEtext NewPass123", "tap loginbtn", "wait 3000", "screen"));
+            }
+        }
+
+        [Fact]
+        public void ChangePasswordFromAccountOutsideNaAsksTheSecurityQuestionAndTheCurrentPassword()
+        {
+            using (var app = new AppTestHost())
+            {
+                Register(app, "ann@example.fr", 2);
+                app.Run(LogIn("ann@example.fr"));
+                var screen = app.Run("tap ic_user_account_icon", "wait", "tap change_password_layout", "wait", "type answer Max", "tap btn_submit", "wait", "screen");
+                Assert.Contains("securityQuestion  EditText  \"What was the name of your first pet?\"", screen);
+                Assert.Contains("toast: Security Answer Failure", screen);
+                screen = app.Run("type answer Rex", "tap btn_submit", "wait", "type changePasswordCurrentPasswordEt Secret12", "type changePasswordNewPasswordEt NewPass123",
+                    "type changepasswordconfirmpasswordcurrentpasswordEt NewPass123", "tap updatepasswordBtn", "wait", "screen");
+                Assert.Contains("message: The email address or password is incorrect.", screen);
+                screen = app.Run("tap \"OK\"", "type changePasswordCurrentPasswordEt Secret123", "tap updatepasswordBtn", "wait", "screen");
+                Assert.Contains("message: Passwordchangedsuccessfully", screen);
+                Assert.Contains("activity: AccountActivity", app.Run("tap \"OK\"", "wait", "screen"));
+                Assert.Equal(Hash("NewPass123"), (string)app.Server.User("ann@example.fr")["PasswordHash"]);
             }
         }
 
