@@ -215,6 +215,20 @@ namespace Norritor.PPM.Tests
         }
 
         [Fact]
+        public void J25ABookmarkOpensItsOwnProductWhileAnotherDescriptionIsOpen()
+        {
+            using (var app = new AppTestHost())
+            {
+                OpenBifenoxLabel(app);
+                app.Run("tap ibBookMark", "wait", "back", "back", "wait", "item product_list_recyclerView 1", "wait", "item TabLayout 1", "wait", "tap ibBookMark", "wait");
+                // The Cyclone Gel description is still open below; the Bifenox SC bookmark brings it forward with its own product.
+                var screen = app.Run("item bookmarks_recycler_view 0", "wait", "screen");
+                Assert.Contains("tv_title  TextView  \"Bifenox SC\"", screen);
+                Assert.Contains("\"Bifenthrin 7.9%\"", screen);
+            }
+        }
+
+        [Fact]
         public void J26MyDownloadsListsOpensAndMailsADownloadedDocument()
         {
             using (var app = new AppTestHost())

@@ -153,6 +153,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
         protected override void OnNewIntent(Intent intent)
         {
             base.OnNewIntent(intent);
+            Intent = intent;
 
             Product = ProductService.Instance.GetById(intent.GetIntExtra("ProductId", 0));
             SetTitle(Product.Name);
