@@ -91,6 +91,11 @@ namespace Norritor.PPM.Tests
                 Assert.Equal("pest.21.accounttype.filters", (string)filter["ParentType"]);
                 Assert.Equal(4, (int)filter["ParentId"]);
                 Assert.Equal((int)app.Server.User("filters@example.com")["Id"], (int)filter["AppUserId"]);
+
+                // Reset, then Apply: the cleared choice is saved and every product is back.
+                screen = app.Run("tap iv_right", "wait", "tap resetButton", "tap applyButton", "wait", "screen");
+                Assert.Contains("productimages/cyclone_fr.png", screen);
+                Assert.Empty(JsonNode.Parse(File.ReadAllText(Path.Combine(app.Server.StateDir, "state.json")))["filters"].AsArray());
             }
         }
 

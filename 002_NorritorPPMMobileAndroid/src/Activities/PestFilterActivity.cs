@@ -125,7 +125,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
         private void ResetButtonClick(object objext, System.EventArgs eventArgs)
         {
             ResetAllFilters();
-            // Reset leaves nothing selected, so this check detaches both button handlers until the
+            // Reset leaves nothing selected, so this check detaches the Reset handler until the
             // user selects a filter again.
             CheckAnyFiltersIsSeleted();
         }
@@ -182,11 +182,10 @@ namespace Norritor.PPM.Mobile.Android.Activities
             }
             else
             {
-                // With nothing selected both handlers are detached, so Reset and Apply do nothing
-                // until a selection exists.
+                // With nothing selected Reset is detached until a selection exists; Apply stays, so
+                // a cleared selection can be saved.
                 ResetButton.SetTextColor(Resources.GetColor(Resource.Color.buttongray));
                 ResetButton.Click -= ResetButtonClick;
-                ApplyButton.Click -= ApplyFiltersButtonClick;
             }
         }
 
