@@ -181,8 +181,8 @@ namespace Norritor.PPM.Mobile.Android.Activities
         }
 
         /// <summary>
-        /// Runs on a background task; the screen always finishes with Result.Ok, whatever status
-        /// the upload returns.
+        /// Runs on a background task; the screen finishes with Result.Ok when the upload was
+        /// stored, else with Result.Canceled, which the list reports as a failed upload.
         /// </summary>
         private async void UploadVideoToServer()
         {
@@ -202,7 +202,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             {
                 HideProgress();
 
-                SetResult(Result.Ok);
+                SetResult(status ? Result.Ok : Result.Canceled);
                 Finish();
 
             });

@@ -251,6 +251,7 @@ namespace Android.App
             state = State.Destroyed;
             OnDestroy();
             foreach (var d in Host.Dialogs.Where(d => d.Context == this)) { Host.DialogDismissed(d); }
+            Host.UnregisterOwnedBy(this);
         }
 
         internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);

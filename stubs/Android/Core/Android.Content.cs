@@ -87,7 +87,7 @@ namespace Android.Content
         public virtual void StartActivity(Intent intent) => Host.StartActivity(this, intent, -1, null);
         public virtual void StartActivity(System.Type type) => StartActivity(new Intent(this, type));
         public virtual void SendBroadcast(Intent intent) => Host.SendBroadcast(intent);
-        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => Host.Register(receiver, filter);
+        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => Host.Register(receiver, filter, this);
         public virtual void UnregisterReceiver(BroadcastReceiver receiver) => Host.Unregister(receiver);
         public virtual ComponentName StartService(Intent service) => null;
         public virtual Android.Content.PM.Permission CheckSelfPermission(string permission) => Android.Content.PM.Permission.Granted;

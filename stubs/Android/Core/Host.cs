@@ -37,6 +37,7 @@ namespace Android.StandIn
         static readonly List<PendingRequest> requests = new List<PendingRequest>();
         static readonly List<string> errors = new List<string>();
         static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> receivers = new List<(BroadcastReceiver, IntentFilter)>();
+        static readonly Dictionary<BroadcastReceiver, Context> receiverOwners = new Dictionary<BroadcastReceiver, Context>();
         static readonly List<Notification> notifications = new List<Notification>();
         static UiLoop ui;
         static volatile bool connected = true;
@@ -76,6 +77,7 @@ namespace Android.StandIn
                 requests.Clear();
                 errors.Clear();
                 receivers.Clear();
+                receiverOwners.Clear();
                 notifications.Clear();
             }
             connected = true;
@@ -406,9 +408,9 @@ namespace Android.StandIn
         /// Registers the receiver; when the filter names CONNECTIVITY_ACTION, the current (sticky) connectivity
         /// broadcast reaches it at once, as on Android, and is returned.
         /// </summary>
-        internal static Intent Register(BroadcastReceiver receiver, IntentFilter filter)
+        internal static Intent Register(BroadcastReceiver receiver, IntentFilter filter, Context owner = null)
         {
-            lock (gate) { receivers.Add((receiver, filter)); }
+            lock (gate) { receivers.Add((receiver, filter)); if (owner is Activity) { receiverOwners[receiver] = owner; } }
             if (!filter.Actions.Contains(ConnectivityAction)) { return null; }
             var sticky = new Intent(ConnectivityAction);
             Post(() =>
@@ -420,6 +422,12 @@ namespace Android.StandIn
             return sticky;
         }
         internal static void Unregister(BroadcastReceiver receiver) { lock (gate) { receivers.RemoveAll(r => r.Receiver == receiver); } }
+
+        /// <summary>Drops the receivers a destroyed activity left registered, as Android does (it reports them as leaked).</summary>
+        internal static void UnregisterOwnedBy(Context owner)
+        {
+            lock (gate) { receivers.RemoveAll(r => receiverOwners.TryGetValue(r.Receiver, out var o) && o == owner && receiverOwners.Remove(r.Receiver)); }
+        }
 
         /// <summary>Delivers the intent to every registered receiver whose filter names its action, on the UI thread.</summary>
         public static void SendBroadcast(Intent intent)
