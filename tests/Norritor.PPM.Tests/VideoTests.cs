@@ -33,6 +33,23 @@ namespace Norritor.PPM.Tests
         }
 
         [Fact]
+        public void CategoriesAndTheirVideosFollowTheChosenLanguage()
+        {
+            using (var app = new AppTestHost())
+            {
+                var screen = app.Run("item countryrecyclerview 1", "tap textViewNext", "wait", "item languagerecyclerview 0", "tap textViewNext", "wait",
+                    "tap skipLabel", "wait 2000", "tap videos_navigation", "wait", "screen");
+                Assert.Contains("[0]\n    video_category_tv  TextView  \"Techniques\"", screen);
+                Assert.Contains("[1]\n    video_category_tv  TextView  \"Vidéos produits\"", screen);
+                Assert.DoesNotContain("\"Technique\"", screen);
+
+                screen = app.Run("item videos_category_rv 1", "wait", "screen");
+                Assert.Contains("\"Bifenox Pro en extérieur\"", screen);
+                Assert.DoesNotContain("Pose du gel appât", screen);
+            }
+        }
+
+        [Fact]
         public void AVideoRowPlaysTheVideoInThePlayer()
         {
             using (var app = new AppTestHost())
