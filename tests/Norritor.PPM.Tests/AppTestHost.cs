@@ -29,7 +29,7 @@ namespace Norritor.PPM.Tests
         public DeviceCommands Device { get; }
 
         // Runs the commands in order and returns what the last one printed.
-        public string Run(params string[] lines) => lines.Select(this.Device.Execute).LastOrDefault();
+        public string Run(params string[] lines) => lines.Select(this.Device.Execute).ToList().LastOrDefault();
 
         public void Dispose()
         {

@@ -497,8 +497,7 @@ namespace Android.Widget
         /// <summary>The items are asked for again at the next layout pass (scheduled, as Android lays out after a change).</summary>
         internal void MarkDirty()
         {
-            // As Android's lists ignore layout requests made while they lay out, an adapter that
-            // notifies from inside GetView does not ask for another pass.
+            // A change raised by the adapter while it hands out its views is already seen by this pass.
             if (populating) { return; }
             dirty = true;
             Screen.RequestLayout();
