@@ -106,7 +106,7 @@ namespace Norritor.PPM.Tests
         }
 
         [Fact]
-        public void MyVideosShowTheUploadPercentageUntilTheUploadResumesAndThenPlay()
+        public void MyVideosShowTheUploadPercentageUntilTheUploadResumes()
         {
             using (var app = new AppTestHost())
             {
@@ -123,10 +123,6 @@ namespace Norritor.PPM.Tests
                 Assert.DoesNotContain("Uploading", screen);
                 var video = Rows(app, token, "video/GetByUser").Single();
                 Assert.Equal(2, (int)video["Status"]);
-
-                screen = app.Run("item recyclerview 0", "wait", "screen");
-                Assert.Contains("activity: YouTubeVideosActivity", screen);
-                Assert.Contains("url: " + (string)video["VideoURL"], screen);
             }
         }
 

@@ -151,13 +151,6 @@ namespace Norritor.PPM.Mobile.Android.Fragments
 
         public void OnListItemClick(object obj, VideosListAdapterClickEventArgs eventArgs)
         {
-            // Plays the uploaded video in the same player as the Norritor videos.
-            PPMVideo video = myVideosList[eventArgs.Position];
-            Intent intent = new Intent(Activity, typeof(YouTubeVideosActivity));
-            intent.PutExtra("videoDesc", video.Description);
-            intent.PutExtra("videoUrl", video.VideoURL);
-            intent.PutExtra("productName", video.Title);
-            StartActivity(intent);
         }
 
         private void OnUploadButtonClick()
