@@ -18,6 +18,8 @@ namespace Norritor.PPM.Tests
             // A new process on a device: the shared library's session starts empty.
             typeof(AppSession).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static)
                 .SetValue(null, Activator.CreateInstance(typeof(AppSession), true));
+            // ... and the app's cached preferences are read afresh from the new data folder.
+            typeof(Norritor.PPM.Mobile.Android.Utilities.SharedPreferenceUtils).GetField("prefs", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             this.Server = new ServerTestHost();
             this.Device = new DeviceCommands(this.dataFolder);
             this.Device.Start();
