@@ -61,7 +61,7 @@ namespace Norritor.PPM.Tests
         }
 
         [Fact]
-        public void CountryWithOneLanguageGoesStraightToTheStartScreen()
+        public void CountryWithOneLanguageGoesStraightToTheStartScreenAlsoAtTheNextLaunch()
         {
             using (var app = new AppTestHost())
             {
@@ -69,6 +69,9 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("activity: MainActivity", screen);
                 Assert.Contains("selectCountryLabel  TextView  \"North America (English)\"", screen);
                 Assert.Contains("loginbtn  Button  \"LOGIN\"", screen);
+
+                // The choice is kept: the next launch opens the start screen, not country selection.
+                Assert.Contains("activity: MainActivity", app.Run("start SplashActivity", "wait 2500", "screen"));
             }
         }
 

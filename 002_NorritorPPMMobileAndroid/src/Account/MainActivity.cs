@@ -132,6 +132,8 @@ namespace Norritor.PPM.Mobile.Android.Account
                     SetDataToViews();
                     InitView();
                     HideProgress();
+                    // A chosen country and language take the next launch straight to this screen.
+                    SharedPreferenceUtils.WriteBoolean(ApplicationContext, "isLanguageSelected", true);
                 });
             }).Start();
         }

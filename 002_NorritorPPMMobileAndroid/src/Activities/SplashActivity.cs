@@ -52,6 +52,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
                     NavigateToNextScreen();
                 });
                 task.Start();
+                CheckForTokenRefresh();
             } catch(Exception)
             {
             }
