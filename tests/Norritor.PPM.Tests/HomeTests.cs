@@ -117,7 +117,7 @@ namespace Norritor.PPM.Tests
         }
 
         [Fact]
-        public void SyncPassBringsInChangesMadeElsewhereAndSendsUnsyncedReports()
+        public void SyncPassBringsInChangesMadeElsewhereAndSendsUnsyncedReportsAndErrors()
         {
             using (var app = new AppTestHost())
             {
@@ -126,6 +126,7 @@ namespace Norritor.PPM.Tests
 
                 // A report written on this device, not yet sent, and one the same user saved from another device.
                 TreatmentService.Instance.SaveTreatment(new TreatmentReport { CustomerName = "Written here", Date = DateTime.UtcNow, TargetPestId = 1, ModifiedOn = DateTime.UtcNow.AddMinutes(-5) });
+                LogService.Instance.LogException(new InvalidOperationException("Logged on the device"));
                 using (var http = new HttpClient())
                 {
                     http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", (string)app.Server.User(email)["AccessToken"]);
@@ -143,8 +144,9 @@ namespace Norritor.PPM.Tests
                 }
                 Assert.Equal(new[] { "Written elsewhere", "Written here" }, local.Select(x => x.CustomerName).OrderBy(x => x));
                 Assert.All(local, x => Assert.True(x.IsSynced && x.Id > 0));
-                var stored = JsonNode.Parse(File.ReadAllText(Path.Combine(app.Server.StateDir, "state.json")))["treatments"].AsArray();
-                Assert.Contains(stored, x => (string)x["CustomerName"] == "Written here");
+                var state = JsonNode.Parse(File.ReadAllText(Path.Combine(app.Server.StateDir, "state.json")));
+                Assert.Contains(state["treatments"].AsArray(), x => (string)x["CustomerName"] == "Written here");
+                Assert.Contains("Logged on the device", state["exceptions"].ToJsonString());
             }
         }
 

@@ -519,6 +519,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 var issupportrequestupdted = SupportService.Instance.CheckSupportRequestFormtUpdates();
                 TreatmentService.Instance.SyncTreatments();
                 TreatmentService.Instance.SyncDeleteTreatments();
+                LogService.Instance.SyncExceptions();
                 TranslationService.Instance.CheckForTranslationUpdates();
                 VideosService.Instance.CheckUpdates();
 
