@@ -78,6 +78,21 @@ namespace Norritor.PPM.Tests
         }
 
         [Fact]
+        public void FailedDownloadAlertLogsTheUserOutToLogin()
+        {
+            using (var app = new AppTestHost())
+            {
+                SignedUpAs(app, 2);
+                app.Server.Dispose();
+                var screen = app.Run("start SplashActivity", "wait 2500", "wait", "screen");
+                Assert.Contains("dialog: AlertDialog", screen);
+                Assert.Contains("activity: LoginActivity", app.Run("tap \"OK\"", "wait", "screen"));
+                Assert.Null(AccountService.Instance.GetCurrentUser());
+                Assert.False(DataService.Instance.GetDownloadStatus().IsMasterDataDownloaded);
+            }
+        }
+
+        [Fact]
         public void LoginDownloadsTheContentZipWhenTheServerHoldsOne()
         {
             var contentZip = Path.Combine(AppContext.BaseDirectory, "data", "Content.zip");
@@ -134,6 +149,12 @@ namespace Norritor.PPM.Tests
                     Assert.True(http.PostAsync(app.Server.Url + "/api/FR/Treatment/SyncTreatmentReport", new StringContent(body.ToJsonString(), Encoding.UTF8, "application/json")).Result.IsSuccessStatusCode);
                 }
 
+                // Offline the pass does nothing.
+                app.Run("net off");
+                DataService.Instance.CheckForUpdates();
+                Assert.DoesNotContain("Written here", File.ReadAllText(Path.Combine(app.Server.StateDir, "state.json")));
+
+                app.Run("net on");
                 DataService.Instance.CheckForUpdates();
                 List<TreatmentReport> local = null;
                 for (int i = 0; i < 50; i++)

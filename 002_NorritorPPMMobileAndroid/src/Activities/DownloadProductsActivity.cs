@@ -109,6 +109,15 @@ namespace Norritor.PPM.Mobile.Android.Activities
         private System.Threading.Tasks.Task startupWork;
 
         /// <summary>
+        /// The receiver goes with the screen, so a later reconnect starts no download from it.
+        /// </summary>
+        protected override void OnDestroy()
+        {
+            UnregisterReceiver(networkChangeReceiver);
+            base.OnDestroy();
+        }
+
+        /// <summary>
         /// The alert's button logs the user out and clears the stack down to the login screen.
         /// </summary>
         public void OnClick()
