@@ -54,7 +54,9 @@ namespace PestAppServer
             {
                 state[name] = this.Table(name).DeepClone();
             }
-            File.WriteAllText(this.statePath, state.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
+            // Written aside and moved in, so that a reader never sees a half-written file.
+            File.WriteAllText(this.statePath + ".tmp", state.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
+            File.Move(this.statePath + ".tmp", this.statePath, true);
             this.changed = false;
         }
 

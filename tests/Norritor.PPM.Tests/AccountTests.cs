@@ -18,14 +18,15 @@ namespace Norritor.PPM.Tests
         private static readonly string[] ToFrStart = { "item countryrecyclerview 1", "tap textViewNext", "wait", "item languagerecyclerview 1", "tap textViewNext", "wait" };
 
         // A user made on the server as sign-up would (country 1 NA, 2 France), verified unless asked otherwise.
-        private static void Register(AppTestHost app, string email, int countryId, bool verify = true)
+        private static void Register(AppTestHost app, string email, int countryId, bool verify = true, bool acceptTerms = true)
         {
             using (var http = new HttpClient())
             {
                 http.PostAsJsonAsync(app.Server.Url + "/api/Global/Account/Register", new
                 {
-                    CountryId = countryId, EmailAddress = email, Password, FirstName = "Ann", LastName = "Martin", Zip = "75001", BusinessId = 1, LanguageId = 1,
-                    IsTCAccepted = true, IsPolicyAccepted = true, SecurityAnswers = new[] { new { SecurityQuestionId = 3, Answer = "Rex" } }, Markets = new[] { new { MarketId = 1 } }
+                    CountryId = countryId, EmailAddress = email, Password, FirstName = "Ann", LastName = "Martin", Zip = "75001", BusinessId = countryId == 1 ? 1 : 5, LanguageId = 1,
+                    IsTCAccepted = acceptTerms, IsPolicyAccepted = true, SecurityAnswers = new[] { new { SecurityQuestionId = 3, Answer = "Rex" } },
+                    Markets = new[] { new { MarketId = countryId == 1 ? 1 : 10 } }
                 }, new System.Text.Json.JsonSerializerOptions()).Result.EnsureSuccessStatusCode();
                 for (int i = 0; i < 50 && !File.Exists(Path.Combine(app.Server.StateDir, "state.json")); i++)
                 {
@@ -47,8 +48,8 @@ namespace Norritor.PPM.Tests
         // A password as the server keeps it.
         private static string Hash(string password) => System.Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(password)));
 
-        private static string[] LogIn(string email, string password = Password) =>
-            ToNaStart.Concat(new[] { "tap loginbtn", "type emailEtext " + email, "type passwordEtext " + password, "tap loginbtn", "wait 3000" }).ToArray();
+        private static string[] LogIn(string email, string password = Password, bool inFrance = false) =>
+            (inFrance ? ToFrStart : ToNaStart).Concat(new[] { "tap loginbtn", "type emailEtext " + email, "type passwordEtext " + password, "tap loginbtn", "wait 3000" }).ToArray();
 
         [Fact]
         public void SignUpInNaChecksTheAddressFirstAndEndsAtEmailVerification()
@@ -221,6 +222,113 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("message: Passwordchangedsuccessfully", screen);
                 Assert.Contains("activity: AccountActivity", app.Run("tap \"OK\"", "wait", "screen"));
                 Assert.Equal(Hash("NewPass123"), (string)app.Server.User("ann@example.fr")["PasswordHash"]);
+            }
+        }
+
+        [Fact]
+        public void PersonalInformationIsShownThenEditedAndSaved()
+        {
+            using (var app = new AppTestHost())
+            {
+                Register(app, "ann@example.fr", 2);
+                app.Run(LogIn("ann@example.fr", inFrance: true));
+                var screen = app.Run("tap ic_user_account_icon", "wait", "tap myPersonalInformationlayout", "wait", "screen");
+                Assert.Contains("firstNameTv  EditText  \"Ann\"  (disabled)", screen);
+                Assert.Contains("businessTypeTv  TextView  \"Pest Management Professional\"", screen);
+                Assert.Contains("\"Residential\"  (selected)", screen);
+                Assert.DoesNotContain("btnSave", screen);
+                screen = app.Run("tap editIcon", "wait", "type firstNameTv Anne", "type zipCodeTv 750", "tap btnSave", "screen");
+                Assert.Contains("zipCodeError  TextView  \"Please enter your zip code.\"", screen);
+                screen = app.Run("type zipCodeTv 69002", "tap languageTv", "item listview 0", "tap businessTypeTv", "item listview 0", "screen");
+                Assert.Contains("businessTypeTv  TextView  \"Professionnel de la lutte antiparasitaire\"", screen);
+                screen = app.Run("tap \"Industrie agroalimentaire\"", "tap btnSave", "wait 2000", "screen");
+                Assert.Contains("activity: HomeActivity", screen);
+                Assert.Contains("products_navigation  TextView  \"Produits\"", screen);
+                var user = app.Server.User("ann@example.fr");
+                Assert.Equal(("Anne", "69002", 2, 3, 7), ((string)user["FirstName"], (string)user["Zip"], (int)user["LanguageId"], (int)user["BusinessId"], (int)user["Markets"][0]["MarketId"]));
+            }
+        }
+
+        [Fact]
+        public void NotificationSwitchStoresTheChoiceOnTheServer()
+        {
+            using (var app = new AppTestHost())
+            {
+                Register(app, "bob@example.com", 1);
+                app.Run(LogIn("bob@example.com"));
+                Assert.Contains("NotificationSwitch  Switch  [ ]", app.Run("tap ic_user_account_icon", "wait", "tap NotificationSwitch", "wait", "screen"));
+                Assert.False((bool)app.Server.User("bob@example.com")["IsNotificationAllow"]);
+                Assert.Contains("NotificationSwitch  Switch  [x]", app.Run("tap NotificationSwitch", "wait", "screen"));
+                Assert.True((bool)app.Server.User("bob@example.com")["IsNotificationAllow"]);
+            }
+        }
+
+        [Fact]
+        public void DeleteAccountAsksTwiceThenSignsOut()
+        {
+            using (var app = new AppTestHost())
+            {
+                Register(app, "bob@example.com", 1);
+                app.Run(LogIn("bob@example.com"));
+                var screen = app.Run("tap ic_user_account_icon", "wait", "tap delete_account_section", "screen");
+                Assert.Contains("buttons: \"OK\" | \"Cancel\"", screen);
+                Assert.Contains("message: Delete success", app.Run("tap \"Cancel\"", "tap delete_account_section", "tap \"OK\"", "wait", "screen"));
+                Assert.Contains("activity: MainActivity", app.Run("tap \"OK\"", "wait 2000", "screen"));
+                Assert.True((bool)app.Server.User("bob@example.com")["IsDeleted"]);
+                Assert.Equal(0, Devices(app, "bob@example.com"));
+            }
+        }
+
+        [Fact]
+        public void HomeSignsOutAUserTheServerNoLongerKnows()
+        {
+            using (var app = new AppTestHost())
+            {
+                Register(app, "bob@example.com", 1);
+                app.Run(LogIn("bob@example.com"));
+                app.Run("tap ic_user_account_icon", "wait");
+                using (var http = new HttpClient())
+                {
+                    http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", (string)app.Server.User("bob@example.com")["AccessToken"]);
+                    http.GetStringAsync(app.Server.Url + "/api/NA/Account/DeleteAppUser?email=bob@example.com&isAdmin=false").Wait();
+                }
+                var screen = app.Run("back", "wait", "screen");
+                Assert.Contains("activity: HomeActivity", screen);
+                Assert.Contains("message: Alert", screen);
+                Assert.Contains("activity: MainActivity", app.Run("tap \"OK\"", "wait 2000", "screen"));
+            }
+        }
+
+        [Fact]
+        public void TermsOfUseAndPrivacyPolicyOpenFromAccount()
+        {
+            using (var app = new AppTestHost())
+            {
+                Register(app, "bob@example.com", 1);
+                app.Run(LogIn("bob@example.com"));
+                var screen = app.Run("tap ic_user_account_icon", "wait", "tap TermsOfUseSection", "wait", "screen");
+                Assert.Contains("tv_title  TextView  \"Terms of Use\"", screen);
+                Assert.Matches("webview  WebView  html: .* \\([1-9][0-9]* chars\\)", screen);
+                screen = app.Run("back", "tap PrivacyPolicySection", "wait", "screen");
+                Assert.Contains("tv_title  TextView  \"Privacy Policy\"", screen);
+                Assert.Matches("webview  WebView  html: .* \\([1-9][0-9]* chars\\)", screen);
+            }
+        }
+
+        [Fact]
+        public void HomeAsksForUpdatedTermsUntilTheUserAgrees()
+        {
+            using (var app = new AppTestHost())
+            {
+                Register(app, "bob@example.com", 1, acceptTerms: false);
+                app.Run(LogIn("bob@example.com"));
+                Assert.Contains("btn_agree  Button  \"Agree\"", app.Run("screen"));
+                Assert.Contains("message: By disagreeing with the Norritor Terms", app.Run("tap btn_disagree", "screen"));
+                Assert.Contains("btn_agree  Button  \"Agree\"", app.Run("tap \"OK\"", "tap ic_user_account_icon", "wait", "back", "wait", "screen"));
+                Assert.Contains("activity: TermsAndPrivacyActivity", app.Run("tap btn_policy", "wait", "screen"));
+                var screen = app.Run("back", "wait", "tap btn_agree", "wait", "screen");
+                Assert.DoesNotContain("btn_agree", screen);
+                Assert.NotNull((string)app.Server.User("bob@example.com")["TCAcceptedOn"]);
             }
         }
 

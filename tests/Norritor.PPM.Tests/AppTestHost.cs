@@ -18,6 +18,9 @@ namespace Norritor.PPM.Tests
             // A new process on a device: the shared library's session starts empty.
             typeof(AppSession).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static)
                 .SetValue(null, Activator.CreateInstance(typeof(AppSession), true));
+            // ... and so does the app's cached preferences file.
+            Type.GetType("Norritor.PPM.Mobile.Android.Utilities.SharedPreferenceUtils, Norritor.PPM.Mobile.Android")
+                .GetField("prefs", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             this.Server = new ServerTestHost();
             this.Device = new DeviceCommands(this.dataFolder);
             this.Device.Start();
