@@ -1,4 +1,4 @@
-// The device's commands (screen, tap, type, item, menu, back, start, pick, push, net, wait, quit),
+// The device's commands (screen, tap, type, ime, item, menu, back, start, pick, push, net, wait, quit),
 // callable in-process: Execute takes one command line and returns what the device prints.
 using System;
 using System.Collections.Generic;

@@ -168,7 +168,6 @@ namespace Norritor.PPM.Tests
 
                 screen = app.Run("tap \"Protocol video\"", "wait", "screen");
                 Assert.Contains("url: https://www.youtube.com/embed/aqz-KE-bpKQ", screen);
-                File.Delete(Path.Combine(Host.DataFolder, "Documents", "OfflineFiles", "securechoicedocuments", "protocol101.pdf"));
                 screen = app.Run("back", "tap view_llt 0", "wait", "screen");
                 Assert.Contains("activity: PdfWebViewActivity", screen);
                 Assert.Contains("securechoicedocuments/?fileName=protocol101.pdf", screen);
@@ -188,7 +187,7 @@ namespace Norritor.PPM.Tests
             {
                 app.Run("tap secure_choice_navigation", "wait", "tap \"Cockroaches\"", "wait");
                 var local = Path.Combine(Host.DataFolder, "Documents", "OfflineFiles", "securechoicedocuments", "claim101.pdf");
-                File.Delete(local);
+                Assert.False(File.Exists(local));
 
                 var screen = app.Run("tap view_llt 1", "wait", "screen");
                 Assert.Contains("activity: PdfWebViewActivity", screen);
