@@ -28,13 +28,14 @@ namespace Norritor.PPM.Tests
             return name;
         }
 
-        // A logged-in user of the given country (1 NA, 2 FR) as sign-up or login leaves it, then the app started again.
+        // After the country (and for FR the first language) is chosen, a user of that country (1 NA, 2 FR) as sign-up or login stores it.
         private static string SignedUpAs(AppTestHost app, int countryId)
         {
             var email = "home." + Guid.NewGuid().ToString("N") + "@example.com";
-            app.Run("item countryrecyclerview " + (countryId - 1), "tap textViewNext", "item languagerecyclerview 0", "tap textViewNext", "wait");
+            app.Run("item countryrecyclerview " + (countryId - 1), "tap textViewNext", "wait");
             if (countryId == 2)
             {
+                app.Run("item languagerecyclerview 0", "tap textViewNext", "wait");
                 AppStartTests.SignUpFrenchUser(email);
                 return email;
             }
@@ -44,9 +45,7 @@ namespace Norritor.PPM.Tests
                 Markets = new List<Market> { new Market { Id = 1 } }
             }).IsSuccess);
             Assert.True(AccountService.Instance.ValidateTokenForNa(email, (string)app.Server.User(email)["ActivationCode"]).IsSuccess);
-
             Assert.True(AccountService.Instance.Login(new UserLogin { Username = email, Password = "Secret123", CountryId = 1, LanguageId = 1 }).IsSuccess);
-
             return email;
         }
 
