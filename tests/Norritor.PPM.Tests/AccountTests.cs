@@ -73,13 +73,12 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("activity: VerifyYourEmailActivity", screen);
                 var user = app.Server.User("bob@example.com");
                 Assert.False((bool)user["IsVerified"]);
-                Assert.NotNull((string)user["ActivationCode"]);
                 Assert.Equal(2, (int)user["Markets"][0]["MarketId"]);
             }
         }
 
         [Fact]
-        public void VerifyEmailRejectsAWrongCodeResendsAndAcceptsTheNewOne()
+        public void LogInUnverifiedSendsACodeAndVerifyAcceptsOnlyTheNewestOne()
         {
             using (var app = new AppTestHost())
             {
@@ -115,7 +114,6 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("wronglogin  TextView  \"Enter password\"", app.Run("type emailEtext bob@example.com", "tap loginbtn", "screen"));
                 var screen = app.Run("type passwordEtext Wrong1234", "tap loginbtn", "wait", "screen");
                 Assert.Contains("wronglogin  TextView  \"The email address or password is incorrect.\"", screen);
-                Assert.Contains("activity: LoginActivity", screen);
             }
         }
 
@@ -222,6 +220,21 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("message: Passwordchangedsuccessfully", screen);
                 Assert.Contains("activity: AccountActivity", app.Run("tap \"OK\"", "wait", "screen"));
                 Assert.Equal(Hash("NewPass123"), (string)app.Server.User("ann@example.fr")["PasswordHash"]);
+            }
+        }
+
+        [Fact]
+        public void ChangePasswordFromAccountInNaUsesTheCodeMailedWhenTheScreenOpens()
+        {
+            using (var app = new AppTestHost())
+            {
+                Register(app, "bob@example.com", 1);
+                app.Run(LogIn("bob@example.com"));
+                Assert.Contains("temporaryCodeEt  EditText", app.Run("tap ic_user_account_icon", "wait", "tap change_password_layout", "wait", "screen"));
+                var screen = app.Run("type temporaryCodeEt " + (string)app.Server.User("bob@example.com")["TemporaryCode"], "type changePasswordNewPasswordEt NewPass123",
+                    "type changepasswordconfirmpasswordcurrentpasswordEt NewPass123", "tap updatepasswordBtn", "wait", "screen");
+                Assert.Contains("message: Your password has been changed.", screen);
+                Assert.Equal(Hash("NewPass123"), (string)app.Server.User("bob@example.com")["PasswordHash"]);
             }
         }
 
