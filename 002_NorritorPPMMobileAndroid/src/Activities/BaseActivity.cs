@@ -732,6 +732,8 @@ namespace Norritor.PPM.Mobile.Android.Activities
                 {
                     isAlertShowing = true;
                     HideProgress();
+                    // OK re-arms the latch, so the next failure shows the alert again.
+                    ShowAlertDailog(TranslationService.Instance.GetByKey("alert.noInternet"), () => isAlertShowing = false);
                 }
             });
         }
