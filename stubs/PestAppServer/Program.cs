@@ -28,6 +28,8 @@ namespace PestAppServer
                 await gate.WaitAsync();
                 try
                 {
+                    // What a request changed is saved before its answer leaves, and again at its end.
+                    context.Response.OnStarting(() => { store.SaveIfChanged(); return Task.CompletedTask; });
                     await next();
                     store.SaveIfChanged();
                 }
