@@ -189,8 +189,6 @@ namespace Norritor.PPM.Tests
                 Do(app, "type request_et Les blattes sont parties", "tap send_btn", "wait 1500", "tap OK", "back", "wait 1500");
                 Assert.Equal("Les blattes sont parties", (string)Requests(app).Single()["Request"]);
 
-                screen = Do(app, "screen");
-                if (!screen.Contains("removeSupportRequestButton")) { Do(app, "tap supportRequestTextView"); }
                 screen = Do(app, "tap removeSupportRequestButton", "wait 1500", "screen");
                 Assert.Contains("message: Supportrequestformdeleteconfirm", screen);
                 screen = Do(app, "tap OK", "wait 2000", "screen");
