@@ -107,8 +107,10 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("message: Non internet connexion.", screen);
                 screen = Do(app, "tap OK", "back", "wait", "screen");
                 Assert.Contains("activity: HomeActivity", screen);
-                Assert.Contains("message: Non internet connexion", screen);
-                screen = Do(app, "tap OK", "tap ic_notifs_bell_icon", "wait 1500", "screen");
+                // Home's own offline alert, and the one for its failed unread-count request.
+                Assert.Contains("message: Non internet connexion\n", screen);
+                Assert.Contains("message: Non internet connexion.", screen);
+                screen = Do(app, "tap OK", "tap OK", "tap ic_notifs_bell_icon", "wait 1500", "screen");
                 Assert.Contains("message: Non internet connexion.", screen);
             }
         }

@@ -40,6 +40,7 @@ namespace Android.StandIn
         static readonly List<Notification> notifications = new List<Notification>();
         static UiLoop ui;
         static volatile bool connected = true;
+        static readonly System.Net.IWebProxy onlineProxy = System.Net.Http.HttpClient.DefaultProxy;
 
         public const string ConnectivityAction = "android.net.conn.CONNECTIVITY_CHANGE";
 
@@ -79,6 +80,7 @@ namespace Android.StandIn
                 notifications.Clear();
             }
             connected = true;
+            System.Net.Http.HttpClient.DefaultProxy = onlineProxy;
             Application = null;
             _ = Ui;
         }
@@ -436,7 +438,18 @@ namespace Android.StandIn
         public static void SetConnected(bool on)
         {
             connected = on;
+            // Offline, the app's requests fail as on a device without a network: they go to a proxy that nothing answers.
+            System.Net.Http.HttpClient.DefaultProxy = on ? onlineProxy : new System.Net.WebProxy("http://127.0.0.1:" + ClosedPort()) { BypassProxyOnLocal = false };
             SendBroadcast(new Intent(ConnectivityAction));
+        }
+
+        static int ClosedPort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         /// <summary>Delivers a push message to the app's FirebaseMessagingService subclass.</summary>
