@@ -12,6 +12,7 @@ namespace Android.StandIn
         readonly object gate = new object();
         readonly Thread thread;
         int pendingTimers;
+        volatile int starts;
         bool running;
         DateTime lastWork = DateTime.UtcNow;
 
@@ -72,14 +73,24 @@ namespace Android.StandIn
                 return;
             }
             Interlocked.Increment(ref pendingTimers);
+            int start = starts;
             Timer timer = null;
             timer = new Timer(_ =>
             {
                 timer.Dispose();
+                // A delayed post of an app started before the last Restart dies with that app.
+                if (start != starts) { return; }
                 Post(action);
                 Interlocked.Decrement(ref pendingTimers);
             });
             timer.Change(delayMillis, Timeout.Infinite);
+        }
+
+        /// <summary>A new start of the app, as a new process: delayed posts of the one before are dropped.</summary>
+        public void Restart()
+        {
+            Interlocked.Increment(ref starts);
+            Interlocked.Exchange(ref pendingTimers, 0);
         }
 
         /// <summary>Runs the action on the UI thread and waits for it.</summary>

@@ -84,7 +84,7 @@ namespace Android.StandIn
             connected = true;
             System.Net.Http.HttpClient.DefaultProxy = onlineProxy;
             Application = null;
-            _ = Ui;
+            Ui.Restart();
         }
 
         /// <summary>Creates the app's [Application] class and starts its MainLauncher activity.</summary>
