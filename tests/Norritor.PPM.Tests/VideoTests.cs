@@ -199,10 +199,10 @@ namespace Norritor.PPM.Tests
             return path;
         }
 
-        // The user's rows as the server gives them back (deleted ones left out).
+        // The user's rows as the server gives them back (deleted ones left out); the test asks past the device's network.
         static JsonObject[] Rows(AppTestHost app, string token, string route)
         {
-            using (var http = new HttpClient())
+            using (var http = new HttpClient(new HttpClientHandler { UseProxy = false }))
             {
                 http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", token);
                 return JsonNode.Parse(http.GetStringAsync(app.Server.Url + "/api/NA/" + route).Result).AsArray().OfType<JsonObject>().ToArray();
