@@ -1,8 +1,6 @@
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Json;
-using System.Text.Json.Nodes;
 using Xunit;
 
 namespace Norritor.PPM.Tests
@@ -17,33 +15,9 @@ namespace Norritor.PPM.Tests
 
         private static readonly string[] ToFrStart = { "item countryrecyclerview 1", "tap textViewNext", "wait", "item languagerecyclerview 1", "tap textViewNext", "wait" };
 
-        // A user made on the server as sign-up would (country 1 NA, 2 France), verified unless asked otherwise.
-        private static void Register(AppTestHost app, string email, int countryId, bool verify = true, bool acceptTerms = true)
-        {
-            using (var http = new HttpClient())
-            {
-                http.PostAsJsonAsync(app.Server.Url + "/api/Global/Account/Register", new
-                {
-                    CountryId = countryId, EmailAddress = email, Password, FirstName = "Ann", LastName = "Martin", Zip = "75001", BusinessId = countryId == 1 ? 1 : 5, LanguageId = 1,
-                    IsTCAccepted = acceptTerms, IsPolicyAccepted = true, SecurityAnswers = new[] { new { SecurityQuestionId = 3, Answer = "Rex" } },
-                    Markets = new[] { new { MarketId = countryId == 1 ? 1 : 10 } }
-                }, new System.Text.Json.JsonSerializerOptions()).Result.EnsureSuccessStatusCode();
-                for (int i = 0; i < 50 && !File.Exists(Path.Combine(app.Server.StateDir, "state.json")); i++)
-                {
-                    System.Threading.Thread.Sleep(100);
-                }
-                var code = (string)app.Server.User(email)["ActivationCode"];
-                if (verify && code != null)
-                {
-                    http.GetStringAsync($"{app.Server.Url}/api/Global/Account/ValidateTokenForNa?email={email}&otp={code}").Wait();
-                }
-            }
-        }
-
         // The devices the server keeps registered for the e-mail.
         private static int Devices(AppTestHost app, string email) =>
-            (JsonNode.Parse(File.ReadAllText(Path.Combine(app.Server.StateDir, "state.json")))["devices"]?.AsArray() ?? new JsonArray())
-            .Count(x => (string)x["RegistrationId"] == email);
+            app.Server.Table("devices").Count(x => (string)x["RegistrationId"] == email);
 
         // A password as the server keeps it.
         private static string Hash(string password) => System.Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(password)));
@@ -82,7 +56,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                Register(app, "bob@example.com", 1, verify: false);
+                app.Register("bob@example.com", true, verify: false);
                 app.Run(LogIn("bob@example.com"));
                 Assert.Contains("message: Your email address is not verified yet.", app.Run("screen"));
                 app.Run("tap \"OK\"", "wait");
@@ -106,7 +80,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                Register(app, "bob@example.com", 1);
+                app.Register("bob@example.com", true);
                 app.Run(ToNaStart);
                 app.Run("tap loginbtn", "tap loginbtn");
                 Assert.Contains("wronglogin  TextView  \"Enter email\"", app.Run("screen"));
@@ -122,7 +96,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                Register(app, "bob@example.com", 1);
+                app.Register("bob@example.com", true);
                 app.Run(LogIn("bob@example.com"));
                 var screen = app.Run("screen");
                 Assert.Contains("activity: HomeActivity", screen);
@@ -163,7 +137,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                Register(app, "ann@example.fr", 2);
+                app.Register("ann@example.fr", false, languageId: 1);
                 app.Run(ToFrStart);
                 var screen = app.Run("tap loginbtn", "tap forgotpasswordLabel", "wait", "type forgotPwdEmail nobody@example.fr", "tap submitBtn", "wait", "screen");
                 Assert.Contains("toast: Email Does Not Exist", screen);
@@ -189,7 +163,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                Register(app, "bob@example.com", 1);
+                app.Register("bob@example.com", true);
                 app.Run(ToNaStart);
                 var screen = app.Run("tap loginbtn", "tap forgotpasswordLabel", "wait", "type forgotPwdEmail bob@example.com", "tap submitBtn", "wait",
                     "type temporaryCodeET 123", "type newPasswordET abc", "tap submitBtn", "screen");
@@ -208,7 +182,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                Register(app, "ann@example.fr", 2);
+                app.Register("ann@example.fr", false, languageId: 1);
                 app.Run(LogIn("ann@example.fr"));
                 var screen = app.Run("tap ic_user_account_icon", "wait", "tap change_password_layout", "wait", "type answer Max", "tap btn_submit", "wait", "screen");
                 Assert.Contains("securityQuestion  EditText  \"What was the name of your first pet?\"", screen);
@@ -228,7 +202,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                Register(app, "bob@example.com", 1);
+                app.Register("bob@example.com", true);
                 app.Run(LogIn("bob@example.com"));
                 Assert.Contains("temporaryCodeEt  EditText", app.Run("tap ic_user_account_icon", "wait", "tap change_password_layout", "wait", "screen"));
                 var screen = app.Run("type temporaryCodeEt " + (string)app.Server.User("bob@example.com")["TemporaryCode"], "type changePasswordNewPasswordEt NewPass123",
@@ -243,7 +217,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                Register(app, "ann@example.fr", 2);
+                app.Register("ann@example.fr", false, languageId: 1);
                 app.Run(LogIn("ann@example.fr", inFrance: true));
                 var screen = app.Run("tap ic_user_account_icon", "wait", "tap myPersonalInformationlayout", "wait", "screen");
                 Assert.Contains("firstNameTv  EditText  \"Ann\"  (disabled)", screen);
@@ -267,7 +241,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                Register(app, "bob@example.com", 1);
+                app.Register("bob@example.com", true);
                 app.Run(LogIn("bob@example.com"));
                 Assert.Contains("NotificationSwitch  Switch  [ ]", app.Run("tap ic_user_account_icon", "wait", "tap NotificationSwitch", "wait", "screen"));
                 Assert.False((bool)app.Server.User("bob@example.com")["IsNotificationAllow"]);
@@ -281,7 +255,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                Register(app, "bob@example.com", 1);
+                app.Register("bob@example.com", true);
                 app.Run(LogIn("bob@example.com"));
                 var screen = app.Run("tap ic_user_account_icon", "wait", "tap delete_account_section", "screen");
                 Assert.Contains("buttons: \"OK\" | \"Cancel\"", screen);
@@ -297,7 +271,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                Register(app, "bob@example.com", 1);
+                app.Register("bob@example.com", true);
                 app.Run(LogIn("bob@example.com"));
                 app.Run("tap ic_user_account_icon", "wait");
                 using (var http = new HttpClient())
@@ -317,7 +291,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                Register(app, "bob@example.com", 1);
+                app.Register("bob@example.com", true);
                 app.Run(LogIn("bob@example.com"));
                 var screen = app.Run("tap ic_user_account_icon", "wait", "tap TermsOfUseSection", "wait", "screen");
                 Assert.Contains("tv_title  TextView  \"Terms of Use\"", screen);
@@ -333,7 +307,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                Register(app, "bob@example.com", 1, acceptTerms: false);
+                app.Register("bob@example.com", true, acceptTerms: false);
                 app.Run(LogIn("bob@example.com"));
                 Assert.Contains("btn_agree  Button  \"Agree\"", app.Run("screen"));
                 Assert.Contains("message: By disagreeing with the Norritor Terms", app.Run("tap btn_disagree", "screen"));
@@ -350,7 +324,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                Register(app, "bob@example.com", 1);
+                app.Register("bob@example.com", true);
                 app.Run(LogIn("bob@example.com"));
                 var screen = app.Run("tap ic_user_account_icon", "wait", "tap logoutText", "screen");
                 Assert.Contains("message: Logout Alert", screen);

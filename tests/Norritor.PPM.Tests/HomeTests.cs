@@ -39,12 +39,7 @@ namespace Norritor.PPM.Tests
                 AppStartTests.SignUpFrenchUser(email);
                 return email;
             }
-            Assert.True(AccountService.Instance.Register(new UserRegister
-            {
-                CountryId = 1, EmailAddress = email, Password = "Secret123", FirstName = "Amy", LastName = "Lee", Zip = "78701", BusinessId = 1, LanguageId = 1,
-                Markets = new List<Market> { new Market { Id = 1 } }
-            }).IsSuccess);
-            Assert.True(AccountService.Instance.ValidateTokenForNa(email, (string)app.Server.User(email)["ActivationCode"]).IsSuccess);
+            app.Register(email, true);
             Assert.True(AccountService.Instance.Login(new UserLogin { Username = email, Password = "Secret123", CountryId = 1, LanguageId = 1 }).IsSuccess);
             return email;
         }
@@ -164,9 +159,8 @@ namespace Norritor.PPM.Tests
                 }
                 Assert.Equal(new[] { "Written elsewhere", "Written here" }, local.Select(x => x.CustomerName).OrderBy(x => x));
                 Assert.All(local, x => Assert.True(x.IsSynced && x.Id > 0));
-                var state = JsonNode.Parse(File.ReadAllText(Path.Combine(app.Server.StateDir, "state.json")));
-                Assert.Contains(state["treatments"].AsArray(), x => (string)x["CustomerName"] == "Written here");
-                Assert.Contains("Logged on the device", state["exceptions"].ToJsonString());
+                Assert.Contains(app.Server.Table("treatments"), x => (string)x["CustomerName"] == "Written here");
+                Assert.Contains("Logged on the device", app.Server.Table("exceptions").ToJsonString());
             }
         }
 

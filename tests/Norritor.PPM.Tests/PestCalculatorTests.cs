@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using System.Text.Json.Nodes;
 using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;
@@ -19,23 +16,6 @@ namespace Norritor.PPM.Tests
         // A fresh start in France (French) through Skip and the data download to Home.
         private static void SkipToHomeInFrance(AppTestHost app) =>
             app.Run("item countryrecyclerview 1", "tap textViewNext", "wait", "item languagerecyclerview 0", "tap textViewNext", "wait", "tap skipLabel", "wait 3000");
-
-        // An account made on the server (verified where the country asks for it), then a fresh start,
-        // the country (and its first language), Login and the data download to Home.
-        private static void LoginToHome(AppTestHost app, int countryId, string code, string email)
-        {
-            var body = "{\"EmailAddress\":\"" + email + "\",\"Password\":\"" + Password + "\",\"FirstName\":\"Pat\",\"LastName\":\"Lee\",\"CountryId\":" + countryId
-                + ",\"LanguageId\":" + countryId + ",\"Zip\":\"75001\",\"BusinessId\":1,\"IsTCAccepted\":true,\"IsPolicyAccepted\":true}";
-            using (var http = new HttpClient())
-            {
-                http.PostAsync(app.Server.Url + "/api/" + code + "/Account/Register", new StringContent(body, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
-                var otp = (string)app.Server.User(email)["ActivationCode"];
-                if (otp != null) { http.GetStringAsync(app.Server.Url + "/api/" + code + "/Account/ValidateTokenForNa?email=" + email + "&otp=" + otp).Wait(); }
-            }
-            app.Run("item countryrecyclerview " + (countryId - 1), "tap textViewNext", "wait");
-            if (countryId == 2) { app.Run("item languagerecyclerview 0", "tap textViewNext", "wait"); }
-            app.Run("tap loginbtn", "wait", "type emailEtext " + email, "type passwordEtext " + Password, "tap loginbtn", "wait 3000");
-        }
 
         [Fact]
         public void PestListShowsTheCountrysPestsInItsLanguage()
@@ -76,7 +56,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                LoginToHome(app, 2, "FR", "filters@example.com");
+                app.SignIn("filters@example.com", false, Password);
                 var filters = app.Run("tap pests_layout", "wait", "item rv_pests 0", "wait", "tap iv_right", "wait", "screen");
                 Assert.Contains("activity: PestFilterActivity", filters);
                 Assert.Contains("\"Commercial\"", filters);
@@ -86,8 +66,7 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("productimages/bifenox_pro.png", screen);
                 Assert.DoesNotContain("productimages/cyclone_fr.png", screen);
 
-                var state = JsonNode.Parse(File.ReadAllText(Path.Combine(app.Server.StateDir, "state.json")));
-                var filter = state["filters"].AsArray().OfType<JsonObject>().Single();
+                var filter = app.Server.Table("filters").OfType<JsonObject>().Single();
                 Assert.Equal("pest.21.accounttype.filters", (string)filter["ParentType"]);
                 Assert.Equal(4, (int)filter["ParentId"]);
                 Assert.Equal((int)app.Server.User("filters@example.com")["Id"], (int)filter["AppUserId"]);
@@ -95,7 +74,7 @@ namespace Norritor.PPM.Tests
                 // Reset, then Apply: the cleared choice is saved and every product is back.
                 screen = app.Run("tap iv_right", "wait", "tap resetButton", "tap applyButton", "wait", "screen");
                 Assert.Contains("productimages/cyclone_fr.png", screen);
-                Assert.Empty(JsonNode.Parse(File.ReadAllText(Path.Combine(app.Server.StateDir, "state.json")))["filters"].AsArray());
+                Assert.Empty(app.Server.Table("filters"));
             }
         }
 
@@ -104,7 +83,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                LoginToHome(app, 1, "NA", "mixing@example.com");
+                app.SignIn("mixing@example.com", true, Password);
                 var screen = app.Run("tap mixing_and_app_navigation", "wait",
                     "item mixingCalculationTankValueSpinner 1", "item mixingCalculationApplicationRatesSpinner 1", "screen");
                 Assert.Contains("activity: ActivityMixingCalculator", screen);
@@ -124,7 +103,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                LoginToHome(app, 2, "FR", "rates@example.com");
+                app.SignIn("rates@example.com", false, Password);
                 var screen = app.Run("tap mixing_and_app_navigation", "wait", "tap dropDownLayout 3", "item listview 1", "screen");
                 Assert.Contains("activity: MixingCalculatorActivity", screen);
                 Assert.Contains("\"5 L\"", screen);

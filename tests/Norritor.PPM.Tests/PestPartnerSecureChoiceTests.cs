@@ -1,8 +1,4 @@
-using System;
 using System.IO;
-using System.Net.Http;
-using System.Text;
-using System.Threading;
 using Android.StandIn;
 using Xunit;
 
@@ -12,36 +8,10 @@ namespace Norritor.PPM.Tests
     [Collection("AppSession")]
     public class PestPartnerSecureChoiceTests
     {
-        // A verified account made on the server, then a login on the device up to Home.
-        static void SignIn(AppTestHost app, string countryCode, int countryId, int countryRow, params string[] languageStep)
-        {
-            var email = "pp." + countryCode.ToLowerInvariant() + "@example.com";
-            using (var http = new HttpClient())
-            {
-                var body = "{\"EmailAddress\":\"" + email + "\",\"Password\":\"Passw0rd1\",\"FirstName\":\"Pat\",\"LastName\":\"Lee\",\"CountryId\":" + countryId
-                    + ",\"Zip\":\"75001\",\"IsTCAccepted\":true,\"IsPolicyAccepted\":true}";
-                http.PostAsync(app.Server.Url + "/api/" + countryCode + "/Account/Register", new StringContent(body, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
-                // The server writes its state file after answering; read it once it is complete.
-                string code = null;
-                for (var tries = 0; ; tries++)
-                {
-                    try { code = (string)app.Server.User(email)["ActivationCode"]; break; }
-                    catch (Exception) when (tries < 50) { Thread.Sleep(100); }
-                }
-                if (code != null)
-                {
-                    http.GetStringAsync(app.Server.Url + "/api/" + countryCode + "/Account/ValidateTokenForNa?email=" + email + "&otp=" + code).Wait();
-                }
-            }
-            app.Run("item countryrecyclerview " + countryRow, "tap textViewNext", "wait");
-            app.Run(languageStep);
-            Assert.Contains("activity: HomeActivity", app.Run("tap loginbtn", "type emailEtext " + email, "type passwordEtext Passw0rd1", "tap loginbtn", "wait 3000", "screen"));
-        }
-
         static AppTestHost NorthAmerica()
         {
             var app = new AppTestHost();
-            SignIn(app, "NA", 1, 0);
+            app.SignIn("pp.na@example.com", true, "Passw0rd1");
             return app;
         }
 
@@ -216,7 +186,7 @@ namespace Norritor.PPM.Tests
         {
             using (var app = new AppTestHost())
             {
-                SignIn(app, "FR", 2, 1, "item languagerecyclerview 1", "tap textViewNext", "wait");
+                app.SignIn("pp.fr@example.com", false, "Passw0rd1", 1);
                 var screen = app.Run("screen");
                 Assert.DoesNotContain("\npp_navigation  ", screen);
                 Assert.DoesNotContain("\nsecure_choice_navigation  ", screen);

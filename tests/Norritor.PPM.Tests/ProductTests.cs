@@ -1,8 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
-using System.Text.Json.Nodes;
 using Norritor.PPM.Mobile.Shared;
 using Xunit;
 
@@ -13,25 +10,7 @@ namespace Norritor.PPM.Tests
     public class ProductTests
     {
         // A user registered on the server (NA ones verified with their activation code), then logged in on the device.
-        private static void LogIn(AppTestHost app, bool france)
-        {
-            var email = france ? "paul@example.fr" : "ann@example.com";
-            using (var http = new HttpClient())
-            {
-                var body = new JsonObject { ["EmailAddress"] = email, ["Password"] = "Passw0rd1", ["FirstName"] = "Ann", ["LastName"] = "Lee", ["CountryId"] = france ? 2 : 1, ["LanguageId"] = france ? 2 : 1, ["Zip"] = "75001", ["IsTCAccepted"] = true, ["IsPolicyAccepted"] = true };
-                http.PostAsync(app.Server.Url + "/api/Global/Account/Register", new StringContent(body.ToJsonString(), Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
-                if (!france)
-                {
-                    http.GetStringAsync(app.Server.Url + "/api/Global/Account/ValidateTokenForNa?email=" + email + "&otp=" + (string)app.Server.User(email)["ActivationCode"]).Wait();
-                }
-            }
-            app.Run("item countryrecyclerview " + (france ? 1 : 0), "tap textViewNext", "wait");
-            if (france)
-            {
-                app.Run("item languagerecyclerview 0", "tap textViewNext", "wait");
-            }
-            Assert.Contains("activity: HomeActivity", app.Run("tap loginbtn", "wait", "type emailEtext " + email, "type passwordEtext Passw0rd1", "tap loginbtn", "wait 3000", "screen"));
-        }
+        private static void LogIn(AppTestHost app, bool france) => app.SignIn(france ? "paul@example.fr" : "ann@example.com", !france, "Passw0rd1");
 
         // The NA user on the label tab of Bifenox SC (its label: current label and SDS; no previous label).
         private static void OpenBifenoxLabel(AppTestHost app)
@@ -74,12 +53,12 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("activity: ProductListActivity", screen);
                 Assert.Contains("cyclone_fr.png", screen);
                 Assert.DoesNotContain("bifenox_pro.png", screen);
-                var filters = JsonNode.Parse(File.ReadAllText(Path.Combine(app.Server.StateDir, "state.json")))["filters"].AsArray();
+                var filters = app.Server.Table("filters");
                 Assert.Equal(4, (int)filters.Single()["ParentId"]);
                 screen = app.Run("tap iv_right", "wait", "tap filter_reset_txt", "tap filter_apply", "wait", "screen");
                 Assert.Contains("bifenox_pro.png", screen);
                 Assert.Contains("cyclone_fr.png", screen);
-                Assert.Empty(JsonNode.Parse(File.ReadAllText(Path.Combine(app.Server.StateDir, "state.json")))["filters"].AsArray());
+                Assert.Empty(app.Server.Table("filters"));
             }
         }
 
@@ -202,7 +181,7 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("activity: LabelActivity", screen);
                 Assert.Contains("bookmarks_recycler_view", screen);
                 Assert.Contains("bifenox_logo.png", screen);
-                var favourites = JsonNode.Parse(File.ReadAllText(Path.Combine(app.Server.StateDir, "state.json")))["favourites"].AsArray();
+                var favourites = app.Server.Table("favourites");
                 Assert.Equal(101, (int)favourites.Single()["ParentId"]);
                 screen = app.Run("back", "back", "back", "wait", "tap bookmark_icon", "wait", "item bookmarks_recycler_view 0", "wait", "screen");
                 Assert.Contains("ibBookMark  ImageView  (selected)", screen);
@@ -210,7 +189,7 @@ namespace Norritor.PPM.Tests
                 screen = app.Run("tap ibBookMark", "wait", "back", "wait", "screen");
                 Assert.Contains("activity: BookmarksActivity", screen);
                 Assert.Contains("no_bookmarks_found", screen);
-                Assert.Empty(JsonNode.Parse(File.ReadAllText(Path.Combine(app.Server.StateDir, "state.json")))["favourites"].AsArray());
+                Assert.Empty(app.Server.Table("favourites"));
             }
         }
 

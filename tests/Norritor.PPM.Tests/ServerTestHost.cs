@@ -36,8 +36,10 @@ namespace Norritor.PPM.Tests
         public string StateDir { get; }
 
         // A user row as the server keeps it (codes and temporary passwords included).
-        public JsonObject User(string email) => JsonNode.Parse(File.ReadAllText(Path.Combine(this.StateDir, "state.json")))["users"].AsArray()
-            .OfType<JsonObject>().Single(x => (string)x["EmailAddress"] == email);
+        public JsonObject User(string email) => this.Table("users").OfType<JsonObject>().Single(x => (string)x["EmailAddress"] == email);
+
+        // One table of the server's saved state (empty while it holds no row).
+        public JsonArray Table(string name) => JsonNode.Parse(File.ReadAllText(Path.Combine(this.StateDir, "state.json")))[name]?.AsArray() ?? new JsonArray();
 
         public void Dispose()
         {

@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
-using System.Text.Json.Nodes;
 using Xunit;
 
 namespace Norritor.PPM.Tests
@@ -25,17 +22,9 @@ namespace Norritor.PPM.Tests
         static AppTestHost SignedIn()
         {
             var app = new AppTestHost();
-            using (var http = new HttpClient())
-            {
-                var body = "{\"EmailAddress\":\"op@example.com\",\"Password\":\"Secret#123\",\"FirstName\":\"Ann\",\"LastName\":\"Op\",\"CountryId\":2,\"LanguageId\":2,\"Zip\":\"75001\",\"IsTCAccepted\":true,\"IsPolicyAccepted\":true}";
-                http.PostAsync(app.Server.Url + "/api/FR/Account/Register", new StringContent(body, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
-            }
-            app.Run("wait", "item countryrecyclerview 1", "tap textViewNext", "wait", "item languagerecyclerview 0", "tap textViewNext", "wait",
-                "tap loginbtn", "wait", "type emailEtext op@example.com", "type passwordEtext Secret#123", "tap loginbtn", "wait 3000");
+            app.SignIn("op@example.com", false, "Secret#123");
             return app;
         }
-
-        static JsonArray Reports(AppTestHost app) => JsonNode.Parse(File.ReadAllText(Path.Combine(app.Server.StateDir, "state.json")))["treatments"]?.AsArray() ?? new JsonArray();
 
         static string Picture(string name)
         {
@@ -60,7 +49,7 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("message: Find Votre Rapports", screen);
                 Assert.Contains("activity: HomeActivity", app.Run("tap \"OK\"", "wait 2000", "screen"));
 
-                var report = Reports(app).Single().AsObject();
+                var report = app.Server.Table("treatments").Single().AsObject();
                 Assert.Equal("Dupont", (string)report["CustomerName"]);
                 Assert.Equal(4, (int)report["InfestationLevelId"]);
                 Assert.Equal(21, (int)report["TargetPestId"]);
@@ -109,7 +98,7 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("activity: TreatmentReportsListActivity", list);
                 Assert.Contains("\"Martin\"", list);
                 Assert.DoesNotContain("\"Dupont\"", list);
-                Assert.Equal("Martin", (string)Reports(app).Single()["CustomerName"]);
+                Assert.Equal("Martin", (string)app.Server.Table("treatments").Single()["CustomerName"]);
             }
         }
 
@@ -163,7 +152,7 @@ namespace Norritor.PPM.Tests
                 Assert.DoesNotContain("customer_name_error", noQuantity);
                 Assert.Contains("pest_error  TextView", noQuantity);
                 Assert.DoesNotContain("dialog:", noQuantity);
-                Assert.Empty(Reports(app));
+                Assert.Empty(app.Server.Table("treatments"));
             }
         }
     }

@@ -165,17 +165,8 @@ namespace Norritor.PPM.Tests
         // An NA account made and verified on the server, then logged in on the device; ends on Videos.
         static string SignIn(AppTestHost app)
         {
-            string token;
-            using (var http = new HttpClient())
-            {
-                var body = "{\"EmailAddress\":\"" + Email + "\",\"Password\":\"Passw0rd1\",\"FirstName\":\"Vi\",\"LastName\":\"Deo\",\"CountryId\":1,\"LanguageId\":1,\"Zip\":\"12345\",\"IsTCAccepted\":true,\"IsPolicyAccepted\":true}";
-                var response = http.PostAsync(app.Server.Url + "/api/NA/Account/Register", new StringContent(body, Encoding.UTF8, "application/json")).Result;
-                token = (string)JsonNode.Parse(response.Content.ReadAsStringAsync().Result)["AccessToken"];
-                var code = (string)app.Server.User(Email)["ActivationCode"];
-                http.GetStringAsync(app.Server.Url + "/api/NA/Account/ValidateTokenForNa?email=" + Email + "&otp=" + code).Wait();
-            }
-            app.Run("item countryrecyclerview 0", "tap textViewNext", "wait", "tap loginbtn", "wait", "type emailEtext " + Email,
-                "type passwordEtext Passw0rd1", "tap loginbtn", "wait 3000", "tap videos_navigation", "wait");
+            var token = app.SignIn(Email, true, "Passw0rd1");
+            app.Run("tap videos_navigation", "wait");
             return token;
         }
 
