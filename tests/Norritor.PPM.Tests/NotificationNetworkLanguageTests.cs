@@ -11,7 +11,7 @@ namespace Norritor.PPM.Tests
     public class NotificationNetworkLanguageTests
     {
         private static JsonArray State(AppTestHost app, string table) =>
-            JsonNode.Parse(File.ReadAllText(Path.Combine(app.Server.StateDir, "state.json")))[table]?.AsArray() ?? new JsonArray();
+            app.Server.Table(table);
 
         [Fact]
         public void PushIsRegisteredShownAndOpensTheScreenOfItsType()

@@ -15,30 +15,7 @@ namespace Norritor.PPM.Tests
     public class SupportTests
     {
         // A France user reading French (the country's own language), or a North America user, signed in through the app.
-        internal static void SignIn(AppTestHost app, string email, bool northAmerica = false)
-        {
-            var body = new JsonObject
-            {
-                ["EmailAddress"] = email, ["Password"] = "Secret123", ["FirstName"] = "Zoe", ["LastName"] = "Roy",
-                ["CountryId"] = northAmerica ? 1 : 2, ["LanguageId"] = northAmerica ? 1 : 2, ["Zip"] = northAmerica ? "78701" : "75001",
-                ["BusinessId"] = northAmerica ? 1 : 3, ["IsTCAccepted"] = true, ["IsPolicyAccepted"] = true
-            };
-            using (var http = new HttpClient())
-            {
-                http.PostAsync(app.Server.Url + "/api/Global/Account/Register", new StringContent(body.ToJsonString(), Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
-                if (northAmerica)
-                {
-                    var code = (string)app.Server.User(email)["ActivationCode"];
-                    http.GetStringAsync(app.Server.Url + "/api/NA/Account/ValidateTokenForNa?email=" + email + "&otp=" + code).Wait();
-                }
-            }
-            var steps = northAmerica
-                ? new[] { "item countryrecyclerview 0", "tap textViewNext", "wait" }
-                : new[] { "item countryrecyclerview 1", "tap textViewNext", "wait", "item languagerecyclerview 0", "tap textViewNext", "wait" };
-            Do(app, steps);
-            var home = Do(app, "tap loginbtn", "wait", "type emailEtext " + email, "type passwordEtext Secret123", "tap loginbtn", "wait 3000", "screen");
-            Assert.Contains("activity: HomeActivity", home);
-        }
+        internal static void SignIn(AppTestHost app, string email, bool northAmerica = false) => app.SignIn(email, northAmerica);
 
         // Runs the device commands in order, failing on the first one the device refuses; returns what the last printed.
         internal static string Do(AppTestHost app, params string[] lines)
@@ -55,7 +32,7 @@ namespace Norritor.PPM.Tests
         private static string SupportPage() => Host.RunOnUi(() => ((Android.Webkit.WebView)Screen.Find("faq_web_view")).Html);
 
         private static JsonArray Requests(AppTestHost app) =>
-            JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(app.Server.StateDir, "state.json")))["supportRequests"]?.AsArray() ?? new JsonArray();
+            app.Server.Table("supportRequests");
 
         // Fills and sends the need-your-support form (tab 4): product 1, pest 0, business 0 with its second market.
         private static string SendForm(AppTestHost app, string request, string phone = "+33612345678") => Do(app, 
