@@ -601,9 +601,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 List<TreatmentImage> lstTreatmentImage = new List<TreatmentImage>();
                 List<TreatmentUserProduct> lstTreatmentUserProduct = new List<TreatmentUserProduct>();
                 List<TreatmentMethod> lstTreatmentMethods = new List<TreatmentMethod>();
-                // The loop has no exit condition; each pass re-reads all rows flagged IsDeleted
-                // and posts them again, so this task never completes and the awaiting caller never
-                // resumes.
+                // Each pass re-reads all rows flagged IsDeleted and posts them again, until none is
+                // left or the server confirms none of them.
                 while (true)
                 {
                     List<TreatmentReport> treatmentReport = new List<TreatmentReport>();
@@ -611,6 +610,11 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     {
                         treatmentReport = database.Table<TreatmentReport>().Where(x => x.IsDeleted == true).ToList();
                     });
+                    if (treatmentReport.Count == 0)
+                    {
+                        break;
+                    }
+                    bool purged = false;
                     foreach (var treport in treatmentReport)
                     {
 
@@ -654,7 +658,12 @@ namespace Norritor.PPM.Mobile.Shared.Service
                             {
                                 database.Table<TreatmentReport>().Delete(x => x.UniqueId.ToLower() == result.UniqueId.ToLower());
                             });
+                            purged = true;
                         }
+                    }
+                    if (!purged)
+                    {
+                        break;
                     }
                 }
 
