@@ -1,4 +1,5 @@
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net.Http;
 using Xunit;
@@ -135,7 +136,18 @@ namespace Norritor.PPM.Tests
         [Fact]
         public void ForgotPasswordOutsideNaAnswersTheQuestionThenTheTemporaryPasswordMustBeChanged()
         {
-            using (var app = new AppTestHost())
+            // The seed tables with a Content.zip beside them: after a forced change the app downloads its content as that zip.
+            var seed = Path.Combine(System.AppContext.BaseDirectory, "data");
+            var data = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ppm-data-" + System.Guid.NewGuid().ToString("N"))).FullName;
+            foreach (var file in Directory.GetFiles(seed, "*.json"))
+            {
+                File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+            }
+            using (var zip = ZipFile.Open(Path.Combine(data, "Content.zip"), ZipArchiveMode.Create))
+            {
+                zip.CreateEntryFromFile(Path.Combine(seed, "files", "productimages", "bifenox_logo.png"), "OfflineFiles/productimages/bifenox_logo.png");
+            }
+            using (var app = new AppTestHost(data))
             {
                 app.Register("ann@example.fr", false, languageId: 1);
                 app.Run(ToFrStart);
@@ -155,6 +167,8 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("message: Passwordchangedsuccessfully", screen);
                 Assert.False((bool)app.Server.User("ann@example.fr")["MustChangePassword"]);
                 Assert.Equal(Hash("NewPass123"), (string)app.Server.User("ann@example.fr")["PasswordHash"]);
+                Assert.Contains("activity: HomeActivity", app.Run("tap \"OK\"", "wait 3000", "screen"));
+                Assert.True(File.Exists(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "OfflineFiles", "productimages", "bifenox_logo.png")));
             }
         }
 
@@ -332,6 +346,22 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("activity: MainActivity", screen);
                 Assert.Contains("FirebaseInstanceId.DeleteInstanceId", Android.StandIn.ServiceLog.Calls);
                 Assert.Equal(0, Devices(app, "bob@example.com"));
+            }
+        }
+
+        [Fact]
+        public void LogOutWaitsWhileABookmarkMadeOfflineIsNotSynced()
+        {
+            using (var app = new AppTestHost())
+            {
+                app.Register("bob@example.com", true);
+                app.Run(LogIn("bob@example.com"));
+                app.Run("net off");
+                Norritor.PPM.Mobile.Shared.Service.ProductService.Instance.AddToFavourites(101);
+                var screen = app.Run("tap ic_user_account_icon", "wait", "tap logoutText", "screen");
+                Assert.Contains("message: Sync Offline Data", screen);
+                Assert.Contains("activity: AccountActivity", app.Run("tap \"OK\"", "wait", "screen"));
+                Assert.Equal(1, Devices(app, "bob@example.com"));
             }
         }
     }

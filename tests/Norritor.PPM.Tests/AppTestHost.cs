@@ -12,19 +12,19 @@ using Xunit;
 namespace Norritor.PPM.Tests
 {
     // The app on the device, in-process, against the server stand-in on a free loopback port,
-    // with a fresh data folder; tests drive it by the device's commands.
+    // with a fresh data folder (and the server's seed folder when one is given); tests drive it by the device's commands.
     public sealed class AppTestHost : IDisposable
     {
         private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "ppm-device-" + Guid.NewGuid().ToString("N"));
 
-        public AppTestHost()
+        public AppTestHost(string serverData = null)
         {
             // A new process on a device: the shared library's session starts empty.
             typeof(AppSession).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static)
                 .SetValue(null, Activator.CreateInstance(typeof(AppSession), true));
             // ... and the app's cached preferences are read afresh from the new data folder.
             typeof(Norritor.PPM.Mobile.Android.Utilities.SharedPreferenceUtils).GetField("prefs", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            this.Server = new ServerTestHost();
+            this.Server = new ServerTestHost(serverData);
             this.Device = new DeviceCommands(this.dataFolder);
             this.Device.Start();
             this.Run("wait 3000");

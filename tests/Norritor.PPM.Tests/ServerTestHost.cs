@@ -12,13 +12,18 @@ using Xunit;
 
 namespace Norritor.PPM.Tests
 {
-    // The server stand-in started in-process on a free loopback port, with its own state folder;
-    // the shared library is pointed at it through PPM_API_BASE_URL while the tests run.
+    // The server stand-in started in-process on a free loopback port, with its own state folder
+    // (and the given seed folder, else the shipped one); the shared library is pointed at it through PPM_API_BASE_URL while the tests run.
     public sealed class ServerTestHost : IDisposable
     {
         private readonly WebApplication app;
 
         public ServerTestHost()
+            : this(null)
+        {
+        }
+
+        internal ServerTestHost(string dataDir)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -26,7 +31,7 @@ namespace Norritor.PPM.Tests
             listener.Stop();
             this.Url = $"http://127.0.0.1:{port}";
             this.StateDir = Path.Combine(Path.GetTempPath(), "ppm-server-tests-" + Guid.NewGuid().ToString("N"));
-            this.app = PestAppServer.Program.Build(new[] { "--urls", this.Url, "--state", this.StateDir });
+            this.app = PestAppServer.Program.Build(new[] { "--urls", this.Url, "--state", this.StateDir }.Concat(dataDir == null ? new string[0] : new[] { "--data", dataDir }).ToArray());
             this.app.StartAsync().GetAwaiter().GetResult();
             Environment.SetEnvironmentVariable("PPM_API_BASE_URL", this.Url + "/api/{0}");
         }
