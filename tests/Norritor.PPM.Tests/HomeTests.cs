@@ -185,6 +185,11 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("activity: ProductListActivity", screen);
                 Assert.Contains("navigation_product  BottomNavigationItemView  [x] \"Products\"", screen);
                 Assert.Contains("-  BottomNavigationItemView  [ ] \"Pests\"", screen);
+                // Relaunched, Home is the task's root again and clears that item.
+                app.Device.Start();
+                screen = app.Run("wait 2500", "wait 2000", "tap products_layout", "wait", "screen");
+                Assert.Contains("navigation_product  BottomNavigationItemView  [x] \"Products\"", screen);
+                Assert.DoesNotContain("\"Pests\"", screen);
             }
             using (var app = new AppTestHost())
             {

@@ -90,6 +90,7 @@ namespace Norritor.PPM.Tests
                 var screen = app.Run("tap pp_navigation", "wait", "tap Summerpay", "wait", "screen");
                 Assert.Contains("SummerpayURL  TextView  \"https://pestpartner.example/summerpay\"", screen);
                 Assert.Contains("SummerpayDescription  TextView  \"Summer pay terms\"", screen);
+                Assert.Contains("intent: android.intent.action.VIEW data=https://pestpartner.example/summerpay", app.Run("tap SummerpayURL", "screen"));
                 screen = app.Run("tap summerpay_image 1", "wait", "screen");
                 Assert.Contains("activity: ImageViewActivity", screen);
                 Assert.Contains("ppsummerpayimage/summer1-b.png", screen);

@@ -110,6 +110,10 @@ namespace Norritor.PPM.Tests
                 Assert.DoesNotContain("app error", screen);
                 screen = app.Run("tap fl_home", "wait", "tap labels_navigation", "wait", "item product_spinner 1", "wait", "screen");
                 Assert.Contains("\"Cyclone Gel label\"", screen);
+                // Back from the Bookmarked tab, Find label keeps its page: each product once, and its label.
+                screen = app.Run("item tabs 1", "wait", "item tabs 0", "wait", "screen");
+                Assert.Contains("selected: \"Cyclone Gel\"  items: Bifenox SC | Cyclone Gel | Rodex Blocks\n", screen);
+                Assert.Contains("\"Cyclone Gel label\"", screen);
             }
         }
 

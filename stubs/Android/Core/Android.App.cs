@@ -115,7 +115,7 @@ namespace Android.App
         public Application Application => Host.Application;
         public virtual Intent Intent { get; set; }
         public bool IsFinishing { get; private set; }
-        public bool IsTaskRoot => Host.Activities.FirstOrDefault() == this;
+        public bool IsTaskRoot => Host.Activities.FirstOrDefault(a => !a.IsFinishing) == this;
         public LayoutInflater LayoutInflater => LayoutInflater.From(this);
         public virtual MenuInflater MenuInflater => new MenuInflater(this);
         public Window Window => window ??= new Window(this);

@@ -125,6 +125,24 @@ namespace Android.Widget
             if (a.Android("maxLength") is string max && int.TryParse(max, out int m)) { filters = new IInputFilter[] { new InputFilterLengthFilter(m) }; }
             if (a.Android("text") is string t) { Text = ResourceTable.Text(t); }
             if (a.Android("hint") is string h) { Hint = ResourceTable.Text(h); }
+            autoLinkWeb = a.Android("autoLink") is string links && (links.Contains("web") || links.Contains("all"));
+        }
+
+        bool autoLinkWeb;
+
+        /// <summary>The text's web URL, when autoLink links it and a link movement method makes links respond to taps.</summary>
+        string LinkedUrl => autoLinkWeb && MovementMethod is Android.Text.Method.LinkMovementMethod
+            && System.Text.RegularExpressions.Regex.Match(text, @"(https?://|www\.)\S+") is { Success: true } m ? m.Value : null;
+
+        public override bool HasClickHandler => base.HasClickHandler || LinkedUrl != null;
+
+        /// <summary>A tap on a linked URL views it (ACTION_VIEW), as LinkMovementMethod does on Android.</summary>
+        public override bool PerformClick()
+        {
+            var url = LinkedUrl;
+            if (url == null) { return base.PerformClick(); }
+            Context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(url)));
+            return true;
         }
 
         public sealed class BufferType : Java.Lang.Object

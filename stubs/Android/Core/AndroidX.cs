@@ -517,13 +517,12 @@ namespace AndroidX.ViewPager.Widget
         public virtual void NotifyDataSetChanged() => Changed?.Invoke();
     }
 
-    /// <summary>Shows the page of the current item (its view is the pager's child); changing the item tells the listeners.</summary>
+    /// <summary>Holds the pages near the current item as its children and shows the current one; changing the item tells the listeners.</summary>
     public class ViewPager : ViewGroup
     {
         PagerAdapter adapter;
         int current;
-        Java.Lang.Object currentObject;
-        int currentObjectPosition = -1;
+        readonly Dictionary<int, Java.Lang.Object> pages = new Dictionary<int, Java.Lang.Object>();
         bool dirty;
         readonly List<IOnPageChangeListener> listeners = new List<IOnPageChangeListener>();
 
@@ -545,7 +544,8 @@ namespace AndroidX.ViewPager.Widget
                 if (adapter != null)
                 {
                     adapter.Changed -= OnDataChanged;
-                    DestroyCurrent();
+                    DestroyPages(p => true);
+                    RemoveAllViews();
                 }
                 adapter = value;
                 current = 0;
@@ -589,30 +589,33 @@ namespace AndroidX.ViewPager.Widget
             base.Layout();
         }
 
-        void DestroyCurrent()
+        void DestroyPages(Func<int, bool> which)
         {
-            if (currentObject != null)
+            foreach (var position in pages.Keys.Where(which).ToList())
             {
-                adapter.DestroyItem(this, currentObjectPosition, currentObject);
-                currentObject = null;
-                currentObjectPosition = -1;
+                adapter.DestroyItem(this, position, pages[position]);
+                pages.Remove(position);
             }
-            RemoveAllViews();
         }
 
+        /// <summary>Keeps the pages within OffscreenPageLimit of the current item (the current one first), destroys the others and shows only the current one.</summary>
         void ShowCurrent()
         {
             dirty = false;
             if (adapter == null) { return; }
-            if (currentObject != null && currentObjectPosition == current) { return; }
+            int limit = Math.Max(1, OffscreenPageLimit);
             adapter.StartUpdate(this);
-            DestroyCurrent();
-            if (current < adapter.Count)
+            DestroyPages(p => p >= adapter.Count || Math.Abs(p - current) > limit);
+            foreach (var position in new[] { current }.Concat(Enumerable.Range(current - limit, 2 * limit + 1)))
             {
-                currentObject = adapter.InstantiateItem(this, current);
-                currentObjectPosition = current;
+                if (position >= 0 && position < adapter.Count && !pages.ContainsKey(position)) { pages[position] = adapter.InstantiateItem(this, position); }
             }
             adapter.FinishUpdate(this);
+            pages.TryGetValue(current, out var shown);
+            foreach (var child in Children)
+            {
+                child.Visibility = shown != null && adapter.IsViewFromObject(child, shown) ? ViewStates.Visible : ViewStates.Gone;
+            }
         }
 
         public interface IOnPageChangeListener
