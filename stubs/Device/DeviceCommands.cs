@@ -281,7 +281,8 @@ namespace Norritor.PPM.Device
                     if (!string.IsNullOrEmpty(t.Text)) { return Quote(t.Text); }
                     return string.IsNullOrEmpty(t.Hint) ? null : "hint: " + Quote(t.Hint);
                 case ImageView i:
-                    return i.Source == null ? null : "image: " + i.Source;
+                    if (i.Source == null) { return i.Background?.Source?.StartsWith("drawable/") == true ? "background: " + i.Background.Source : null; }
+                    return "image: " + i.Source;
                 case Android.Webkit.WebView w:
                     return w.Html != null ? "html: " + Quote(w.Title ?? "") + " (" + w.Html.Length + " chars)" + (w.Url != null && w.Url != "about:blank" ? " url: " + w.Url : "") : (w.Url == null ? null : "url: " + w.Url);
                 case Google.Android.Material.BottomNavigation.BottomNavigationItemView b:

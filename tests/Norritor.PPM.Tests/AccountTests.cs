@@ -69,7 +69,7 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("toast: A new activation code has been sent", screen);
                 var code = (string)app.Server.User("bob@example.com")["ActivationCode"];
                 Assert.NotEqual(first, code);
-                screen = app.Run("type input " + code, "tap loginbtn", "wait", "screen");
+                screen = app.Run("type input " + code, "tap \"Verify\"", "wait", "screen");
                 Assert.Contains("message: Your email address has been verified.", screen);
                 Assert.Contains("activity: LoginActivity", app.Run("tap \"OK\"", "screen"));
                 Assert.True((bool)app.Server.User("bob@example.com")["IsVerified"]);

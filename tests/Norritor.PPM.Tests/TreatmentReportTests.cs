@@ -118,6 +118,7 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("<td>Blattes</td>", html);
                 Assert.Contains("<tr><td>Bifenox Pro</td><td>2 L</td></tr>", html);
                 Assert.Contains("class=\"no_items\"", html);
+                Assert.DoesNotContain("<img class=\"customer-img\"", html);
             }
         }
 

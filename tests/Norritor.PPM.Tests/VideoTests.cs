@@ -69,13 +69,15 @@ namespace Norritor.PPM.Tests
             using (var app = new AppTestHost())
             {
                 var token = SignIn(app);
-                app.Run("start VideoFiltersActivity", "item filtersTypeList 1", "tap applyFilters_button", "wait");
+                Assert.Contains("iv_right  ImageView  background: drawable/filter_icon", app.Run("screen"));
+                var screen = app.Run("tap iv_right", "wait", "item filtersTypeList 1", "tap applyFilters_button", "wait", "screen");
+                Assert.Contains("iv_right  ImageView  background: drawable/filterapply_icon", screen);
                 var saved = Rows(app, token, "Account/GetFilters").Single();
                 Assert.Equal("video.filters", (string)saved["ParentType"]);
                 Assert.Equal(2, (int)saved["ParentId"]);
                 Assert.Contains("\"Technique\"  (selected)", app.Run("start VideoFiltersActivity", "screen"));
 
-                var screen = app.Run("tap done_tv", "wait", "screen");
+                screen = app.Run("tap done_tv", "wait", "screen");
                 Assert.DoesNotContain("(selected)", screen);
                 Assert.Empty(Rows(app, token, "Account/GetFilters"));
             }

@@ -75,8 +75,8 @@ namespace Norritor.PPM.Mobile.Android.Activities
         private void SetData()
         {
             int pestId = Intent.GetIntExtra("pestId", 0);
-            // The pest is loaded twice, with true and false. The instance loaded with false is the
-            // one whose Products decide whether filtering is offered.
+            // The pest is loaded twice, with the selected filters and with none. The instance loaded
+            // with none is the one whose Products decide whether filtering is offered.
             var accountTypes = FilterService.Instance.GetPestAccountTypeFilters(pestId).Where(i => i.IsSelected).ToList();
             var venues = FilterService.Instance.GetPestVenueFilters(pestId).Where(i => i.IsSelected).ToList();
             pest = MasterService.Instance.GetPestById(pestId, accountTypes.Any() ? accountTypes : null, venues.Any() ? venues : null);

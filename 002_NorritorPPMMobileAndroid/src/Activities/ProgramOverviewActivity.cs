@@ -130,7 +130,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
         {
             var intent = new Intent(this, typeof(ImageViewActivity));
             intent.PutExtra("image_list_type", (int)AppConstants.ImageListType.Banner);
-            // The partner id goes under the "program_overview_id" key; with BANNER_IMAGE as the
+            // The partner id goes under the "program_overview_id" key; with Banner as the
             // list type, the viewer reads it as a partner id.
             intent.PutExtra("program_overview_id", pestPartnerId);
             StartActivity(intent);

@@ -180,7 +180,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
                         }
                     }
 
-                    if (!treatmentReport.TreatmentAbout.Logo.Contains("http"))
+                    if (!string.IsNullOrEmpty(treatmentReport.TreatmentAbout.Logo) && !treatmentReport.TreatmentAbout.Logo.Contains("http"))
                     {
                         treatmentReport.TreatmentAbout.Logo = "file://" + treatmentReport.TreatmentAbout.Logo;
                     }
@@ -227,6 +227,13 @@ namespace Norritor.PPM.Mobile.Android.Activities
                     var inspectionFindings = string.IsNullOrEmpty(treatmentReport.InspectionDescription) ? "--" : treatmentReport.InspectionDescription;
                     var actionTaken = string.IsNullOrEmpty(treatmentReport.TreatmentDetails) ? "--" : treatmentReport.TreatmentDetails;
                     var recommendations = string.IsNullOrEmpty(treatmentReport.Recommendations) ? "--" : treatmentReport.Recommendations;
+
+                    if (string.IsNullOrEmpty(treatmentReport.TreatmentAbout.Logo))
+                    {
+                        string strPattern = "<img class=\"customer-img\" src=\"#OPERATORIMAGE#\" height=\"100\" width=\"100\" alt=\"Logo\">";
+                        // Runs before #OPERATORIMAGE# is replaced below, so the logo img tag matches and goes.
+                        text = text.Replace(strPattern, string.Empty);
+                    }
 
                     // Every value is HTML-encoded before it goes into the template, so text such
                     // as "<" or "&" in report fields shows as written.
@@ -305,14 +312,6 @@ namespace Norritor.PPM.Mobile.Android.Activities
                     }
                     else
                         text = text.Replace("\"Customer_img-upload", "\"no_items");
-
-                    if (string.IsNullOrEmpty(treatmentReport.TreatmentAbout.Logo))
-                    {
-                        string strPattern = "<img class=\"customer-img\" src=\"#OPERATORIMAGE#\" height=\"100\" width=\"100\" alt=\"Logo\">";
-                        // The result of Replace is discarded, so the logo img tag stays in the
-                        // page.
-                        text = text.Replace(strPattern, string.Empty);
-                    }
                 }
             }
             catch (System.Exception e)

@@ -81,6 +81,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
         protected override void OnResume()
         {
             base.OnResume();
+            SetFilterIcon();
         }
 
         /// <summary>

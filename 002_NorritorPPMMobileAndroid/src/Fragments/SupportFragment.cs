@@ -143,8 +143,8 @@ namespace Norritor.PPM.Mobile.Android.Fragments
                     }
                     else
                     {
-                        // Runs after #SEND_MAIL_TO# has already been replaced above, so this finds
-                        // nothing and the mail heading stays.
+                        // Clears the mail heading as well, since the headings are replaced only
+                        // after these branches.
                         htmlString = htmlString.Replace("#SEND_MAIL_TO#", "");
                         htmlString = htmlString.Replace("#MAILADDRESS#", "");
                     }

@@ -309,7 +309,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
         /// <param name="id">Identifier.</param>
         public LabelMarket GetLabelMarketById(int id)
         {
-            // Returns null, not this empty instance, when no row has the MarketId.
+            // Returns null, not this empty instance, when no row has the id.
             var result = new LabelMarket();
             Execute((SQLiteConnection database) =>
                 {
@@ -409,8 +409,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
         /// <param name="id">Identifier.</param>
         public LabelledPest GetLabelledPestById(int id)
         {
-            // Returns null when no labelled pest has this PestId; with several matches only the
-            // first is returned.
+            // Returns null when no labelled pest has this id.
             var result = new LabelledPest();
             Execute((SQLiteConnection database) =>
                 {
@@ -425,7 +424,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
         /// <param name="pestId">Pest identifier.</param>
         public void DeleteLabelledPest(int pestId)
         {
-            // Deletes every row for this PestId; zero or negative ids clear the table.
+            // Deletes the row with this id; zero or negative ids clear the table.
             if (pestId > 0)
             {
                 Execute((SQLiteConnection database) =>
