@@ -55,7 +55,7 @@ namespace DallaLia.Portable.RestClient.Client
         public static string DefaultServerUrl { get; set; }
 
         public static string UrlValidationRegex { get; set; } =
-            "^(http(s)?:\\/\\/)?[0-9a-zA-Z]([-.\\w]*[0-9a-zA-Z])*(:[0-9]*)*(\\/?)([a-zA-Z0-9\\-\u200C\u200B\\.\\?\\,\\'\\/\\\\\\+&amp;%\\$#_]*)?$";
+            "^(http(s)?:\\/\\/)?[0-9a-zA-Z]([-.\\w]*[0-9a-zA-Z])?(:[0-9]*)*(\\/?)([a-zA-Z0-9\\-\u200C\u200B\\.\\?\\,\\'\\/\\\\\\+&amp;%\\$#_]*)?$";
 
         public static ICollection<KeyValuePair<string, string>> InitialRequestHeaders { get; set; }
 
