@@ -153,11 +153,24 @@ namespace Norritor.PPM.Mobile.Android.Account
                     Task.Factory.StartNew(() =>
                     {
 
-                        APIResponse status = AccountService.Instance.ForgotPasswordForNA(mForgotPwdEmail.Text);
+                        APIResponse status;
+                        try
+                        {
+                            status = AccountService.Instance.ForgotPasswordForNA(mForgotPwdEmail.Text);
+                        }
+                        catch (Exception)
+                        {
+                            RunOnUiThread(() =>
+                            {
+                                HideProgress();
+                                ShowAlertDailog(Shared.Service.TranslationService.Instance.GetByKey("alert.problemInSendingEmail"));
+                            });
+                            return;
+                        }
                         RunOnUiThread(() =>
                         {
                             HideProgress();
-                            if (status.IsSuccess)
+                            if (status != null && status.IsSuccess)
                             {
                                 // Kept because the update request needs the username once the
                                 // e-mail layout is hidden.
@@ -171,7 +184,7 @@ namespace Norritor.PPM.Mobile.Android.Account
                             }
                             else
                             {
-                                ShowAlertDailog(status.Message, delegate
+                                ShowAlertDailog(status?.Message, delegate
                                 {
 
                                 });
@@ -298,7 +311,7 @@ namespace Norritor.PPM.Mobile.Android.Account
                         RunOnUiThread(() =>
                         {
                             HideProgress();
-                            if (response.IsSuccess)
+                            if (response != null && response.IsSuccess)
                             {
                                 ShowAlertDailog(Shared.Service.TranslationService.Instance.GetByKey("account.forgotpassword.na.passwordchanged"), delegate
                                    {
@@ -307,7 +320,7 @@ namespace Norritor.PPM.Mobile.Android.Account
                             }
                             else
                             {
-                                ShowAlertDailog(response.Message, delegate
+                                ShowAlertDailog(response?.Message, delegate
                                                                 {
 
                                                                 });
@@ -324,14 +337,26 @@ namespace Norritor.PPM.Mobile.Android.Account
         }
         private void SendUserEmail()
         {
-            forgotPasswordResponse = AccountService.Instance.ValidateEmail(mForgotPwdEmail.Text, mSelectedCountryLanguage.CountryCode);
+            try
+            {
+                forgotPasswordResponse = AccountService.Instance.ValidateEmail(mForgotPwdEmail.Text, mSelectedCountryLanguage.CountryCode);
+            }
+            catch (Exception)
+            {
+                RunOnUiThread(() =>
+                {
+                    HideProgress();
+                    ShowAlertDailog(Shared.Service.TranslationService.Instance.GetByKey("alert.problemInSendingEmail"));
+                });
+                return;
+            }
 
             RunOnUiThread(() =>
             {
                 HideProgress();
-                // A null question means the e-mail was not found, and the screen stays on e-mail
+                // A null question or response means the e-mail was not found, and the screen stays on e-mail
                 // entry.
-                if (forgotPasswordResponse.SecurityQuestion != null)
+                if (forgotPasswordResponse?.SecurityQuestion != null)
                 {
                     mEnterEmail.Visibility = ViewStates.Gone;
                     mUserIdTextView.Visibility = ViewStates.Visible;
