@@ -296,7 +296,7 @@ namespace Norritor.PPM.Mobile.Android.Account
         {
             countries = MasterService.Instance.GetCountries();
             mCountry = countries.Find(x => x.Id == mCountryId);
-            CountrySelected();
+            RunOnUiThread(CountrySelected);
         }
 
         /// <summary>
@@ -391,10 +391,12 @@ namespace Norritor.PPM.Mobile.Android.Account
             businessType.Text = b.Name;
             UserRegister.BusinessId = b.Id;
             UserRegister.LanguageId = mLanguageId;
-            // For a business without markets, isMarketsAvailable keeps its previous value, and
-            // earlier Markets entries are not cleared here.
+            // For a business without markets, isMarketsAvailable is reset, and earlier Markets
+            // entries are cleared here.
             if (b.Markets.Count == 0)
             {
+                isMarketsAvailable = false;
+                Markets.Clear();
                 FindViewById<LinearLayout>(Resource.Id.businessMarketsLayout).Visibility = ViewStates.Gone;
                 return;
             }
@@ -451,7 +453,7 @@ namespace Norritor.PPM.Mobile.Android.Account
         }
 
         /// <summary>
-        /// This is called from the worker thread in GetDataFromServer and sets the postcode input
+        /// This is posted to the UI thread by GetDataFromServer and sets the postcode input
         /// type, the maximum length and the minimum length for the chosen country. With no internet
         /// the screen closes.
         /// </summary>
