@@ -147,14 +147,13 @@ namespace Norritor.PPM.Mobile.Android.Account
                 {
                     ShowProgress();
                 });
-                // resendCode is dereferenced without a null check, so a null result throws inside
-                // the UI callback.
+                // A null resendCode is treated as a failure and shows the error toast.
                 Task.Run(() =>
                 {
                     var resendCode = AccountService.Instance.resendActivationCodeForNa(emailAddress, languageId);
                     RunOnUiThread(() =>
                     {
-                        if (resendCode.IsSuccess)
+                        if (resendCode != null && resendCode.IsSuccess)
                         {
                             HideProgress();
                             Toast toast = Toast.MakeText(this, TranslationService.Instance.GetByKey("account.resendOTPmsg"), ToastLength.Short);
