@@ -68,6 +68,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
         /// a worker thread to build the request and to pick the state to fall back to.
         /// </summary>
         private bool IsAllowNotif = false;
+        private bool isRevertingSwitch = false;
 
         private void SetData()
         {
@@ -104,6 +105,10 @@ namespace Norritor.PPM.Mobile.Android.Activities
             notificationSwitch.Checked = appUser?.IsNotificationAllow == null ? false : (bool)appUser?.IsNotificationAllow;
             notificationSwitch.CheckedChange += (s, e) =>
             {
+                if (isRevertingSwitch)
+                {
+                    return;
+                }
                 IsAllowNotif = e.IsChecked;
                 // Device registration runs only when notifications are switched on. The status
                 // update runs on every toggle. The two tasks start independently, so their order
@@ -134,14 +139,23 @@ namespace Norritor.PPM.Mobile.Android.Activities
             {
                 // A successful response with a null IsNotificationAllow still reverts the switch
                 // to its previous state. Only a non-null value keeps the user's choice.
-                notificationSwitch.Checked = userLoginResponse.IsNotificationAllow == null ? !IsAllowNotif : IsAllowNotif;
+                bool isChecked = userLoginResponse.IsNotificationAllow == null ? !IsAllowNotif : IsAllowNotif;
+                RunOnUiThread(() => SetSwitchWithoutEvent(isChecked));
             }
             else
             {
                 // On failure the switch reverts to its previous state and a toast explains why.
-                notificationSwitch.Checked = !IsAllowNotif;
+                bool isChecked = !IsAllowNotif;
+                RunOnUiThread(() => SetSwitchWithoutEvent(isChecked));
                 RunOnUiThread(() => Toast.MakeText(this, TranslationService.Instance.GetByKey("account.isnotificationallw.isnotificationAllow"), ToastLength.Long).Show());
             }
+        }
+
+        private void SetSwitchWithoutEvent(bool isChecked)
+        {
+            isRevertingSwitch = true;
+            notificationSwitch.Checked = isChecked;
+            isRevertingSwitch = false;
         }
 
         private void SetUserProfileData()
@@ -227,7 +241,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
                 new Task(() =>
                 {
                     // DeleteAppUser blocks, so it runs off the UI thread. The progress indicator
-                    // is only hidden on success.
+                    // is hidden once the call returns.
                     RunOnUiThread(ShowProgress);
                     var response = AccountService.Instance.DeleteAppUser(appUser.EmailAddress);
                     if (response.IsSuccess)
@@ -259,6 +273,14 @@ namespace Norritor.PPM.Mobile.Android.Activities
                                 StartActivity(OpenMainActivity);
                             });
                             secondDaliog.Show();
+                        });
+                    }
+                    else
+                    {
+                        RunOnUiThread(() =>
+                        {
+                            HideProgress();
+                            ShowAlertDailog(response.Message);
                         });
                     }
 
