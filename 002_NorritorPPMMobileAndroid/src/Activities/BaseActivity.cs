@@ -218,14 +218,14 @@ namespace Norritor.PPM.Mobile.Android.Activities
             var upperCaseChars = new Regex("[A-Z]+");
             var numberChars = new Regex("[a-z]+");
             var minEightChars = new Regex(@".{8,}");
-            var specialChars = new Regex(@"[#%/'\\d?]+");
+            var specialChars = new Regex(@"[#%/'\\?]+");
             var isValidated = lowerCaseChars.IsMatch(password) && numberChars.IsMatch(password) && upperCaseChars.IsMatch(password) && minEightChars.IsMatch(password) && !specialChars.IsMatch(password);
 
             return isValidated;
         }
         protected bool ValidateNonNAPassword(string password)
         {
-            var lowerCaseChars = new Regex(@"[#%/'\\d?]+");
+            var lowerCaseChars = new Regex(@"[#%/'\\?]+");
             var isValidated = !lowerCaseChars.IsMatch(password);
 
             return isValidated;
