@@ -211,9 +211,8 @@ namespace Norritor.PPM.Mobile.Android.Activities
 					RunOnUiThread(() =>
 					{
 						HideProgress();
-						// If response is null this line throws before the null check further down
-						// is reached.
-						if (response.IsSuccess)
+						// A null response matches neither branch, so only the progress is hidden.
+						if (response != null && response.IsSuccess)
 						{
 							string accountSuccessMsg = appUser.CountryCode == "NA" ? TranslationService.Instance.GetByKey("account.forgotpassword.na.passwordchanged") : TranslationService.Instance.GetByKey("account.changepassword.passwordchangedsuccessfully");
                             ShowAlertDailog(accountSuccessMsg, new OnDialogClickListener(() =>
