@@ -298,12 +298,12 @@ namespace Norritor.PPM.Mobile.Android.Activities
             {
                 pestProductsLL.Visibility = ViewStates.Gone;
                 isProductsAvailable = false;
+                treatmentProducts.Clear();
             }
             else
             {
                 // A new pest replaces the product options, so earlier choices are dropped. When
-                // the new pest has no products the list is left unchanged, and isProductsAvailable
-                // = false keeps it from being checked on save.
+                // the new pest has no products the list is cleared as well.
                 treatmentProducts.Clear();
                 SetPestProducts();
             }
@@ -430,12 +430,12 @@ namespace Norritor.PPM.Mobile.Android.Activities
             {
                 // This check runs only when the master list has entries. With an empty list no
                 // level can be picked, so the field is not required.
-                infestationError.Visibility = GetVisibilityStatus(treatmentReport.InfestationLevelId == 0);
+                infestationError.Visibility = GetVisibilityStatus((treatmentReport.InfestationLevelId ?? 0) == 0);
             }
             pestError.Visibility = GetVisibilityStatus(selectedPestId == 0);
             if (applicationMetdhods != null && applicationMetdhods.Count > 0)
             {
-                methodError.Visibility = GetVisibilityStatus(treatmentReport.ApplicationMethodId == 0);
+                methodError.Visibility = GetVisibilityStatus((treatmentReport.ApplicationMethodId ?? 0) == 0);
             }
 
             // This runs after the general pest check. When a pest with products is chosen,
