@@ -18,8 +18,8 @@ using static Android.Views.View;
 namespace Norritor.PPM.Mobile.Android.Activities
 {
     /// <summary>
-    /// Downloads all product data with a progress bar; a download starts every time connectivity is
-    /// reported as connected.
+    /// Downloads all product data with a progress bar; a download starts when connectivity is
+    /// reported as connected and no download is already running.
     /// </summary>
     [Activity(Label = "DownloadProductsActivity", ScreenOrientation = global::Android.Content.PM.ScreenOrientation.Portrait)]
     public class DownloadProductsActivity : BaseActivity, IDownloadProgress, INetworkCallback,IClickCallback
@@ -67,9 +67,15 @@ namespace Norritor.PPM.Mobile.Android.Activities
                 }
                 else
                 {
+                    isDownloading = false;
                     // The error alert is shown only when online; offline failures wait for the
-                    // reconnect to start a new download.
-                    if (NorritorApplication.IsInternetAvaialble())
+                    // reconnect to start a new download, and one that came during the download
+                    // starts it now.
+                    if (isReconnectedWhileDownloading && NorritorApplication.IsInternetAvaialble())
+                    {
+                        OnNetworkChange(true);
+                    }
+                    else if (NorritorApplication.IsInternetAvaialble())
                     {
                         ShowAlertDailog(TranslationService.Instance.GetByKey("alert.downloadingDataErrorAlert"), this,false);
                     }
@@ -95,8 +101,15 @@ namespace Norritor.PPM.Mobile.Android.Activities
             if (isConnected)
             {
                 downloadTextView.Text = TranslationService.Instance.GetByKey("products.downloadingproducts");
-                // Each reconnect starts a new task without checking whether one is already
-                // running.
+                // A reconnect starts a new task only when no download is already running; else
+                // it is kept for the running download's failure.
+                if (isDownloading)
+                {
+                    isReconnectedWhileDownloading = true;
+                    return;
+                }
+                isReconnectedWhileDownloading = false;
+                isDownloading = true;
                 startupWork = new System.Threading.Tasks.Task(GetAllProductsFromServer);
                 startupWork.Start();
             }
@@ -107,6 +120,10 @@ namespace Norritor.PPM.Mobile.Android.Activities
         }
 
         private System.Threading.Tasks.Task startupWork;
+
+        private bool isDownloading;
+
+        private bool isReconnectedWhileDownloading;
 
         /// <summary>
         /// The receiver goes with the screen, so a later reconnect starts no download from it.
