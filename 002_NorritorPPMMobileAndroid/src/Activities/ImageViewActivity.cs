@@ -77,9 +77,11 @@ namespace Norritor.PPM.Mobile.Android.Activities
         private void GetProgramOverview(int programId, int pestPartnerId)
         {
             var pestPartnerProgramOverviewsList = PestPartnerService.Instance.GetPestPartnerProgramOverviews(pestPartnerId);
-            // FirstOrDefault gives null when no overview has this id, and the loop below then
-            // reads SectionImages from null.
+            // FirstOrDefault gives null when no overview has this id, and then no images are
+            // added.
             var filteredPestPartnerProgramOverview = pestPartnerProgramOverviewsList.Where(x => x.Id == programId).FirstOrDefault();
+            if (filteredPestPartnerProgramOverview == null)
+                return;
             // Images are added in the order the overview stores them, so "image_position" indexes
             // into that order.
             foreach (var sectionImage in filteredPestPartnerProgramOverview.SectionImages)
@@ -90,6 +92,8 @@ namespace Norritor.PPM.Mobile.Android.Activities
         private void GetSummerPay(int pestPartnerId)
         {
             var summerPayList = PestPartnerService.Instance.GetPestPartnerSummerPays(pestPartnerId);
+            if (summerPayList == null)
+                return;
             foreach (var sectionImage in summerPayList.SummerPayImages)
             {
                 ScrollImageList.Add(sectionImage.Image);
