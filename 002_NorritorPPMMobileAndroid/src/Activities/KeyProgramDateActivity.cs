@@ -188,11 +188,9 @@ namespace Norritor.PPM.Mobile.Android.Activities
 
                 totalHeight += groupItem.MeasuredHeight;
 
-                // Expand state can still be stale here, so a group counts as open if it is open
-                // now and is not the one being changed, or is closed now and is the one being
-                // changed.
-                if (((listView.IsGroupExpanded(i)) && (i != group))
-                    || ((!listView.IsGroupExpanded(i)) && (i == group)))
+                // A group counts as open if it is open now or is the one being expanded.
+                if ((listView.IsGroupExpanded(i))
+                    || (i == group))
                 {
                     for (int j = 0; j < listAdapter.GetChildrenCount(i); j++)
                     {
