@@ -109,9 +109,12 @@ namespace Norritor.PPM.Mobile.Android.Activities
             if (mCurrentPage != null)
             {
                 mCurrentPage.Close();
+                mCurrentPage = null;
             }
-            mPdfRenderer.Close();
-            mFileDescriptor.Close();
+            mPdfRenderer?.Close();
+            mPdfRenderer = null;
+            mFileDescriptor?.Close();
+            mFileDescriptor = null;
         }
 
         /// <summary>
