@@ -218,10 +218,13 @@ namespace Norritor.PPM.Mobile.Android.Activities
             {
                 // ZipCodeType 1 gives a numeric keyboard. Any other value allows letters without
                 // text suggestions.
-                zipCodeEt.InputType = userCountry.ZipCodeType == 1 ? InputTypes.ClassNumber : InputTypes.TextVariationVisiblePassword;
-                // The length filter caps typing at ZipCodeMaxLength. The minimum is only checked
-                // on save.
-                zipCodeEt.SetFilters(new IInputFilter[] { new InputFilterLengthFilter(userCountry.ZipCodeMaxLength) });
+                RunOnUiThread(() =>
+                {
+                    zipCodeEt.InputType = userCountry.ZipCodeType == 1 ? InputTypes.ClassNumber : InputTypes.TextVariationVisiblePassword;
+                    // The length filter caps typing at ZipCodeMaxLength. The minimum is only checked
+                    // on save.
+                    zipCodeEt.SetFilters(new IInputFilter[] { new InputFilterLengthFilter(userCountry.ZipCodeMaxLength) });
+                });
                 zipCodeMinLength = userCountry.ZipCodeMinLength;
             }
 
@@ -415,9 +418,10 @@ namespace Norritor.PPM.Mobile.Android.Activities
             businessTypeTv.Text = business.Name;
             Markets = business.Markets.ToList();
 
-            // A business with no markets hides the market section and leaves mIsReset unchanged.
+            // A business with no markets hides the market section and clears mIsReset.
             if (business.Markets.Count == 0)
             {
+                mIsReset = false;
                 FindViewById<LinearLayout>(Resource.Id.marketsLayout).Visibility = ViewStates.Gone;
                 return;
             }
@@ -556,9 +560,10 @@ namespace Norritor.PPM.Mobile.Android.Activities
                 zipCodeError.Visibility = ViewStates.Visible;
                 zipCodeError.Text = TranslationService.Instance.GetByKey("account.signup.ukzipvalidation");
             }
-            // A profile whose BusinessId is 0 fails validation regardless of any business picked
-            // in this session.
-            businessTypeError.Visibility = GetVisibilityStatus(userProfileDetails.BusinessId == 0);
+            // A profile whose BusinessId is 0 fails validation unless a business was picked in
+            // this session.
+            businessTypeError.Visibility = GetVisibilityStatus(mBusinessPosition == -1 && userProfileDetails.BusinessId == 0);
+            bool validBeforeMarkets = validData;
             try
             {
 
@@ -595,10 +600,11 @@ namespace Norritor.PPM.Mobile.Android.Activities
             catch (Exception e)
             {
                 // mMarketCount is the selected-market count from the last checkbox click. A
-                // non-zero value sets validData back to true and hides the business error.
+                // non-zero value restores validData to its value before the market check and hides
+                // the business error.
                 if (mMarketCount != 0)
                 {
-                    validData = true;
+                    validData = validBeforeMarkets;
                     businessTypeError.Visibility = GetVisibilityStatus(false);
                 }
                 else if (mBusinessPosition == -1)
@@ -615,7 +621,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
 
             // After a language change the business list is refetched and nothing is selected. The
             // user must pick a business type again before saving, because only BusinessTypeClicked
-            // with markets clears mIsReset.
+            // clears mIsReset.
             if (mIsReset)
             {
                 businessTypeError.Visibility = GetVisibilityStatus(true);
@@ -736,6 +742,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             }
             catch (Exception e)
             {
+                HideProgress();
                 Toast.MakeText(this, TranslationService.Instance.GetByKey("personalinformation.update.error"), ToastLength.Short).Show();
             }
         }
