@@ -54,9 +54,9 @@ namespace Norritor.PPM.Mobile.Android.Activities
                 SetTitle(TranslationService.Instance.GetByKey("pestpartner.navigationTitle"));
             }
             // A new fragment is added on every OnCreate, including after a configuration change,
-            // where the restored fragment is kept as well.
+            // where it replaces the restored fragment.
             AndroidX.Fragment.App.FragmentTransaction transaction = this.SupportFragmentManager.BeginTransaction();
-            transaction.Add(Resource.Id.LabelContainer, mNorritorVideosFragment);
+            transaction.Replace(Resource.Id.LabelContainer, mNorritorVideosFragment);
             transaction.Commit();
         }
 
