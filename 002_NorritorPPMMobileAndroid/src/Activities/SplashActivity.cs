@@ -40,8 +40,9 @@ namespace Norritor.PPM.Mobile.Android.Activities
             norritorImage.SetImageResource(Resource.Drawable.norritor_logo_png);
             FindViewById<TextView>(Resource.Id.devices_text).Text = GetString(Resource.String.copyright);
             FindViewById<TextView>(Resource.Id.letsexplore_text).Text = GetString(Resource.String.all_rights);
-            // Exceptions from migration or task start are swallowed so the splash never crashes;
-            // navigation then does not happen.
+            // Exceptions from migration or task start are logged, and the splash is closed when
+            // navigation has not started, so the user is not left on it.
+            bool isNavigationStarted = false;
             try
             {
                 MigrationOfApp();
@@ -52,9 +53,13 @@ namespace Norritor.PPM.Mobile.Android.Activities
                     NavigateToNextScreen();
                 });
                 task.Start();
+                isNavigationStarted = true;
                 CheckForTokenRefresh();
-            } catch(Exception)
+            } catch(Exception e)
             {
+                Log.Error(TAG, "Launch failed: " + e);
+                if (!isNavigationStarted)
+                    Finish();
             }
         }
 
