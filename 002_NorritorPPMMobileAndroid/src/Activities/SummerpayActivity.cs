@@ -85,9 +85,9 @@ namespace Norritor.PPM.Mobile.Android.Activities
             int pestPartnerId = pestPartner.Id;
             var summerPay = PestPartnerService.Instance.GetPestPartnerSummerPays(pestPartnerId);
             if (summerPay == null) return;
-            // The null checks in this and later lines never trigger, because a null summerPay has
-            // already returned.
-            Description.Text = summerPay == null ? string.Empty : summerPay.Description.TrimEnd();
+            // The summerPay null checks in this and later lines never trigger, because a null
+            // summerPay has already returned.
+            Description.Text = summerPay == null ? string.Empty : (summerPay.Description?.TrimEnd() ?? string.Empty);
             SummerPayImagesList = summerPay.SummerPayImages;
             if (SummerPayImagesList != null)
             {
