@@ -181,13 +181,13 @@ namespace Norritor.PPM.Mobile.Android.Activities
                 pests = MasterService.Instance.GetPests();
                 applicationMethods = MasterService.Instance.GetApplicationMethods();
                 indicationTypes = MasterService.Instance.GetIndicationTypes();
-                // This runs on the background thread and sets selectMethod.Text from there. It
-                // also reads treatmentReport, which SetCustomExpandViews may replace at the same
-                // time on the UI thread.
-                LoadApplicationMethods();
+                // The method list is built on the UI thread, after SetCustomExpandViews has
+                // replaced treatmentReport, because it reads the report and sets selectMethod.Text.
                 RunOnUiThread(() =>
                 {
                     HideProgress();
+                    if (treatmentReport != null)
+                        LoadApplicationMethods();
                 });
             }).Start();
 
@@ -775,7 +775,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
         void ApplicationMethodSelected(object sender, AdapterView.ItemClickEventArgs eventArgs)
         {
             var listView = (ListView)sender;
-            var item = listView.GetChildAt(eventArgs.Position).FindViewById<TextView>(Resource.Id.item);
+            var item = eventArgs.View.FindViewById<TextView>(Resource.Id.item);
             item.Selected = !item.Selected;
         }
 
@@ -793,9 +793,12 @@ namespace Norritor.PPM.Mobile.Android.Activities
             this.selectedPestId = selectedPest.Id;
             this.pestProducts = MasterService.Instance.GetPestById(selectedPest.Id, null, null).Products;
             // When the pest has no products, the product section is hidden and product validation
-            // is turned off. The earlier product selections are not cleared in this case.
+            // is turned off. The earlier product selections are cleared as well.
             if (pestProducts.Count == 0)
             {
+                treatmentProducts.Clear();
+                treatmentUserProducts.Clear();
+                myProductOptionsLL.RemoveAllViews();
                 pestProductsLL.Visibility = ViewStates.Gone;
                 isProductsAvailable = false;
             }
