@@ -106,8 +106,11 @@ namespace Norritor.PPM.Mobile.Android.Activities
                 FilterService.Instance.GetVideoCategories();
             // mFiltersAdapter exists only when filters were found, and the reset button is shown
             // in both cases.
-            mFiltersAdapter.Filters = videoFilters;
-            mFiltersAdapter.NotifyDataSetChanged();
+            if (mFiltersAdapter != null)
+            {
+                mFiltersAdapter.Filters = videoFilters;
+                mFiltersAdapter.NotifyDataSetChanged();
+            }
             CheckAnyFiltersIsSeleted();
         }
 
