@@ -87,8 +87,8 @@ namespace Norritor.PPM.Mobile.Android.Activities
                 if (notificationTypeId == AppConstants.NotificationTypeId.NorritorVideoAdded)
                 {
                     // Stays "-1" when no "Id" extra exists; the lookup then receives -1. A
-                    // non-numeric Id makes int.Parse throw inside the task, where nothing catches
-                    // it, so the progress stays shown.
+                    // non-numeric Id makes int.Parse throw inside the task, where it is caught
+                    // and the progress hidden.
                     string videoId = "-1";
                     foreach (string key in Intent.Extras.KeySet())
                     {
@@ -126,12 +126,14 @@ namespace Norritor.PPM.Mobile.Android.Activities
                     Task deeplinkTask = new Task(() =>
 
                     {
+                        try
+                        {
                         Shared.Models.Video videoOnDemand = VideosService.Instance.GetOnDemandVideo(int.Parse(videoId));
                         RunOnUiThread(() =>
 
                         {
-                            // A null video from the service throws here and is swallowed, leaving
-                            // the progress visible.
+                            // A null video from the service throws here; it is caught and the
+                            // progress hidden.
                             try
                             {
                                 mWebview.LoadUrl(videoOnDemand.URL);
@@ -143,9 +145,14 @@ namespace Norritor.PPM.Mobile.Android.Activities
                             }
                             catch (Exception)
                             {
-
+                                HideProgress();
                             }
                         });
+                        }
+                        catch (Exception)
+                        {
+                            RunOnUiThread(HideProgress);
+                        }
                     });
 
                     deeplinkTask.Start();
