@@ -61,13 +61,14 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                 {
                     holder.CancelImageItem.Visibility = ViewStates.Visible;
                     // Paths are sorted by substring: anything containing "http" goes to Glide as a
-                    // URL, anything containing "storage" is treated as a local file, and
+                    // URL, anything containing "storage" that is not a content URI is treated as a
+                    // local file, and
                     // everything else is parsed as a URI.
                     if (AddImagePathList[position].Contains("http"))
                     {
                         Glide.With(context).Load(AddImagePathList[position]).FitCenter().Into(holder.ImageItemView); // download image
                     }
-                    else if (AddImagePathList[position].Contains("storage"))
+                    else if (AddImagePathList[position].Contains("storage") && !AddImagePathList[position].StartsWith("content://", StringComparison.OrdinalIgnoreCase))
                     {
                         global::Android.Net.Uri uri = global::Android.Net.Uri.FromFile(new File((string)AddImagePathList[position]));
                         Glide.With(context).Load(uri).FitCenter().Into(holder.ImageItemView);
