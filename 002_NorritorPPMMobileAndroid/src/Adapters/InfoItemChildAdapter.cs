@@ -93,6 +93,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                     viewHolder = new SpecialLabelViewHolder(itemView, OnClick);
                     break;
                 case 5:
+                case -1 when itemType == InfoItemChildAdapter.ViewAdditionalDocuments:
                     itemView = layoutInflater.Inflate(Resource.Layout.SpecialLabelExpandableListChildItem, parent, false);
                     viewHolder = new SpecialLabelViewHolder(itemView, OnClick);
                     break;
@@ -103,8 +104,8 @@ namespace Norritor.PPM.Mobile.Android.Adapters
         }
 
         /// <summary>
-        /// Returns the display text for a row with newlines stripped. A null entry leaves child
-        /// null, and Replace then throws. Any group other than 0, 1 or 2 returns an empty string.
+        /// Returns the display text for a row with newlines stripped. A null entry gives an empty
+        /// string. Any group other than 0, 1 or 2 returns an empty string.
         /// </summary>
         public Object GetChild(int groupPosition, int childPosition)
         {
@@ -131,7 +132,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                 child = secureChoiceDetailsList[childPosition]?.Value;
             }
 
-            return child.Replace("\n", string.Empty);
+            return (child ?? string.Empty).Replace("\n", string.Empty);
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder viewHolder, int position)
@@ -181,12 +182,15 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                         holder.documentTitleTextView.Text = ProductSpecialLabels[position].Header;
 
                         // Renewal is shown only when the date renders as non-empty text and the NA
-                        // special-label feature is off. Nothing resets the view to Gone, so a
-                        // recycled holder can keep a renewal line shown for an earlier row.
+                        // special-label feature is off, and is set to Gone otherwise.
                         if (!string.IsNullOrEmpty(ProductSpecialLabels[position].RenewalDate.ToString()) && !FeatureService.Instance.IsSpecialLabelsForNA())
                         {
                             holder.renewelTextView.Text = TranslationService.Instance.GetByKey("labels.renewal") + ProductService.Instance.GetFormattedDateString(ProductSpecialLabels[position].RenewalDate);
                             holder.renewelTextView.Visibility = ViewStates.Visible;
+                        }
+                        else
+                        {
+                            holder.renewelTextView.Visibility = ViewStates.Gone;
                         }
 
                         break;
@@ -209,6 +213,11 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                         break;
                 }
 
+            }
+            else if (itemType == InfoItemChildAdapter.ViewAdditionalDocuments)
+            {
+                SpecialLabelViewHolder additionalDocumentHolder = viewHolder as SpecialLabelViewHolder;
+                additionalDocumentHolder.documentTitleTextView.Text = AdditionalDocuments[position].DocumentName;
             }
             else
             {
@@ -254,8 +263,8 @@ namespace Norritor.PPM.Mobile.Android.Adapters
         }
 
         /// <summary>
-        /// States and markets count a null list as not empty, because ?.Count == 0 is false for
-        /// null. Pests have no null check. Groups without a case count as empty.
+        /// States and markets count a null list as empty. Pests have no null check. Groups without
+        /// a case count as empty.
         /// </summary>
         private bool IsListEmpty(int groupPosition)
         {
@@ -264,9 +273,9 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                 case 2:
                     return LabelPestsList.Count == 0;
                 case 1:
-                    return ApprovedMarketsList?.Count == 0;
+                    return (ApprovedMarketsList?.Count ?? 0) == 0;
                 case 0:
-                    return ApprovedStatesList?.Count == 0;
+                    return (ApprovedStatesList?.Count ?? 0) == 0;
                 default:
                     return true;
             }
@@ -278,8 +287,8 @@ namespace Norritor.PPM.Mobile.Android.Adapters
             {
 
                 // Groups 0 to 2 always report at least 1 row, so an empty-state message can be
-                // shown. Special labels report their exact count, which may be 0. Group 5 and
-                // other unknown groups fall to the default and count approved states.
+                // shown. Special labels report their exact count, which may be 0. Group 5 counts
+                // additional documents. Other unknown groups fall to the default and count approved states.
                 if (itemType != InfoItemChildAdapter.ViewBulletText && groupPosition != -1)
                 {
                     switch (groupPosition)
@@ -293,6 +302,8 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                             return count > 0 ? count : 1;
                         case 3:
                             return  ProductSpecialLabels.Count;
+                        case 5:
+                            return AdditionalDocuments.Count;
                         default:
                             return ApprovedStatesList?.Count > 0 ? ApprovedStatesList.Count : 1;
                     }
