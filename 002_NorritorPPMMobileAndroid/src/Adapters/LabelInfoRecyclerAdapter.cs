@@ -212,13 +212,17 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                 case 2:
                   
                     // A row with no URL is collapsed to height 0 instead of being removed, so
-                    // positions and ItemCount stay fixed. A recycled holder never gets its height
-                    // back, so this relies on each button position keeping its own holder.
+                    // positions and ItemCount stay fixed. Each such row gets its height back when a
+                    // recycled holder is bound to a URL.
                     if (string.IsNullOrEmpty(productLabel.CurrentEPAApprovedOnlineUrl))
                     {
                         ViewGroup.LayoutParams parms = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                         parms.Height = 0;
                         viewHolder.ParentLayout.LayoutParameters = parms;
+                    }
+                    else
+                    {
+                        viewHolder.ParentLayout.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                     }
 
                     text = TranslationService.Instance.GetByKey("labels.currentEPAApprovedLabel");
@@ -230,6 +234,10 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                         parms.Height = 0;
                         viewHolder.ParentLayout.LayoutParameters = parms;
                     }
+                    else
+                    {
+                        viewHolder.ParentLayout.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+                    }
                     text = TranslationService.Instance.GetByKey("labels.safetyDataSheet");
                     break;
                 case 4:
@@ -238,6 +246,10 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                         ViewGroup.LayoutParams parms = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                         parms.Height = 0;
                         viewHolder.ParentLayout.LayoutParameters = parms;
+                    }
+                    else
+                    {
+                        viewHolder.ParentLayout.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                     }
 
                     text = TranslationService.Instance.GetByKey("labels.previousEPSApprovedLabel");
