@@ -182,7 +182,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
         private List<ProductLabelPest> labelPestsList;
         private List<ProductSpecialLabel> productSpecialLabels ;
         private Dictionary<string, List<StringArrayItem>> outDoorProtocolDistionary;
-        static InfoItemChildAdapter infoAdapter;
+        InfoItemChildAdapter infoAdapter;
         List<State> states = new List<State>();
         private List<ProductAdditionalDocuments> additionalDocuments = new List<ProductAdditionalDocuments>();
 
@@ -360,7 +360,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
             {
                 if (infoItemAdapter.ItemType == InfoItemAdapter.TypeProduct)
                 {
-                    InfoItemAdapter.infoAdapter = new InfoItemChildAdapter()
+                    infoItemAdapter.infoAdapter = new InfoItemChildAdapter()
                     {
                         ApprovedMarketsList = infoItemAdapter.ApprovedMarketsList,
                         ApprovedStatesList = infoItemAdapter.ApprovedStatesList,
@@ -371,14 +371,14 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                                 infoItemAdapter.productSpecialLabels,
                         AdditionalDocuments  = infoItemAdapter.AdditionalDocuments
                     };
-                    infoAdapter.GroupPosition = AdapterPosition;
-                    infoAdapter.ItemClick -= infoItemAdapter.ItemClick;
-                    infoAdapter.ItemClick += infoItemAdapter.ItemClick;
+                    infoItemAdapter.infoAdapter.GroupPosition = AdapterPosition;
+                    infoItemAdapter.infoAdapter.ItemClick -= infoItemAdapter.ItemClick;
+                    infoItemAdapter.infoAdapter.ItemClick += infoItemAdapter.ItemClick;
                 }
                 else
                 {
                     var key = infoItemAdapter.outDoorProtocolDistionary.Keys.ElementAt(AdapterPosition);
-                    InfoItemAdapter.infoAdapter = new InfoItemChildAdapter()
+                    infoItemAdapter.infoAdapter = new InfoItemChildAdapter()
                     {
                         ViewType = 4,
                         SecureChoiceDetailsList = infoItemAdapter.outDoorProtocolDistionary.GetValueOrDefault(key)
@@ -388,7 +388,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                 var linearLayoutManager =
                     new global::AndroidX.RecyclerView.Widget.LinearLayoutManager(context);
                 ProductDetailRecyclerView.SetLayoutManager(linearLayoutManager);
-                ProductDetailRecyclerView.SetAdapter(InfoItemAdapter.infoAdapter);
+                ProductDetailRecyclerView.SetAdapter(infoItemAdapter.infoAdapter);
                 ProductDetailRecyclerView.Post(() => { ProductDetailRecyclerView.SmoothScrollToPosition(0); });
             }
           
