@@ -62,11 +62,11 @@ namespace Norritor.PPM.Mobile.Android.Adapters
             notifHolder.notifTv.MovementMethod = LinkMovementMethod.Instance;
             if (IsTodayNotif)
             {
-                notifHolder.notifTv.SetTextColor(new Color(ContextCompat.GetColor(notifHolder.notifTv.Context, Resource.Color.zxing_transparent)));
+                notifHolder.notifTv.SetTextColor(new Color(ContextCompat.GetColor(notifHolder.notifTv.Context, Resource.Color.dark_2)));
                 // The today branch only changes visibility, while the other branch only sets a
                 // background. A recycled row can keep whichever of these was set last.
                 notifHolder.horizontalView.Visibility = ViewStates.Visible;
-                notifHolder.notifDateTv.SetTextColor(new Color(ContextCompat.GetColor(notifHolder.notifTv.Context, Resource.Color.zxing_transparent)));
+                notifHolder.notifDateTv.SetTextColor(new Color(ContextCompat.GetColor(notifHolder.notifTv.Context, Resource.Color.dark_2)));
             }
             else
             {
