@@ -65,14 +65,19 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                     {
                         pestSecureChoicesViewHolder.PestNameTextView.Text = SecureChoices[0].SecureChoiceName;
                         // The image name is looked up by reflection as a drawable field name; a
-                        // name with no matching field makes GetField return null and this line
-                        // throw.
-                        int imageResourceIDInfo = (int)(typeof(Resource.Drawable).GetField(SecureChoices[0].SecureChoiceImage).GetValue(null));
-                        pestSecureChoicesViewHolder.PestImageView.SetImageDrawable(AndroidX.Core.Content.ContextCompat.GetDrawable(contextInfo, imageResourceIDInfo));
+                        // name with no matching field makes GetField return null, and no image is
+                        // set.
+                        var imageField = typeof(Resource.Drawable).GetField(SecureChoices[0].SecureChoiceImage);
+                        if (imageField != null)
+                        {
+                            int imageResourceIDInfo = (int)(imageField.GetValue(null));
+                            pestSecureChoicesViewHolder.PestImageView.SetImageDrawable(AndroidX.Core.Content.ContextCompat.GetDrawable(contextInfo, imageResourceIDInfo));
+                        }
                     }
 
-                    // Intro views are appended on every bind without removing old ones, so a
-                    // rebound header holds the intro text more than once.
+                    // Old intro views are removed before the current ones are appended on every
+                    // bind.
+                    pestSecureChoicesViewHolder.IntroductionTextView.RemoveAllViews();
                     foreach (var introItem in introductionList)
                     {
                         var view = global::Android.Views.LayoutInflater.From(contextInfo).Inflate(Resource.Layout.adapter_info_recycler_description_item, null);
