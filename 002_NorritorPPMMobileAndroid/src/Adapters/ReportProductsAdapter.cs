@@ -43,12 +43,11 @@ namespace Norritor.PPM.Mobile.Android.Adapters
         }
 
         /// <summary>
-        /// CheckStatus reads the view's pressed state at the time of the click. Every row is
+        /// CheckStatus carries the edit icon's pressed state at the time of the click. Every row is
         /// rebound after listeners have run.
         /// </summary>
         void OnClick(ProductClickEventArgs args) 
         {
-            args.CheckStatus = args.View.Pressed;
             ItemClick?.Invoke(this, args);
             NotifyDataSetChanged();
         }
@@ -80,7 +79,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
 
             // Clicks come only from the edit icon, not the whole row, and the event carries the
             // name TextView as its View.
-            EditIcon.Click += (sender, e) => clickListener(new ProductClickEventArgs { View = FilterTextView, Position = AdapterPosition});
+            EditIcon.Click += (sender, e) => clickListener(new ProductClickEventArgs { View = FilterTextView, Position = AdapterPosition, CheckStatus = EditIcon.Pressed});
             
         }
 
