@@ -96,11 +96,14 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                 }
                 else
                 {
-                    // The address view and both action buttons are not touched on this path, so
-                    // whatever a recycled holder last showed stays visible.
+                    // The address view and both action buttons are hidden on this path, so a
+                    // recycled holder shows only the message.
                     vh.nameTextView.Text = TranslationService.Instance.GetByKey("support.teritoryManagerNotFound");
                     vh.mailTextView.Visibility = ViewStates.Gone;
                     vh.phoneTextView.Visibility = ViewStates.Gone;
+                    vh.addressTextView.Visibility = ViewStates.Gone;
+                    vh.phoneButon.Visibility = ViewStates.Gone;
+                    vh.emailButon.Visibility = ViewStates.Gone;
                 }
             }
             else
