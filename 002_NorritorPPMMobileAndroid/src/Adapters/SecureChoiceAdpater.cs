@@ -35,10 +35,18 @@ namespace Norritor.PPM.Mobile.Android.Adapters
             var item = SecureChoiceDetails[position];
             SecureChoiceAdapterViewHolder vh = holder as SecureChoiceAdapterViewHolder;
             // Reflection over Resource.Drawable: the first word of the name must match a drawable
-            // field exactly, or GetField returns null and GetValue throws. For example "Termite
+            // field exactly, or GetField returns null and no icon is shown. For example "Termite
             // Cover" looks up the field "Termite".
-            int resImg = (int) typeof(Resource.Drawable).GetField(getImageName(item.Name)).GetValue(null);
-            vh.SecureChoiceImageView.SetImageResource(resImg);
+            var imageField = typeof(Resource.Drawable).GetField(getImageName(item.Name));
+            if (imageField != null)
+            {
+                int resImg = (int) imageField.GetValue(null);
+                vh.SecureChoiceImageView.SetImageResource(resImg);
+            }
+            else
+            {
+                vh.SecureChoiceImageView.SetImageDrawable(null);
+            }
             vh.SecureChoiceText.Text = item.Name;
 
         }
