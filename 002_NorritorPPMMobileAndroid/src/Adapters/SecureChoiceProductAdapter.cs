@@ -60,8 +60,9 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                     var imageUri = global::Android.Net.Uri.FromFile(new Java.IO.File(Assurance.Image));
 
                     Glide.With(context).Load(imageUri).FitCenter().Into(pestProductsViewHolder.PestImageView);
-                    // Rows are added to the bound holder's container without clearing it first, so
-                    // a recycled header holder would collect the introduction lines again.
+                    // The bound holder's container is cleared first, so a recycled header holder
+                    // shows the introduction lines only once.
+                    pestProductsViewHolder.IntroductionTextView.RemoveAllViews();
                     foreach (StringArrayItem item in introductionList)
                     {
                         // Inflated with a null parent, so layout params from the item's root
