@@ -58,15 +58,20 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                 holder.SelectCountryTextView.SetTextColor(Color.ParseColor("#FFFFFF"));
             }
 
-            // A new handler is added on every bind and none are removed, so one tap runs several
-            // copies, each capturing its own bind-time position.
-            holder.CardViewItem.Click += (s, e) =>
+            // The handler from the previous bind is removed before a new one is added, so one tap
+            // runs a single copy capturing the current bind-time position.
+            if (holder.BindClickHandler != null)
+            {
+                holder.CardViewItem.Click -= holder.BindClickHandler;
+            }
+            holder.BindClickHandler = (s, e) =>
             {
                 mSelectedPosition = position;
                 // This only redraws the rows; because the highlight reads mSelectedCountryId, a
                 // click alone does not change which row is highlighted.
                 NotifyDataSetChanged();
             };
+            holder.CardViewItem.Click += holder.BindClickHandler;
 
             // Without a flag URL no load is made, so a recycled view may keep an earlier flag.
             if (!string.IsNullOrEmpty(CountriesList[position].FlagImage))
@@ -102,6 +107,8 @@ namespace Norritor.PPM.Mobile.Android.Adapters
         public TextView SelectCountryTextView { get; set; }
 
         public CardView CardViewItem { get; set; }
+
+        public EventHandler BindClickHandler;
 
         public SelectCountryViewHolder(View itemView, Action<CountryClickEventArgs> clickListener) : base(itemView)
         {
