@@ -43,13 +43,15 @@ namespace Norritor.PPM.Mobile.Android.Adapters
 
 
             /// <summary>
-            /// SnapToStart aligns the target's top with the list's top; this only matters if the
-            /// scroller actually uses this member.
+            /// SnapToStart aligns the target's top with the list's top; VerticalSnapPreference
+            /// hands it to the scroller.
             /// </summary>
             protected int getVerticalSnapPreference()
             {
                 return SnapToStart;
             }
+
+            protected override int VerticalSnapPreference => getVerticalSnapPreference();
 
 
         }

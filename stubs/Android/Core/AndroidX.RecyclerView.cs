@@ -244,5 +244,6 @@ namespace AndroidX.RecyclerView.Widget
         public const int SnapToAny = 0;
 
         public LinearSmoothScroller(Context context) { }
+        protected virtual int VerticalSnapPreference => SnapToAny;
     }
 }
