@@ -80,9 +80,6 @@ namespace Norritor.PPM.Mobile.Android.Adapters
             holder.EditButton.SetOnClickListener(new ClickListener(SupportRequestList[groupPosition], groupPosition));
             holder.DeleteButton.SetOnClickListener(new ClickListener(SupportRequestList[groupPosition], groupPosition));
             holder.SetData(SupportRequestList[groupPosition].Response);
-            // Calling NotifyDataSetChanged from inside GetChildView asks the list to redraw again
-            // each time a child is bound.
-            NotifyDataSetChanged();
 
             return convertView;
         }
