@@ -118,6 +118,7 @@ namespace Norritor.PPM.Mobile.Android.Fragments
             productsList = ProductService.Instance.GetAll(false);
 
             // With no products the spinner stays empty and no label fragment is ever added.
+            productsStringList.Clear();
             if (productsList.Count > 0)
             {
                 foreach (var product in productsList)
@@ -129,6 +130,7 @@ namespace Norritor.PPM.Mobile.Android.Fragments
             // One label fragment is created per view and reused for every selection; only its data
             // is swapped afterwards.
             mLabelInfoRecyclerFragment = new LabelInfoRecyclerFragment();
+            mIsFragmentLoaded = false;
             mLabelInfoRecyclerFragment.FromFindLabelScreen = true;
             mProductSpinner = view.FindViewById<Spinner>(Resource.Id.product_spinner);
             mProductAdapter = new ArrayAdapter<string>(this.Context, Resource.Layout.spinner_list_item, productsStringList);
@@ -237,7 +239,7 @@ namespace Norritor.PPM.Mobile.Android.Fragments
                         // Uses the activity's fragment manager, so the container id must exist in
                         // the activity's layout.
                         var transaction = Activity.SupportFragmentManager.BeginTransaction();
-                        transaction.Add(Resource.Id.fragment_label_content, mLabelInfoRecyclerFragment);
+                        transaction.Replace(Resource.Id.fragment_label_content, mLabelInfoRecyclerFragment);
                         transaction.Commit();
                     }
                     else
