@@ -144,9 +144,20 @@ namespace Norritor.PPM.Mobile.Android.Fragments
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
             // Elapsed fires on a thread-pool thread, so the fetch and the view updates are
-            // marshalled to the UI thread. Activity is null once the fragment is detached, so the
-            // timer has to be stopped before that.
-            Activity.RunOnUiThread(() => this.GetVideosFromServer());
+            // marshalled to the UI thread. Activity is null once the fragment is detached, so a
+            // tick arriving after that is skipped.
+            var activity = Activity;
+            if (activity == null)
+            {
+                return;
+            }
+            activity.RunOnUiThread(() =>
+            {
+                if (Activity != null)
+                {
+                    this.GetVideosFromServer();
+                }
+            });
         }
 
         public void OnListItemClick(object obj, VideosListAdapterClickEventArgs eventArgs)
