@@ -60,8 +60,12 @@ namespace Norritor.PPM.Mobile.Android.Fragments
             if (uniqueid != null)
             {
                 testsupport = SupportService.Instance.GetSupportRequestFormByUniqueId(uniqueid);
-                SetCustomExpandViews();
-                isEditSupport = true;
+                // An unknown id gives no request, and the form then opens empty.
+                if (testsupport != null)
+                {
+                    SetCustomExpandViews();
+                    isEditSupport = true;
+                }
             }
             return view;
         }
@@ -261,6 +265,7 @@ namespace Norritor.PPM.Mobile.Android.Fragments
             if (business.Markets.Count == 0)
             {
                 businessTypeMarketsLL.Visibility = ViewStates.Gone;
+                Markets.Clear();
             }
             else
             {
@@ -355,7 +360,7 @@ namespace Norritor.PPM.Mobile.Android.Fragments
                 ShowKeyBoard(phoneNumberEt);
             }
             requestError.Visibility = GetVisibilityStatus(TextUtils.IsEmpty(requestEt.Text), requestEt);
-            phoneNumberError.Visibility = GetVisibilityStatus(TextUtils.IsEmpty(phoneNumberEt.Text), phoneNumberEt);
+            phoneNumberError.Visibility = GetVisibilityStatus(TextUtils.IsEmpty(phoneNumberEt.Text) || !IsValidPhoneNumber(phoneNumberEt.Text), phoneNumberEt);
             emailError.Visibility = GetVisibilityStatus(TextUtils.IsEmpty(emailEt.Text), emailEt);
             lastNameError.Visibility = GetVisibilityStatus(TextUtils.IsEmpty(lastNameEt.Text), lastNameEt);
             firstNameError.Visibility = GetVisibilityStatus(TextUtils.IsEmpty(firstNameEt.Text), firstNameEt);
@@ -404,6 +409,7 @@ namespace Norritor.PPM.Mobile.Android.Fragments
                 if (testsupport != null)
                 {
                     SupportRequestForm.UniqueId = testsupport.UniqueId;
+                    testsupport = null;
                 }
                 var suppoData = JsonConvert.SerializeObject(SupportRequestForm);
 
