@@ -18,14 +18,14 @@ namespace Norritor.PPM.Mobile.Android.Utilities
         }
 
         /// <summary>
-        /// The attrs argument is not passed to the base, so XML attributes on this view are
-        /// ignored.
+        /// The attrs argument is passed to the base, so XML attributes on this view are
+        /// applied.
         /// </summary>
-        public CustomExpandableListView(Context context, IAttributeSet attrs) : base(context)
+        public CustomExpandableListView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
 
-        public CustomExpandableListView(Context context, IAttributeSet attrs, int defStyle) : base(context)
+        public CustomExpandableListView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
         {
         }
 
