@@ -29,8 +29,8 @@ namespace Norritor.PPM.Mobile.Android.Utilities
             try
             {
                 maxHeightDp = a.GetInteger(Resource.Styleable.MaxHeightLinearLayout_maxHeightDp, 0);
-                // ApplyDimension is called with Px units, so the value is not scaled by density:
-                // 200 stays 200 px on every screen.
+                // ApplyDimension is called with Dip units, so the value is scaled by density:
+                // 200 becomes 200 dp on every screen.
                 maxHeightPx = DpToPx(context, maxHeightDp);
             }
             finally
@@ -55,7 +55,7 @@ namespace Norritor.PPM.Mobile.Android.Utilities
         {
             DisplayMetrics metrics = context.Resources.DisplayMetrics;
             int px = (int)TypedValue.ApplyDimension(
-                ComplexUnitType.Px, dp, metrics);
+                ComplexUnitType.Dip, dp, metrics);
             return px;
         }
     }
