@@ -71,7 +71,7 @@ namespace Norritor.PPM.Tests
         }
 
         [Fact]
-        public void Start_on_version_2_runs_one_step_per_start_up_to_4()
+        public void Start_on_version_2_runs_every_step_up_to_4_in_one_start()
         {
             using (var platform = new SharedLibraryTestPlatform())
             {
@@ -89,18 +89,13 @@ namespace Norritor.PPM.Tests
 
                 AppSession.Instance.Initialize(platform);
 
-                Assert.Equal(3, Version(platform));
+                Assert.Equal(4, Version(platform));
                 Assert.True(HasColumn(user, "SupportRequestForm", "IsSaved"));
                 using (var db = new SQLiteConnection(user))
                 {
                     Assert.Equal(0, db.ExecuteScalar<int>("SELECT COUNT(*) FROM SupportRequestForm"));
                     Assert.Equal(0, db.ExecuteScalar<int>("SELECT COUNT(*) FROM TreatmentReport"));
                 }
-                Assert.False(HasColumn(main, "Distributor", "Phone"));
-
-                AppSession.Instance.Initialize(platform);
-
-                Assert.Equal(4, Version(platform));
                 Assert.True(HasColumn(main, "Distributor", "Phone"));
                 using (var db = new SQLiteConnection(main))
                 {

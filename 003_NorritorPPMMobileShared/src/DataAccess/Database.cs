@@ -240,9 +240,9 @@ namespace Norritor.PPM.Mobile.Shared.DataAccess
         }
 
         /// <summary>
-        /// Each start runs at most one step, because the branches are chained with else-if. A
-        /// device at version 2 therefore reaches 4 only after two more starts. Every step ends by
-        /// writing its new code to the version row.
+        /// Each start runs, in order, every step that the stored version still needs. A device at
+        /// version 2 therefore reaches 4 in one start. Every step ends by writing its new code to
+        /// the version row.
         /// </summary>
         public void UpdateDatabase(IPlatformSpecific options)
         {
@@ -253,9 +253,9 @@ namespace Norritor.PPM.Mobile.Shared.DataAccess
             // VersionModel then stays in place with code 0, which selects the first step.
             try
             {
-                // If the table exists but has no row, FirstOrDefault returns null, and the next
-                // line then throws.
-                _versionModel = _conn.Table<VersionModel>().Select(a => a).FirstOrDefault();
+                // If the table exists but has no row, FirstOrDefault returns null, and a fresh
+                // VersionModel with code 0 is used instead.
+                _versionModel = _conn.Table<VersionModel>().Select(a => a).FirstOrDefault() ?? new VersionModel();
             }
             catch (Exception e)
             {
@@ -298,6 +298,7 @@ namespace Norritor.PPM.Mobile.Shared.DataAccess
                     // such as for a column that already exists, the device still counts as version
                     // 2, and the rest of this step is skipped without notice.
                     _conVersion.Execute("INSERT INTO VersionModel (Id,VersionCode,CreatedOn) VALUES (1,2,DATETime()) ");
+                    _versionModel.VersionCode = 2;
                     _conVersion.Execute("ALTER TABLE AppUser ADD IsNotificationAllow  bit default true");
                     _conVersion.Execute("ALTER TABLE AppUser ADD LanguageId  integer null");
                     _conVersion.Execute("ALTER TABLE AppUser ADD EmailAddress string");
@@ -345,7 +346,7 @@ namespace Norritor.PPM.Mobile.Shared.DataAccess
                 {
                 }
             }
-            else if (_versionModel.VersionCode == 2)
+            if (_versionModel.VersionCode == 2)
             {
                 try
                 {
@@ -374,13 +375,14 @@ namespace Norritor.PPM.Mobile.Shared.DataAccess
                     // This runs only if every statement above succeeded. Otherwise the device
                     // stays at 2 and the whole step runs again on the next start.
                     conn.Execute("UPDATE VersionModel SET VersionCode = 3, CreatedOn = DATETime() WHERE Id = 1");
+                    _versionModel.VersionCode = 3;
                 }
                 catch (Exception ex)
                 {
 
                 }
             }
-            else if (_versionModel.VersionCode == 3)
+            if (_versionModel.VersionCode == 3)
             {
                 try
                 {
