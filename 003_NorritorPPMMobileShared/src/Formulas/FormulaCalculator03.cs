@@ -35,7 +35,7 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
             {
                 var firstInput = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 7);
                 var secondInput = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 11);
-                if (secondInput == null || secondInput.CurrentValue == null)
+                if (firstInput == null || firstInput.CurrentValue == null || secondInput == null || secondInput.CurrentValue == null)
                 {
                     return result;
                 }
