@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Norritor.PPM.Mobile.Shared.Models;
 using SQLite;
@@ -32,9 +33,9 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 result.ApplicationCalculationRates = database.Table<ApplicationCalculationRate>().ToList();
                 // Rates with a null LanguageId are kept only when the user's language is the
                 // country's own language; for any other language only rates tagged with that exact
-                // language are returned. currentCountryId.Value throws if there is no user
-                // preference or it has no country.
-                if (CountryService.Instance.GetById(currentCountryId.Value).LanguageId == currentLanguageId)
+                // language are returned, as they are when there is no user preference or it has no
+                // country.
+                if (currentCountryId.HasValue && CountryService.Instance.GetById(currentCountryId.Value).LanguageId == currentLanguageId)
                 {
                     result.ApplicationCalculationRates = result.ApplicationCalculationRates.Where(x => x.LanguageId == currentLanguageId || x.LanguageId == null).ToList();
                 }
@@ -145,9 +146,9 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 lastUpdateDateTime = connection.Table<CalculationField>().Any() ? connection.Table<CalculationField>().Max(x => x.ModifiedOn) : DateTime.MinValue;
             });
 
-            // The timestamp is sent as text like "05-Mar-2024 14:07:09". "MMM" follows the current
-            // culture, so month names can differ between devices.
-            var response = HttpClient.GetJson<DataResponseModel<int, List<CalculationField>>>("/Calculation/GetCalculationFieldUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            // The timestamp is sent as text like "05-Mar-2024 14:07:09". "MMM" uses the invariant
+            // culture, so month names are the same on every device.
+            var response = HttpClient.GetJson<DataResponseModel<int, List<CalculationField>>>("/Calculation/GetCalculationFieldUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", CultureInfo.InvariantCulture));
 
             // A null response changes nothing locally and returns false.
             if (response != null)
@@ -206,7 +207,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 lastUpdateDateTime = connection.Table<CalculationFormula>().Any() ? connection.Table<CalculationFormula>().Max(x => x.ModifiedOn) : DateTime.MinValue;
             });
 
-            var response = HttpClient.GetJson<DataResponseModel<int, List<CalculationFormula>>>("/Calculation/GetCalculationFormula?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            var response = HttpClient.GetJson<DataResponseModel<int, List<CalculationFormula>>>("/Calculation/GetCalculationFormula?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", CultureInfo.InvariantCulture));
 
             if (response != null)
             {
@@ -258,7 +259,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 lastUpdateDateTime = connection.Table<ApplicationCalculationRate>().Any() ? connection.Table<ApplicationCalculationRate>().Max(x => x.ModifiedOn) : DateTime.MinValue;
             });
 
-            var response = HttpClient.GetJson<DataResponseModel<int, List<ApplicationCalculationRate>>>("/Calculation/ApplicationCalculationRates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            var response = HttpClient.GetJson<DataResponseModel<int, List<ApplicationCalculationRate>>>("/Calculation/ApplicationCalculationRates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", CultureInfo.InvariantCulture));
 
             if (response != null)
             {                
