@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using Xamarin.Forms;
@@ -86,7 +87,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
         {
             // Fixed month-first pattern: 5 March 2024 gives "03/05/2024" whatever the device
             // culture.
-            return dateTime.ToString("MM/dd/yyyy");
+            return dateTime.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
         }
 
         protected string GetLocalPath(string directory, string fileName)
