@@ -101,7 +101,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
                                         // The language row that was already chosen is written back
                                         // in place of the server row, so its IsSelectedLanguage
                                         // flag is kept.
-                                        if (SelectedcountryLanguage.Id != language.Id)
+                                        if (SelectedcountryLanguage == null || SelectedcountryLanguage.Id != language.Id)
                                         {
                                             AddCountryLanguage(language);
                                         }
@@ -176,6 +176,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
             var country = new Country();
             CountryLangExecute((database) =>
             {
+                if (database.Table<Country>().Where(x => x.Id == countryId).FirstOrDefault() == null)
+                    return;
                 country = database.Table<Country>().Where(x => x.IsSelected == true).FirstOrDefault();
 
                 // Clears the previous selection first, so at most one country has IsSelected set.
@@ -284,8 +286,15 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     {
                         foreach (var i in data.Result)
                         {
-                            // Each country from the server replaces the row with the same id.
+                            // Each country from the server replaces the row with the same id,
+                            // keeping the local IsSelected and IsLanguageShow flags.
                             // CountryLanguage rows are not touched here.
+                            var local = GetById(i.Id);
+                            if (local != null)
+                            {
+                                i.IsSelected = local.IsSelected;
+                                i.IsLanguageShow = local.IsLanguageShow;
+                            }
                             DeleteCountry(i.Id);
                             AddCountry(i);
                         }
@@ -425,8 +434,11 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     else
                     {
                         countryLanguage = database.Table<CountryLanguage>().Where(x => x.CountryId == country.Id).FirstOrDefault();
-                        countryLanguage.IsSelectedLanguage = true;
-                        AddCountryLanguage(countryLanguage);
+                        if (countryLanguage != null)
+                        {
+                            countryLanguage.IsSelectedLanguage = true;
+                            AddCountryLanguage(countryLanguage);
+                        }
                     }
                 }
                 if (countryLanguage != null)
@@ -511,7 +523,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             if (user != null)
             {
                 UserLoginResponse result = HttpClient.GetJson<UserLoginResponse>("/Account/GetAppUserById?appUserId=" + user.Id);
-                if (result.IsSuccess)
+                if (result != null && result.IsSuccess)
                 {
                     // A missing IsNotificationAllow value from the server defaults to true.
                     AppUser newUser = new AppUser() { Id = result.AppUserId, FirstName = result.FirstName, LastName = result.LastName, CountryId = result.CountryId, CountryCode = result.CountryCode, AccessToken = result.AccessToken, CountryName = result.CountryName, IsNotificationAllow = result.IsNotificationAllow ?? true, LanguageId = result.LanguageId, EmailAddress = result.EmailAddress, IsPrivacyPolicyExists = result.IsPrivacyPolicyExists };
