@@ -72,11 +72,12 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 // Update local path of photos and documents
                 this.UpdateDocumentLocalPaths();
 
-                // Marks everything as downloaded without setting the individual section flags.
-                // DownloadData relies on those flags, but the background loop only checks
-                // IsAllDataDownloaded.
+                // Marks everything as downloaded, images included, without setting the other
+                // section flags. DownloadData relies on those flags, but the background loop only
+                // checks IsAllDataDownloaded and IsZipDownloaded.
                 var downLoadStatus = this.GetDownloadStatus();
                 downLoadStatus.IsAllDataDownloaded = true;
+                downLoadStatus.IsZipDownloaded = true;
                 downLoadStatus.LastUpdateCheckTime = DateTime.UtcNow;
                 this.SaveDownloadStatus(downLoadStatus);
                 // User data is fetched on every successful call and has no status flag.
@@ -379,14 +380,14 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     // The callback runs as soon as the HTTP download returns, before extraction,
                     // so the bar moves 5 at download and another 5 after extraction. It runs even
                     // when the download did not succeed.
-                    await this.DownLoadImages(() =>
+                    var isZipExtracted = await this.DownLoadImages(() =>
                     {
                         AppSession.Instance.Platform.LogInfo("Zip file downloaded from server.");
                         downloadProgress.OnDownloadProgressChange(percentage = percentage + 5);
                     });
                     AppSession.Instance.Platform.LogInfo("Zip file extracted locally.");
                     downloadProgress.OnDownloadProgressChange(percentage = percentage + 5);
-                    downLoadStatus.IsZipDownloaded = true;
+                    downLoadStatus.IsZipDownloaded = isZipExtracted;
                     this.SaveDownloadStatus(downLoadStatus);
                 }
                 else
@@ -533,13 +534,14 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 downloadStatus.LastUpdateCheckTime = DateTime.UtcNow;
                 this.SaveDownloadStatus(downloadStatus);
 
-                // Only these six results trigger an image refresh. Translation, video and
-                // calculation updates never do.
-                if (isProductsUpdated || isSecureChoicesUpdated || isMasterDataUpdated || isPestPartnersUpdated || isTreatmentsUpdated || issupportrequestupdted)
+                // Only these six results, or images not yet extracted, trigger an image refresh.
+                // Translation, video and calculation updates never do.
+                if (!downloadStatus.IsZipDownloaded || isProductsUpdated || isSecureChoicesUpdated || isMasterDataUpdated || isPestPartnersUpdated || isTreatmentsUpdated || issupportrequestupdted)
                 {
                     // Blocks the background thread until the images are downloaded and extracted,
                     // so two passes never extract at the same time.
-                    this.DownLoadImages().Wait();
+                    downloadStatus.IsZipDownloaded = this.DownLoadImages().Result;
+                    this.SaveDownloadStatus(downloadStatus);
                 }
             }
             catch (Exception)
@@ -552,7 +554,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
         /// Downloads Images.zip into OfflineFiles, extracts it there and then deletes the archive.
         /// The optional action lets the caller report progress between download and extraction.
         /// </summary>
-        private async Task DownLoadImages(Action action = null)
+        private async Task<bool> DownLoadImages(Action action = null)
         {
             var localFilePath = string.Empty;
             var documentsFolderName = System.IO.Path.Combine(AppSession.Instance.Platform.PersonalFolder, "OfflineFiles");
@@ -565,15 +567,16 @@ namespace Norritor.PPM.Mobile.Shared.Service
             }
             else
             {
-                // Returns without extracting when the response is null or not OK. No exception is
-                // raised, so callers cannot tell that nothing was extracted.
-                return;
+                // Returns false without extracting when the response is null or not OK, so callers
+                // can tell that nothing was extracted.
+                return false;
             }
 
             AppSession.Instance.Platform.ExtractZipFile(localFilePath, null, documentsFolderName);
 
             // Delete zip file
             AppSession.Instance.Platform.DeleteFile(localFilePath);
+            return true;
         }
 
         /// <summary>
