@@ -77,10 +77,9 @@ namespace Norritor.PPM.Mobile.Shared.Service
             // language, and when it differs only rows in the preferred language are kept.
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
             var user = CountryService.Instance.GetUserPreference()?.CountryId;
-            if (user == 1)
+            if (user == null || user == 1)
                 return territoryScheduleConfigs;
-            // The cast needs a non-null country: a missing user preference gets past the country 1
-            // check and makes this cast throw.
+            // The cast needs a non-null country; a missing user preference returns above unfiltered.
             var userLanguage = CountryService.Instance.GetById((int)user).LanguageId;
             // Territory managers mark "any language" with -1 rather than null, so a manager row
             // with a null language is never returned outside country 1.
@@ -184,7 +183,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
             var user = CountryService.Instance.GetUserPreference()?.CountryId;
-            if (user == 1)
+            if (user == null || user == 1)
                 return AccountTypeSources;
             var userLanguage = CountryService.Instance.GetById((int)user).LanguageId;
             if (userLanguage == currentLanguageId)
@@ -201,9 +200,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
         /// <param name="accountTypes">Account types.</param>
         public void AddAllAccountTypes(List<AccountType> accountTypes)
         {
-            // This deletes only rows whose id is -1, so account types not in the incoming list
-            // stay stored, and incoming rows replace stored rows with the same key.
-            DeleteAccountType(-1);
+            // This deletes every stored account type, so the stored set is exactly the incoming list.
+            Execute((database) => database.Table<AccountType>().Delete(x => true));
             if (accountTypes != null && accountTypes.Any())
             {
                 foreach (var item in accountTypes)
@@ -251,7 +249,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             });
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
             var user = CountryService.Instance.GetUserPreference()?.CountryId;
-            if (user == 1)
+            if (user == null || user == 1)
                 return tankSizes;
             var userLanguage = CountryService.Instance.GetById((int)user).LanguageId;
             if (userLanguage == currentLanguageId)
@@ -322,7 +320,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             });
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
             var user = CountryService.Instance.GetUserPreference()?.CountryId;
-            if (user == 1)
+            if (user == null || user == 1)
                 return venues;
             var userLanguage = CountryService.Instance.GetById((int)user).LanguageId;
             if (userLanguage == currentLanguageId)
@@ -338,9 +336,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
         /// <param name="venues">Venues.</param>
         public void AddVenues(List<Venue> venues)
         {
-            // Like the account types, this deletes only the venue with id -1, not the whole table;
-            // other stored venues are kept across syncs.
-            DeleteVenue(-1);
+            // Like the account types, this deletes the whole table, so the stored venues are exactly the incoming list.
+            Execute((database) => database.Table<Venue>().Delete(x => true));
             if (venues != null && venues.Any())
             {
                 foreach (var item in venues)
@@ -419,7 +416,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
             var user = CountryService.Instance.GetUserPreference()?.CountryId;
             // For country 1 the first row in table order is returned, whatever its language.
-            if (user == 1)
+            if (user == null || user == 1)
                 return supportContact = supportContactList.FirstOrDefault();
             var userLanguage = CountryService.Instance.GetById((int)user).LanguageId;
             if (userLanguage == currentLanguageId)
@@ -473,7 +470,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             });
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
             var user = CountryService.Instance.GetUserPreference()?.CountryId;
-            if (user == 1)
+            if (user == null || user == 1)
                 return IndicationTypes;
             var userLanguage = CountryService.Instance.GetById((int)user).LanguageId;
             // Same filter as the other lists, returned directly instead of stored in the local
