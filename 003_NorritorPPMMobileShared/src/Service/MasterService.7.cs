@@ -54,7 +54,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
         }
         /// <summary>
         /// A positive id removes one manager, and otherwise all managers are removed; the state
-        /// rows are then deleted by the same id value.
+        /// rows are then deleted by the same rule.
         /// </summary>
         public void DeleteTerritoryManagers(int territoryManagerId = 0)
         {
@@ -64,7 +64,10 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     database.Table<TerritoryManager>().Delete(x => x.Id == territoryManagerId);
                 else
                     database.Table<TerritoryManager>().Delete(x => true);
-                database.Table<TerritoryManagerState>().Delete(x => x.TerritoryManagerId == territoryManagerId);
+                if (territoryManagerId > 0)
+                    database.Table<TerritoryManagerState>().Delete(x => x.TerritoryManagerId == territoryManagerId);
+                else
+                    database.Table<TerritoryManagerState>().Delete(x => true);
             });
         }
         public void DeleteTankSizes(int tankSizeId = 0)
