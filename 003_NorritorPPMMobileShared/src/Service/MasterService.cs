@@ -110,8 +110,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
             // the result follows whatever preference is saved when this runs.
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
             int? _countryID = CountryService.Instance.GetUserPreference()?.CountryId;
-            // Country 1 gets every stored method with no language filter.
-            if (_countryID == 1)
+            // Country 1, or no stored preference, gets every stored method with no language filter.
+            if (_countryID == null || _countryID == 1)
                 return applicationMetdhods;
             else
             {
@@ -314,7 +314,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             // GetApplicationMethods.
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
             int? _countryID = CountryService.Instance.GetUserPreference()?.CountryId;
-            if (_countryID == 1)
+            if (_countryID == null || _countryID == 1)
                 return result;
             else
             {
@@ -396,7 +396,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             // GetApplicationMethods.
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
             int? _countryID = CountryService.Instance.GetUserPreference()?.CountryId;
-            if (_countryID == 1)
+            if (_countryID == null || _countryID == 1)
                 return result;
             else
             {
