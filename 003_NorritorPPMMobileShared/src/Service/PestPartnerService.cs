@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Norritor.PPM.Mobile.Shared.Models;
 
@@ -26,6 +27,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
             PestPartner result = null;
             var currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
             var countryId = CountryService.Instance.GetUserPreference()?.CountryId;
+            if (countryId == null)
+                return null;
             var defaultLanguageId = CountryService.Instance.GetById(countryId.Value).LanguageId;
             Execute((connection) =>
             {
@@ -352,8 +355,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 lastUpdateDateTime = connection.Table<PestPartner>().Any() ? connection.Table<PestPartner>().Max(x => x.ModifiedOn) : DateTime.MinValue;
             });
             // The timestamp is sent as day, abbreviated month name, year and 24-hour time. The
-            // month name follows the current culture's formatting.
-            var response = HttpClient.GetJson<DataResponseModel<int, List<PestPartner>>>("/PestPartner/GetUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            // month name follows the invariant culture's formatting.
+            var response = HttpClient.GetJson<DataResponseModel<int, List<PestPartner>>>("/PestPartner/GetUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", CultureInfo.InvariantCulture));
             if (response != null)
             {
                 // An empty active set from the service means no programme is enabled any more, so
