@@ -5,6 +5,7 @@ using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;
 using SQLite;
 using System.Threading.Tasks;
+using System.Globalization;
 
 namespace Norritor.PPM.Mobile.Shared.Service
 {
@@ -312,7 +313,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             {
                 return result;
             }
-            else if (CountryService.Instance.GetById(countryId.Value).LanguageId == currentLanguageId)
+            else if (countryId.HasValue && CountryService.Instance.GetById(countryId.Value).LanguageId == currentLanguageId)
             {
                 // Products with no language are shown only when the user's language matches the
                 // country's own language. For example, if the country language is 2 and the user
@@ -605,9 +606,9 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 lastUpdateDateTime = connection.Table<Product>().Any() ? connection.Table<Product>().Max(x => x.ModifiedOn) : DateTime.MinValue;
 
             });
-            // The date is formatted with the current culture's month names, so the server must
-            // parse the same abbreviations.
-            var result = this.HttpClient.GetJson<DataResponseModel<int, List<Product>>>("/Product/GetUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            // The date is formatted with invariant culture month names, so the server gets the
+            // same abbreviations on every device.
+            var result = this.HttpClient.GetJson<DataResponseModel<int, List<Product>>>("/Product/GetUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", CultureInfo.InvariantCulture));
             if (result != null)
             {
                 List<int> curentProductIds = new List<int>();
