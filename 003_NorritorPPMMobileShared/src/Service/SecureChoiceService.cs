@@ -70,7 +70,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
                             // The product image is copied from the Product table at insert time,
                             // so products must already be stored locally. Later changes to a
                             // product do not reach this row until the programme is stored again.
-                            assuranceProduct.ProductImage = database.Table<Product>().Where(i => i.Id == assuranceProduct.ProductId).ToList().FirstOrDefault().Image;
+                            assuranceProduct.ProductImage = database.Table<Product>().Where(i => i.Id == assuranceProduct.ProductId).ToList().FirstOrDefault()?.Image;
                             database.Insert(assuranceProduct);
                         }
 
@@ -100,8 +100,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
                             // Pest name and image are copied from the Pest table, so pests must
                             // already be stored locally. Two separate queries fetch the same pest
                             // row.
-                            assurancePest.PestName = database.Table<Pest>().Where(i => i.Id == assurancePest.PestId).ToList().FirstOrDefault().Name;
-                            assurancePest.PestImage = database.Table<Pest>().Where(i => i.Id == assurancePest.PestId).ToList().FirstOrDefault().Image;
+                            assurancePest.PestName = database.Table<Pest>().Where(i => i.Id == assurancePest.PestId).ToList().FirstOrDefault()?.Name;
+                            assurancePest.PestImage = database.Table<Pest>().Where(i => i.Id == assurancePest.PestId).ToList().FirstOrDefault()?.Image;
                             database.InsertOrReplace(assurancePest);
                         }
                         foreach (var introItem in assurance.IntroductionItems)
@@ -141,7 +141,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
                     foreach (var assuranceProduct in assurance.Products)
                     {
-                        assuranceProduct.ProductImage = database.Table<Product>().Where(i => i.Id == assuranceProduct.ProductId).ToList().FirstOrDefault().Image;
+                        assuranceProduct.ProductImage = database.Table<Product>().Where(i => i.Id == assuranceProduct.ProductId).ToList().FirstOrDefault()?.Image;
                         database.Insert(assuranceProduct);
                     }
 
@@ -162,8 +162,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     }
                     foreach (var assurancePest in assurance.Pests)
                     {
-                        assurancePest.PestName = database.Table<Pest>().Where(i => i.Id == assurancePest.PestId).ToList().FirstOrDefault().Name;
-                        assurancePest.PestImage = database.Table<Pest>().Where(i => i.Id == assurancePest.PestId).ToList().FirstOrDefault().Image;
+                        assurancePest.PestName = database.Table<Pest>().Where(i => i.Id == assurancePest.PestId).ToList().FirstOrDefault()?.Name;
+                        assurancePest.PestImage = database.Table<Pest>().Where(i => i.Id == assurancePest.PestId).ToList().FirstOrDefault()?.Image;
                         database.InsertOrReplace(assurancePest);
                     }
                     foreach (var introItem in assurance.IntroductionItems)
@@ -231,10 +231,11 @@ namespace Norritor.PPM.Mobile.Shared.Service
             SecureChoice result = new SecureChoice();
             Execute((SQLiteConnection database) =>
             {
-                // Both preference reads must succeed. A missing country id makes .Value throw.
+                // A missing country id leaves countryLanguageId null, so only an exact language
+                // match is returned.
                 int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
                 int? selectedCountryId = CountryService.Instance.GetUserPreference()?.CountryId;
-                var countryLanguageId = CountryService.Instance.GetById(selectedCountryId.Value).LanguageId;
+                int? countryLanguageId = selectedCountryId.HasValue ? CountryService.Instance.GetById(selectedCountryId.Value).LanguageId : default(int?);
                 // When the user's language is the selected country's own language, a programme
                 // with no language also qualifies. Otherwise only an exact language match is
                 // returned.
@@ -320,14 +321,14 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
             // The timestamp is sent as day, abbreviated month name and year, then 24-hour time,
             // for example "dd-MMM-yyyy HH:mm:ss".
-            var secureChoice = HttpClient.GetJson<DataResponseModel<int, List<SecureChoice>>>($"/SecureChoice/GetUpdates?lastUpdate={lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss")}");
+            var secureChoice = HttpClient.GetJson<DataResponseModel<int, List<SecureChoice>>>($"/SecureChoice/GetUpdates?lastUpdate={lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)}");
             // An empty ActiveEntities list means the server has no active programmes, so the whole
             // local store is cleared.
             if (secureChoice?.ActiveEntities.Count == 0)
             {
                 Delete(-1);
             }
-            if (secureChoice.Result != null && secureChoice.Result.Any())
+            if (secureChoice?.Result != null && secureChoice.Result.Any())
             {
                 foreach (SecureChoice sc in secureChoice.Result)
                 {
