@@ -255,15 +255,14 @@ namespace Norritor.PPM.Mobile.Shared.Service
                         // Soft delete: the row is kept with IsDeleted set so that
                         // SyncDeleteSupportRequest can report it to the server later.
                         result.IsDeleted = true;
-                        // AddSupportRequest rewrites the markets from result.Markets before they
-                        // are reloaded and flagged below.
-                        AddSupportRequest(result);
                         result.Markets = database.Table<SupportRequestMarket>().ToList().Where(x => x.SupportRequestUniqueId.ToLower() == result.UniqueId.ToLower()).ToList();
                         foreach (var market in result.Markets)
                         {
                             market.IsDeleted = true;
-                            AddSupportRequestMarkets(market);
                         }
+                        // AddSupportRequest replaces the stored markets with these, already
+                        // flagged deleted.
+                        AddSupportRequest(result);
                     }
                 });
             }
@@ -279,9 +278,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
             await Task.Run(() =>
             {
                 List<SupportRequestMarket> lstSupportRequestMarket = new List<SupportRequestMarket>();
-                // Loops until no row has IsDeleted set; it stops only when the server returns a
-                // non-blank UniqueId for each row, because otherwise the same row is read and
-                // posted again on the next pass.
+                // Loops until no row has IsDeleted set; it stops early when the server does not
+                // confirm a row, which is then left for a later sync.
                 while (true)
                 {
                     var supportRequestForm = new SupportRequestForm();
@@ -307,7 +305,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
                   
                     // Only a non-blank UniqueId from the server counts as confirmation; then the
                     // markets and the form are removed locally, matched without regard to case.
-                    if (!string.IsNullOrWhiteSpace(result.UniqueId))
+                    if (result != null && !string.IsNullOrWhiteSpace(result.UniqueId))
                     {
                         this.DeleteSupportRequestMarket(result.UniqueId);
                         this.UserExecute(database =>
@@ -344,7 +342,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
             // The cut-off is sent as text, for example 05-Mar-2024 14:30:00, because of the
             // "dd-MMM-yyyy HH:mm:ss" format.
-            var dataResult = this.HttpClient.GetJson<DataResponseModel<int, List<SupportRequestForm>>>("/Support/GetSupportRequestFormUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            var dataResult = this.HttpClient.GetJson<DataResponseModel<int, List<SupportRequestForm>>>("/Support/GetSupportRequestFormUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
             if (dataResult != null)
             {
                 var curentSupportRequestFormIds = new List<int>();
@@ -459,8 +457,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             {
                 List<SupportRequestMarket> lstMarkets = new List<SupportRequestMarket>();
                 // Keeps taking the first row with IsSaved set. A successful post replaces the row
-                // with the server's copy, so the loop ends only when those copies no longer carry
-                // IsSaved.
+                // with the server's copy with IsSaved cleared; an unconfirmed post ends the loop.
                 while (true)
                 {
                     SupportRequestForm support = new SupportRequestForm();
@@ -484,9 +481,10 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     var result = this.HttpClient.PostJson<SupportRequestForm, SupportRequestForm>("/Support/SyncSupportRequest", support);
                     // A positive server Id counts as accepted; the returned form replaces the
                     // local row matched by UniqueId and is marked IsSynced.
-                    if (result.Id > 0)
+                    if (result != null && result.Id > 0)
                     {
                         result.IsSynced = true;
+                        result.IsSaved = false;
                         this.UpdateSupportRequest(result);
                     }
                     else
@@ -509,10 +507,11 @@ namespace Norritor.PPM.Mobile.Shared.Service
             var supportRequestForm = new SupportRequestForm();
             this.UserExecute(dataBase =>
             {
-                // FirstOrDefault can return null when nothing matches, so the next line can fail
-                // for an unknown Id.
+                // FirstOrDefault can return null when nothing matches; markets are then not
+                // loaded.
                 supportRequestForm = dataBase.Table<SupportRequestForm>().Where(x => x.UniqueId.ToLower() == uniqueId.ToLower()).FirstOrDefault();
-                supportRequestForm.Markets = dataBase.Table<SupportRequestMarket>().ToList().Where(x => x.SupportRequestUniqueId.ToLower() == uniqueId.ToLower()).ToList();
+                if (supportRequestForm != null)
+                    supportRequestForm.Markets = dataBase.Table<SupportRequestMarket>().ToList().Where(x => x.SupportRequestUniqueId.ToLower() == uniqueId.ToLower()).ToList();
             });
             return supportRequestForm;
         }
