@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -203,8 +204,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
 				listPrivacy = database.Table<PrivacyPolicy>().ToList();
 			});
 
-			// These are nullable, so a missing preference leaves countryId null and
-			// GetById(countryId.Value) below throws.
+			// These are nullable, so a missing preference leaves countryId null and only the
+			// language match in the last branch is applied.
 			var currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
 			var countryId = CountryService.Instance.GetUserPreference()?.CountryId;
 			// Same selection rules as GetPolicy, applied to the local cache instead of the server
@@ -213,7 +214,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 			{
 				return listPrivacy.FirstOrDefault();
 			}
-			else if (CountryService.Instance.GetById(countryId.Value).LanguageId == currentLanguageId)
+			else if (countryId.HasValue && CountryService.Instance.GetById(countryId.Value).LanguageId == currentLanguageId)
 			{
 				privacy = listPrivacy.Where(x =>
 				{
@@ -267,17 +268,19 @@ namespace Norritor.PPM.Mobile.Shared.Service
 				lastUpdateDateTime = database.Table<PrivacyPolicy>().Any() ? database.Table<PrivacyPolicy>().Max(x => x.ModifiedOn) : DateTime.MinValue;
 			});
 
-			// The date is sent in a fixed "dd-MMM-yyyy HH:mm:ss" layout; the month name follows
-			// the current culture because no culture is passed. Example: 05-Mar-2021 14:07:00.
-			var result = HttpClient.GetJson<DataResponseModel<int, List<PrivacyPolicy>>>("/Master/GetPrivacyPolicyUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
-			// Throws when result itself is null. Only the first returned item is stored, even if
-			// the server returns several.
+			// The date is sent in a fixed "dd-MMM-yyyy HH:mm:ss" layout with invariant month
+			// names. Example: 05-Mar-2021 14:07:00.
+			var result = HttpClient.GetJson<DataResponseModel<int, List<PrivacyPolicy>>>("/Master/GetPrivacyPolicyUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", CultureInfo.InvariantCulture));
+			// Throws when result itself is null. Every returned item is stored.
 			if (result.Result != null && result.Result.Count > 0)
 			{
 				// Deleting by Id before InsertOrReplace keeps one row per Id.
-				policy = result.Result.FirstOrDefault();
-				DeletePolicy(policy.Id);
-				AddPolicy(policy);
+				foreach (var item in result.Result)
+				{
+					policy = item;
+					DeletePolicy(policy.Id);
+					AddPolicy(policy);
+				}
 				return true;
 			}
 			return false;
@@ -319,7 +322,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 			{
 				terms = listTerms.FirstOrDefault();
 			}
-			else if (CountryService.Instance.GetById(countryId.Value).LanguageId == currentLanguageId)
+			else if (countryId.HasValue && CountryService.Instance.GetById(countryId.Value).LanguageId == currentLanguageId)
 			{
 				terms = listTerms.Where(x =>
 				{
@@ -402,13 +405,16 @@ namespace Norritor.PPM.Mobile.Shared.Service
 				lastUpdateDateTime = database.Table<TermAndCondition>().Any() ? database.Table<TermAndCondition>().Max(x => x.ModifiedOn) : DateTime.MinValue;
 			});
 
-			// Same date format and culture dependence as CheckPrivacyPolicyUpdates.
-			var result = HttpClient.GetJson<DataResponseModel<int, List<TermAndCondition>>>("/Master/GetTermsConditionUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+			// Same date format as CheckPrivacyPolicyUpdates.
+			var result = HttpClient.GetJson<DataResponseModel<int, List<TermAndCondition>>>("/Master/GetTermsConditionUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", CultureInfo.InvariantCulture));
 			if (result.Result != null && result.Result.Count > 0)
 			{
-				terms = result.Result.FirstOrDefault();
-				DeleteTermsAndCondition(terms.Id);
-				AddTermsAndCondition(terms);
+				foreach (var item in result.Result)
+				{
+					terms = item;
+					DeleteTermsAndCondition(terms.Id);
+					AddTermsAndCondition(terms);
+				}
 				return true;
 			}
 			return false;
