@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using SQLite;
 using System.Linq;
+using System.Globalization;
 using Norritor.PPM.Mobile.Shared.Models;
 
 namespace Norritor.PPM.Mobile.Shared.Service
@@ -298,9 +299,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
 				code = userPreference.Abbrivation;
 			}
 
-			// The "MMM" part uses the current culture's month name, because ToString is given no
-			// culture.
-			var translations = HttpClient.GetJson<List<Norritor.PPM.Mobile.Shared.Models.Translation>> ($"/Translation/TranslationUpdatesByCountry?lastUpdate={lastUpdateDateTime.ToString ("dd-MMM-yyyy HH:mm:ss")}&code={code}");
+			// The "MMM" part uses the invariant culture's month name, whatever the device culture.
+			var translations = HttpClient.GetJson<List<Norritor.PPM.Mobile.Shared.Models.Translation>> ($"/Translation/TranslationUpdatesByCountry?lastUpdate={lastUpdateDateTime.ToString ("dd-MMM-yyyy HH:mm:ss", CultureInfo.InvariantCulture)}&code={code}");
 			if (translations != null && translations.Count > 0) {
 				foreach (var translation in translations) {
 					// Removes any existing row for the key first, so the insert that follows
