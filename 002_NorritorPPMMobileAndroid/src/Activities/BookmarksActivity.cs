@@ -35,7 +35,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
 
             mBookmarksFragment = new BookmarksFragment();
             AndroidX.Fragment.App.FragmentTransaction transaction = this.SupportFragmentManager.BeginTransaction();
-            transaction.Add(Resource.Id.bookmarksContainer, mBookmarksFragment);
+            transaction.Replace(Resource.Id.bookmarksContainer, mBookmarksFragment);
             transaction.Commit();
         }
     }

@@ -36,7 +36,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             mNorritorVideosFragment = new NorritorVideosFragment();
             mNorritorVideosFragment.VideoCategoryId = Intent.GetIntExtra(AppConstants.Video_Category_Id, 0);
             AndroidX.Fragment.App.FragmentTransaction transaction = this.SupportFragmentManager.BeginTransaction();
-            transaction.Add(Resource.Id.norritorVideosContainer, mNorritorVideosFragment);
+            transaction.Replace(Resource.Id.norritorVideosContainer, mNorritorVideosFragment);
             transaction.Commit();
         }
     }
