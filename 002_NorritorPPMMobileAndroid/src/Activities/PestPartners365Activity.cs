@@ -62,8 +62,8 @@ namespace Norritor.PPM.Mobile.Android.Activities
 
             TextView headerDesc = FindViewById<TextView>(Resource.Id.headerDesc);
             // TrimEnd drops trailing whitespace or line breaks from the description so the header
-            // has no blank tail. A null Description is not guarded here.
-            headerDesc.Text = pestPartner == null ? string.Empty : pestPartner.Description.TrimEnd();
+            // has no blank tail. A null Description shows empty text.
+            headerDesc.Text = pestPartner == null ? string.Empty : (pestPartner.Description?.TrimEnd() ?? string.Empty);
             TextView doYouHaveOneBtn = FindViewById<TextView>(Resource.Id.btn_DoYouHaveOne);
             doYouHaveOneBtn.Text = TranslationService.Instance.GetByKey("pestpartner.learnMore");
             doYouHaveOneBtn.Click += DoYouHaveOneClick;

@@ -85,7 +85,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             // never reachable because the adapter has no items.
             if (ProgramOverview == null) return;
 
-            FindViewById<TextView>(Resource.Id.tv_pestpartners).Text = ProgramOverview.Description.TrimEnd();
+            FindViewById<TextView>(Resource.Id.tv_pestpartners).Text = ProgramOverview.Description?.TrimEnd() ?? string.Empty;
 
             SectionImagesList = ProgramOverview.SectionImages;
             // The adapter shares this list rather than a copy, so NotifyDataSetChanged is what

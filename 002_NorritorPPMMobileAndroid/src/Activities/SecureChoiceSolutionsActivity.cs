@@ -63,7 +63,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             this.mSecureChoices = SecureChoiceService.Instance.GetSecureChoiceAssurancePests(secureChoice.Id);
             if (secureChoice != null)
             {
-                this.mSecureChoiceDesc.Text = secureChoice.Description.Trim();
+                this.mSecureChoiceDesc.Text = secureChoice.Description?.Trim() ?? string.Empty;
             }
             if (mSecureChoices!=null && mSecureChoices.Count > 0)
             {
