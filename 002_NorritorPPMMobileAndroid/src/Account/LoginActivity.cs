@@ -130,9 +130,9 @@ namespace Norritor.PPM.Mobile.Android.Account
                         Task.Run(() =>
                         {
                             var resendCode = AccountService.Instance.resendActivationCodeForNa(mEmail.Text.Trim(), userLogin.LanguageId);
-                            // If the resend fails, the progress stays shown and no message or
+                            // If the resend fails or gives no result, the progress is hidden and no
                             // navigation follows.
-                            if (resendCode.IsSuccess)
+                            if (resendCode != null && resendCode.IsSuccess)
                             {
                                 RunOnUiThread(() =>
                                 {
@@ -142,6 +142,10 @@ namespace Norritor.PPM.Mobile.Android.Account
                                     intent.PutExtra("languageid", userLogin.LanguageId);
                                     StartActivity(intent);
                                 });
+                            }
+                            else
+                            {
+                                RunOnUiThread(HideProgress);
                             }
 
                         });
