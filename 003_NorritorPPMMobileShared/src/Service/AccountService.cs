@@ -502,8 +502,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     {
                         // When the user's language is the country's own language, businesses with
                         // no LanguageId are kept too; otherwise only exact language matches stay.
-                        // currentCountryId.Value throws if there is no stored user preference.
-                        if (CountryService.Instance.GetById(currentCountryId.Value).LanguageId == currentLanguageId)
+                        // Without a stored user preference only exact language matches stay.
+                        if (currentCountryId.HasValue && CountryService.Instance.GetById(currentCountryId.Value).LanguageId == currentLanguageId)
                         {
                             userBusiness = userBusiness.Where(x => (x.LanguageId != null ? x.LanguageId == currentLanguageId : true)).ToList();
                         }
@@ -555,7 +555,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             bool isAdmin = false;
 			// isAdmin is always false for requests sent from this app.
 			var result = HttpClient.GetJson<APIResponse>(string.Format("/Account/DeleteAppUser?email={0}&isAdmin={1}", email, isAdmin));
-			if (result.IsSuccess)
+			if (result != null && result.IsSuccess)
 			{
 				UserExecute(database =>
 				{
@@ -565,8 +565,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
 				});
 			}
 			// A new object is returned that carries only IsSuccess and Message from the server
-			// response.
-			return new APIResponse { IsSuccess = result.IsSuccess, Message = result.Message };
+			// response, or a failure without a message when there was none.
+			return new APIResponse { IsSuccess = result?.IsSuccess ?? false, Message = result?.Message };
 		}
 
         public APIDataResponse<int> CheckIfUserExist(int appUserId, int? languageId)
