@@ -51,13 +51,18 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                 holder.SelectLanguageTextView.SetTextColor(Color.ParseColor("#FFFFFF"));
             }
 
-            // Handlers pile up on each rebind, but each one sets the selection to its bind-time
-            // position, so the last handler added wins.
-            holder.CardViewItem.Click += (s, e) =>
+            // The handler from the previous bind is removed before a new one is added, so one tap
+            // runs a single copy capturing the current bind-time position.
+            if (holder.BindClickHandler != null)
+            {
+                holder.CardViewItem.Click -= holder.BindClickHandler;
+            }
+            holder.BindClickHandler = (s, e) =>
             {
                 mSelectedPosition = position;
                 NotifyDataSetChanged();
             };
+            holder.CardViewItem.Click += holder.BindClickHandler;
         }
 
         public override int ItemCount

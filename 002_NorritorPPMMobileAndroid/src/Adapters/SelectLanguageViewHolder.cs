@@ -14,6 +14,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
     {
         public TextView SelectLanguageTextView { get; set; }
         public CardView CardViewItem { get; set; }
+        public EventHandler BindClickHandler;
         public SelectLanguageViewHolder(View itemView, Action<LanguageClickEventArgs> clickListener) : base(itemView)
         {
             SelectLanguageTextView = itemView.FindViewById<TextView>(Resource.Id.select_language_list_view_tv);
