@@ -75,10 +75,6 @@ namespace Norritor.PPM.Mobile.Android.Adapters
 
             holder.SetData(KeyProgramDateList[groupPosition]);
 
-            // Calling NotifyDataSetChanged while a child view is being built asks the list to
-            // redraw from inside the draw.
-            NotifyDataSetChanged();
-
             return convertView;
         }
 
