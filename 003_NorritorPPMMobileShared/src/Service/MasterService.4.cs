@@ -65,7 +65,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             // The date is sent as day, short month name, year and 24-hour time. The server has to
             // parse this same pattern, so changing the format string changes what the server
             // receives.
-            DataResponseModel<int, List<Pest>> response = this.HttpClient.GetJson<DataResponseModel<int, List<Pest>>>("/Master/GetPestUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            DataResponseModel<int, List<Pest>> response = this.HttpClient.GetJson<DataResponseModel<int, List<Pest>>>("/Master/GetPestUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
             // A null response leaves the table as it is: nothing is deleted or replaced.
             if (response != null)
@@ -118,7 +118,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 // With an empty table this is MinValue, which asks the server for the full list.
                 lastUpdateDateTime = (connection.Table<ProductType>().Any() ? connection.Table<ProductType>().Max(x => x.ModifiedOn) : DateTime.MinValue);
             });
-            DataResponseModel<int, List<ProductType>> response = this.HttpClient.GetJson<DataResponseModel<int, List<ProductType>>>("/Master/GetProductTypeUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            DataResponseModel<int, List<ProductType>> response = this.HttpClient.GetJson<DataResponseModel<int, List<ProductType>>>("/Master/GetProductTypeUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
             if (response != null)
             {
@@ -159,7 +159,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             {
                 lastUpdateDateTime = (connection.Table<State>().Any() ? connection.Table<State>().Max(x => x.ModifiedOn) : DateTime.MinValue);
             });
-            DataResponseModel<int, List<State>> response = this.HttpClient.GetJson<DataResponseModel<int, List<State>>>("/Master/GetStateUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            DataResponseModel<int, List<State>> response = this.HttpClient.GetJson<DataResponseModel<int, List<State>>>("/Master/GetStateUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
             if (response != null)
             {
@@ -201,7 +201,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             {
                 lastUpdateDateTime = (connection.Table<Distributor>().Any() ? connection.Table<Distributor>().Max(x => x.ModifiedOn) : DateTime.MinValue);
             });
-            DataResponseModel<int, List<Distributor>> response = this.HttpClient.GetJson<DataResponseModel<int, List<Distributor>>>("/Master/GetDistributorsUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            DataResponseModel<int, List<Distributor>> response = this.HttpClient.GetJson<DataResponseModel<int, List<Distributor>>>("/Master/GetDistributorsUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
             if (response != null)
             {
                 List<int> curentDistributors = new List<int>();
@@ -241,7 +241,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             {
                 lastUpdateDateTime = (connection.Table<TerritoryManager>().Any() ? connection.Table<TerritoryManager>().Max(x => x.ModifiedOn) : DateTime.MinValue);
             });
-            DataResponseModel<int, List<TerritoryManager>> response = this.HttpClient.GetJson<DataResponseModel<int, List<TerritoryManager>>>("/Master/GetTerritoryManagersUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            DataResponseModel<int, List<TerritoryManager>> response = this.HttpClient.GetJson<DataResponseModel<int, List<TerritoryManager>>>("/Master/GetTerritoryManagersUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
             if (response != null)
             {
@@ -282,7 +282,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             {
                 lastUpdateDateTime = (connection.Table<TankSize>().Any() ? connection.Table<TankSize>().Max(x => x.ModifiedOn) : DateTime.MinValue);
             });
-            DataResponseModel<int, List<TankSize>> response = this.HttpClient.GetJson<DataResponseModel<int, List<TankSize>>>("/Master/GetTankSizesUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            DataResponseModel<int, List<TankSize>> response = this.HttpClient.GetJson<DataResponseModel<int, List<TankSize>>>("/Master/GetTankSizesUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
             if (response != null)
             {
@@ -323,7 +323,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             {
                 lastUpdateDateTime = (connection.Table<AccountType>().Any() ? connection.Table<AccountType>().Max(x => x.ModifiedOn) : DateTime.MinValue);
             });
-            DataResponseModel<int, List<AccountType>> response = this.HttpClient.GetJson<DataResponseModel<int, List<AccountType>>>("/Master/GetAccountTypeUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            DataResponseModel<int, List<AccountType>> response = this.HttpClient.GetJson<DataResponseModel<int, List<AccountType>>>("/Master/GetAccountTypeUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
             if (response != null)
             {
@@ -364,7 +364,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             {
                 lastUpdateDateTime = (connection.Table<Venue>().Any() ? connection.Table<Venue>().Max(x => x.ModifiedOn) : DateTime.MinValue);
             });
-            DataResponseModel<int, List<Venue>> response = this.HttpClient.GetJson<DataResponseModel<int, List<Venue>>>("/Master/GetVenueUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            DataResponseModel<int, List<Venue>> response = this.HttpClient.GetJson<DataResponseModel<int, List<Venue>>>("/Master/GetVenueUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
             if (response != null)
             {

@@ -20,10 +20,10 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 // DateTime.MinValue, which asks the server for every label market.
                 lastUpdateDateTime = connection.Table<LabelMarket>().Any() ? connection.Table<LabelMarket>().Max(x => x.ModifiedOn) : DateTime.MinValue;
             });
-            // The format drops fractions of a second, and "MMM" follows the device's current
+            // The format drops fractions of a second, and "MMM" follows the invariant
             // culture. A row modified at 10:15:30.700 is sent as 10:15:30, so rows from that same
             // second can come back again. The delete-then-add below makes such repeats harmless.
-            var remoteResult = HttpClient.GetJson<DataResponseModel<int, List<LabelMarket>>>("/Master/GetLabelMarkets?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            var remoteResult = HttpClient.GetJson<DataResponseModel<int, List<LabelMarket>>>("/Master/GetLabelMarkets?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
             // A null response skips both removal and update, and the method returns false, leaving
             // local data untouched.
@@ -78,7 +78,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 // full download.
                 lastUpdateDateTime = connection.Table<LabelledPest>().Any() ? connection.Table<LabelledPest>().Max(x => x.ModifiedOn) : DateTime.MinValue;
             });
-            var remoteResult = HttpClient.GetJson<DataResponseModel<int, List<LabelledPest>>>("/Master/GetLabelledPests?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            var remoteResult = HttpClient.GetJson<DataResponseModel<int, List<LabelledPest>>>("/Master/GetLabelledPests?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
             if (remoteResult != null)
             {
@@ -124,7 +124,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             });
             // Support contact arrives as a single entity, not a list, so there is no per-id
             // removal pass.
-            var remoteResult = HttpClient.GetJson<DataResponseModel<int, SupportContact>>("/Master/GetSupportContactUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            var remoteResult = HttpClient.GetJson<DataResponseModel<int, SupportContact>>("/Master/GetSupportContactUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
             if (remoteResult != null)
             {
@@ -158,7 +158,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             {
                 lastUpdateDateTime = connection.Table<IndicationType>().Any() ? connection.Table<IndicationType>().Max(x => x.ModifiedOn) : DateTime.MinValue;
             });
-            var remoteResult = HttpClient.GetJson<DataResponseModel<int, List<IndicationType>>>("/Master/GetCheckForIndicationTypeUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            var remoteResult = HttpClient.GetJson<DataResponseModel<int, List<IndicationType>>>("/Master/GetCheckForIndicationTypeUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
             if (remoteResult != null)
             {
@@ -202,7 +202,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             {
                 lastUpdateDateTime = connection.Table<Business>().Any() ? connection.Table<Business>().Max(x => x.ModifiedOn) : DateTime.MinValue;
             });
-            var remoteResult = HttpClient.GetJson<DataResponseModel<int, List<Business>>>("/Master/GetBusinessUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            var remoteResult = HttpClient.GetJson<DataResponseModel<int, List<Business>>>("/Master/GetBusinessUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
             if (remoteResult != null)
             {
@@ -246,7 +246,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             {
                 lastUpdateDateTime = connection.Table<ApplicationMetdhod>().Any() ? connection.Table<ApplicationMetdhod>().Max(x => x.ModifiedOn) : DateTime.MinValue;
             });
-            var remoteResult = HttpClient.GetJson<DataResponseModel<int, List<ApplicationMetdhod>>>("/Master/GetApplicationMethodUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            var remoteResult = HttpClient.GetJson<DataResponseModel<int, List<ApplicationMetdhod>>>("/Master/GetApplicationMethodUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
             if (remoteResult != null)
             {
@@ -290,7 +290,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             {
                 lastUpdateDateTime = connection.Table<InfestationLevel>().Any() ? connection.Table<InfestationLevel>().Max(x => x.ModifiedOn) : DateTime.MinValue;
             });
-            var remoteResult = HttpClient.GetJson<DataResponseModel<int, List<InfestationLevel>>>("/Master/GetInfestationLevelUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            var remoteResult = HttpClient.GetJson<DataResponseModel<int, List<InfestationLevel>>>("/Master/GetInfestationLevelUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
             if (remoteResult != null)
             {

@@ -684,9 +684,9 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 // empty table DateTime.MinValue is sent, asking for everything.
                 lastUpdateDateTime = connection.Table<TreatmentReport>().Any() ? connection.Table<TreatmentReport>().Max(x => x.ModifiedOn) : DateTime.MinValue;
             });
-            // Date is formatted with the current culture's month abbreviation, e.g. 05-Mar-2021
+            // Date is formatted with the invariant culture's month abbreviation, e.g. 05-Mar-2021
             // 14:30:00; the server has to parse the same format.
-            var response = HttpClient.GetJson<DataResponseModel<int, List<TreatmentReport>>>("/Treatment/GetTreatmentUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            var response = HttpClient.GetJson<DataResponseModel<int, List<TreatmentReport>>>("/Treatment/GetTreatmentUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
             if (response != null)
             {
                 List<int> curentTreatmentIds = new List<int>();

@@ -513,7 +513,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 // empty table asks for everything since DateTime.MinValue.
                 lastUpdateDateTime = connection.Table<PPMVideo>().Any() ? connection.Table<PPMVideo>().Max(x => x.ModifiedOn) : DateTime.MinValue;
             });
-            var response = HttpClient.GetJson<DataResponseModel<int, List<PPMVideo>>>("/Video/GetPPMVideoUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss"));
+            var response = HttpClient.GetJson<DataResponseModel<int, List<PPMVideo>>>("/Video/GetPPMVideoUpdates?lastUpdate=" + lastUpdateDateTime.ToString("dd-MMM-yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
             if (response != null)
             {
                 List<int> curentPPMVideoIds = new List<int>();
