@@ -37,7 +37,7 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
                 var perimeter = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 8);
                 var tankSize = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 6);
 
-                if (applicationRate != null && perimeter != null && tankSize != null)
+                if (applicationRate != null && applicationRate.CurrentValue != null && perimeter != null && perimeter.CurrentValue != null && tankSize != null && tankSize.CurrentValue != null)
                 {
                     decimal offer = 0;
                     decimal.TryParse(applicationRate.CurrentValue.Value, out offer);

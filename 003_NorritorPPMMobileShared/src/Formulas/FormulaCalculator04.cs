@@ -34,7 +34,7 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
             {
                 var areatoTreat = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 11);
                 var applicationRate = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 7);
-                if (areatoTreat != null && applicationRate != null)
+                if (areatoTreat != null && areatoTreat.CurrentValue != null && applicationRate != null && applicationRate.CurrentValue != null)
                 {
                     decimal areatotreat= 0;
                     decimal.TryParse(areatoTreat.CurrentValue.Value, out areatotreat);

@@ -34,7 +34,7 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
             var applicationInput = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 7);
             var tankSize = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 6);
 
-            if (applicationInput != null && tankSize != null)
+            if (applicationInput != null && applicationInput.CurrentValue != null && tankSize != null && tankSize.CurrentValue != null)
             {
                 decimal input = 0;
                 decimal.TryParse(applicationInput.CurrentValue.Value, out input);

@@ -34,7 +34,7 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
 			// returned.
 			var calField1 = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 14);
 			var calField2 = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 7);
-			if (calField1 != null && calField2 != null) {
+			if (calField1 != null && calField1.CurrentValue != null && calField2 != null && calField2.CurrentValue != null) {
 				decimal calFieldOneValue = 0;
 				// An unparsable value leaves zero, so the product becomes zero.
 				decimal.TryParse (calField1.CurrentValue.Value, out calFieldOneValue);

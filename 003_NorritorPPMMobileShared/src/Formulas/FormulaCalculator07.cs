@@ -34,7 +34,7 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
 			// returned.
 			var calField1 = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 7);
 			var calField2 = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 11);
-			if (calField1 != null && calField2 != null) {
+			if (calField1 != null && calField1.CurrentValue != null && calField2 != null && calField2.CurrentValue != null) {
 				decimal calFieldOneValue = 0;
 				// Unparsable text counts as zero, so the result then becomes zero.
 				decimal.TryParse (calField1.CurrentValue.Value, out calFieldOneValue);

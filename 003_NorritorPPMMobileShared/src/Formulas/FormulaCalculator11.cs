@@ -33,7 +33,7 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
 				var calField1 = calculationFields.FirstOrDefault (x => x.CalculationFieldId == 7);
 				var calField2 = calculationFields.FirstOrDefault (x => x.CalculationFieldId == 8);
 				var calField3 = calculationFields.FirstOrDefault (x => x.CalculationFieldId == 6);
-				if (calField1 != null && calField2 != null && calField3 != null) {
+				if (calField1 != null && calField1.CurrentValue != null && calField2 != null && calField2.CurrentValue != null && calField3 != null) {
 					decimal calFieldOneValue = 0;
 					decimal.TryParse (calField1.CurrentValue.Value, out calFieldOneValue);
 
@@ -43,8 +43,7 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
 					decimal.TryParse (calField2.CurrentValue.Value, out calFieldTwoValue);
 
 					decimal calFieldThreeValue = 1;
-					// Only field 6 is checked for a missing current value; a null value there
-					// counts as 1.
+					// Fields 7 and 8 need a current value; a null value in field 6 counts as 1.
 					if (calField3.CurrentValue == null) {
 						calFieldThreeValue = 1;
 					} else {
