@@ -55,7 +55,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             
             // When the chosen language is the country's own, videos without a language also show;
             // otherwise only exact language matches do.
-            if(CountryService.Instance.GetById((CountryService.Instance.GetUserPreference()?.CountryId).Value).LanguageId == currentLanguageId)            
+            if(CountryService.Instance.GetUserPreference()?.CountryId != null && CountryService.Instance.GetById((CountryService.Instance.GetUserPreference()?.CountryId).Value).LanguageId == currentLanguageId)            
             result = result.Where(x => x.LanguageId == null || x.LanguageId == currentLanguageId).OrderBy(x => x.Name).ToList();
              else
             result = result.Where(x => x.LanguageId == currentLanguageId).OrderBy(x => x.Name).ToList();    
@@ -573,7 +573,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             
             // Same language rule as for categories: language-less videos are shown only when the
             // preferred language equals the country's language.
-            if(CountryService.Instance.GetById((CountryService.Instance.GetUserPreference()?.CountryId).Value).LanguageId == currentLanguageId)            
+            if(CountryService.Instance.GetUserPreference()?.CountryId != null && CountryService.Instance.GetById((CountryService.Instance.GetUserPreference()?.CountryId).Value).LanguageId == currentLanguageId)            
             {
             result = result.Where(x => x.LanguageId == null || x.LanguageId ==currentLanguageId).ToList();
              }
