@@ -42,7 +42,8 @@ namespace Norritor.PPM.Tests
                     "type passwordEt Secret123", "type confirmPasswordEt Secret12", "tap signupBtn", "screen");
                 Assert.Contains("businessTypeError  TextView  \"Please select your markets.\"", screen);
                 Assert.Contains("Your password and confirmation password do not match.", screen);
-                screen = app.Run("tap businessMarketTv 1", "type confirmPasswordEt Secret123", "tap signupBtn", "screen");
+                // A password with a lower-case d passes the password rules.
+                screen = app.Run("tap businessMarketTv 1", "type passwordEt Goodpass1", "type confirmPasswordEt Goodpass1", "tap signupBtn", "screen");
                 Assert.Contains("btnAgree  Button  \"Agree\"", screen);
                 screen = app.Run("tap btnAgree", "wait", "screen");
                 Assert.Contains("activity: VerifyYourEmailActivity", screen);
@@ -260,6 +261,11 @@ namespace Norritor.PPM.Tests
                 Assert.Contains("NotificationSwitch  Switch  [ ]", app.Run("tap ic_user_account_icon", "wait", "tap NotificationSwitch", "wait", "screen"));
                 Assert.False((bool)app.Server.User("bob@example.com")["IsNotificationAllow"]);
                 Assert.Contains("NotificationSwitch  Switch  [x]", app.Run("tap NotificationSwitch", "wait", "screen"));
+                Assert.True((bool)app.Server.User("bob@example.com")["IsNotificationAllow"]);
+                // Offline the update fails once: the switch goes back and a toast says why.
+                var screen = app.Run("net off", "tap NotificationSwitch", "wait", "screen");
+                Assert.Contains("NotificationSwitch  Switch  [x]", screen);
+                Assert.Contains("toast: ", screen);
                 Assert.True((bool)app.Server.User("bob@example.com")["IsNotificationAllow"]);
             }
         }

@@ -176,6 +176,22 @@ namespace Norritor.PPM.Tests
         }
 
         [Fact]
+        public void ARequestSentAfterAnEditIsANewOne()
+        {
+            using (var app = new AppTestHost())
+            {
+                SignIn(app, "zoe@example.com");
+                Do(app, "tap support_navigation", "wait 2000");
+                SendForm(app, "Les blattes reviennent");
+                Do(app, "tap OK", "back", "wait", "tap ic_user_account_icon", "wait", "tap SupportResponsesLayout", "wait 1500", "tap supportRequestTextView",
+                    "tap editSupportRequestButton", "wait 1500", "type request_et Les blattes sont parties", "tap send_btn", "wait 1500", "tap OK");
+                Do(app, "tap select_product_tv", "item listview 1", "tap select_pest_tv", "item listview 0", "tap select_business_type_market_tv", "item listview 0",
+                    "tap support_market_name_tv 1", "type phone_number_et +33612345678", "type request_et Les fourmis aussi", "tap send_btn", "wait 1500");
+                Assert.Equal(new[] { "Les blattes sont parties", "Les fourmis aussi" }, Requests(app).Select(x => (string)x["Request"]).OrderBy(x => x));
+            }
+        }
+
+        [Fact]
         public void EditingARequestNeedsTheNetwork()
         {
             using (var app = new AppTestHost())
