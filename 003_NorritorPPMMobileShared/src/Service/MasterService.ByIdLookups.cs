@@ -168,7 +168,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 		#endregion
 
 		#region Label Market
-		// Left out of the build: MasterService.2.cs defines this member too, with the same lookup by
+		// Left out of the build: MasterService.TypesStatesLabelsDistributors.cs defines this member too, with the same lookup by
 		// Id, and its documented copy is the one built.
 #if false
 		public LabelMarket GetLabelMarketById(int id)
@@ -192,7 +192,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 		#endregion
 
 		#region Labelled Pest
-		// Left out of the build: MasterService.2.cs defines this member too, with the same lookup by
+		// Left out of the build: MasterService.TypesStatesLabelsDistributors.cs defines this member too, with the same lookup by
 		// Id, and its documented copy is the one built.
 #if false
 		public LabelledPest GetLabelledPestById(int id)

@@ -145,7 +145,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
         }
         #endregion INDICATION
         #region PEST
-        // Left out of the build: MasterService.6.cs defines this member too, and its copy, which
+        // Left out of the build: MasterService.ByIdLookups.cs defines this member too, and its copy, which
         // deletes from the Pest table the name refers to, is the one built.
 #if false
         public void DeletePestById(int pestId)
