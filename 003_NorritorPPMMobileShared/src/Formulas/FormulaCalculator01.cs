@@ -33,26 +33,26 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
 
             try
             {
-                var applicationRate = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 7);
-                var perimeter = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 8);
-                var tankSize = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 6);
+                var applicationRate = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.ApplicationRate);
+                var perimeter = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.PerimeterApplicationVolume);
+                var tankSize = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.TankSize);
 
                 if (applicationRate != null && applicationRate.CurrentValue != null && perimeter != null && perimeter.CurrentValue != null && tankSize != null && tankSize.CurrentValue != null)
                 {
-                    decimal offer = 0;
-                    decimal.TryParse(applicationRate.CurrentValue.Value, out offer);
+                    decimal applicationRateValue = 0;
+                    decimal.TryParse(applicationRate.CurrentValue.Value, out applicationRateValue);
 
                     // TryParse replaces the 1 even when it fails, so a perimeter that cannot be
                     // parsed is 0 and leads to "0" through the catch.
-                    decimal abutting = 1;
-                    decimal.TryParse(perimeter.CurrentValue.Value, out abutting);
+                    decimal perimeterValue = 1;
+                    decimal.TryParse(perimeter.CurrentValue.Value, out perimeterValue);
 
 
-                    decimal area = 1;
-                    decimal.TryParse(tankSize.CurrentValue.Value, out area);
+                    decimal tankSizeValue = 1;
+                    decimal.TryParse(tankSize.CurrentValue.Value, out tankSizeValue);
 
                     // Math.Round on decimal rounds halves to even, so 2.5 gives 2.
-                    return string.Format("{0}", Math.Round((offer / abutting) * area));
+                    return string.Format("{0}", Math.Round((applicationRateValue / perimeterValue) * tankSizeValue));
                 }
             }
             catch (DivideByZeroException)

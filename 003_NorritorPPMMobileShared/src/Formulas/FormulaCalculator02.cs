@@ -29,11 +29,10 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
             string result = "Unable to Calculate";
 
 
-            // The variable holds field 11, which the other calculators treat as area to treat,
-            // even though it is named as an input rate.
-            var applicationInput = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 11);
+            // Field 11 is the area to treat, as in the other calculators.
+            var areaToTreat = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.AreaToTreat);
 
-            if (applicationInput == null || applicationInput.CurrentValue == null)
+            if (areaToTreat == null || areaToTreat.CurrentValue == null)
             {
                 return result;
             }
@@ -44,13 +43,13 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
                 return result;
             }
 
-            decimal applicationRate = 0;
+            decimal areaToTreatValue = 0;
             // Text that does not parse gives 0, so the result is 0 and not an error.
-            decimal.TryParse(applicationInput.CurrentValue.Value, out applicationRate);
+            decimal.TryParse(areaToTreat.CurrentValue.Value, out areaToTreatValue);
 
             decimal multipiler = selectedApplicationCalculationRate.ResultMultiplier.HasValue ? selectedApplicationCalculationRate.ResultMultiplier.Value : 1;
 
-            return string.Format("{0}", applicationRate*multipiler);
+            return string.Format("{0}", areaToTreatValue*multipiler);
         }
     }
 }

@@ -33,9 +33,9 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
 
             try
             {
-                var firstInput = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 7);
-                var secondInput = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 11);
-                if (firstInput == null || firstInput.CurrentValue == null || secondInput == null || secondInput.CurrentValue == null)
+                var applicationRateField = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.ApplicationRate);
+                var areaToTreatField = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.AreaToTreat);
+                if (applicationRateField == null || applicationRateField.CurrentValue == null || areaToTreatField == null || areaToTreatField.CurrentValue == null)
                 {
                     return result;
                 }
@@ -46,12 +46,12 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
                 }
 
                 decimal areatoTreat = 0;
-                decimal.TryParse(secondInput.CurrentValue.Value, out areatoTreat);
+                decimal.TryParse(areaToTreatField.CurrentValue.Value, out areatoTreat);
 
                 // TryParse overwrites the 1 when it fails, so a rate that cannot be parsed becomes
                 // 0 and ends up in the catch below, which gives "0".
                 decimal applicationRate = 1;
-                decimal.TryParse(firstInput.CurrentValue.Value, out applicationRate);
+                decimal.TryParse(applicationRateField.CurrentValue.Value, out applicationRate);
 
                 decimal multipiler = selectedApplicationCalculationRate.ResultMultiplier.HasValue ? selectedApplicationCalculationRate.ResultMultiplier.Value : 1;
 

@@ -32,21 +32,21 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
             // Calculate" text the others use.
             try
             {
-                var areatoTreat = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 11);
-                var applicationRate = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 7);
-                if (areatoTreat != null && areatoTreat.CurrentValue != null && applicationRate != null && applicationRate.CurrentValue != null)
+                var areaToTreatField = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.AreaToTreat);
+                var applicationRate = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.ApplicationRate);
+                if (areaToTreatField != null && areaToTreatField.CurrentValue != null && applicationRate != null && applicationRate.CurrentValue != null)
                 {
-                    decimal areatotreat= 0;
-                    decimal.TryParse(areatoTreat.CurrentValue.Value, out areatotreat);
+                    decimal areaToTreatValue= 0;
+                    decimal.TryParse(areaToTreatField.CurrentValue.Value, out areaToTreatValue);
 
                     // A rate that cannot be parsed becomes 0, so the division throws and the catch
                     // returns "0".
-                    decimal applicationRated = 1;
-                    decimal.TryParse(applicationRate.CurrentValue.Value, out applicationRated);
+                    decimal applicationRateValue = 1;
+                    decimal.TryParse(applicationRate.CurrentValue.Value, out applicationRateValue);
                    
 
                     // The division binds before the + 1. Halves round to the even number.
-                    return string.Format("{0}", Math.Round((areatotreat / applicationRated)+1));
+                    return string.Format("{0}", Math.Round((areaToTreatValue / applicationRateValue)+1));
                 }
             }
             catch (DivideByZeroException)

@@ -31,20 +31,20 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
 
             // Fields are looked up by fixed CalculationFieldId. If either field is missing, the
             // result is "Unable to Calculate".
-            var applicationInput = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 7);
-            var tankSize = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 6);
+            var applicationRate = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.ApplicationRate);
+            var tankSize = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.TankSize);
 
-            if (applicationInput != null && applicationInput.CurrentValue != null && tankSize != null && tankSize.CurrentValue != null)
+            if (applicationRate != null && applicationRate.CurrentValue != null && tankSize != null && tankSize.CurrentValue != null)
             {
-                decimal input = 0;
-                decimal.TryParse(applicationInput.CurrentValue.Value, out input);
+                decimal applicationRateValue = 0;
+                decimal.TryParse(applicationRate.CurrentValue.Value, out applicationRateValue);
 
                 // TryParse overwrites the 1 even when it fails, so text that does not parse counts
                 // as 0 and the result becomes 0.
-                decimal tank = 1;
-                decimal.TryParse(tankSize.CurrentValue.Value, out tank);
+                decimal tankSizeValue = 1;
+                decimal.TryParse(tankSize.CurrentValue.Value, out tankSizeValue);
 
-                return string.Format("{0}", input * tank);
+                return string.Format("{0}", applicationRateValue * tankSizeValue);
             }
 
             return result;

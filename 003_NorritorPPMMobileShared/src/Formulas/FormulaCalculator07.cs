@@ -32,8 +32,8 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
 
 			// Field 7 and field 11 must both be present, otherwise "Unable to Calculate" is
 			// returned.
-			var calField1 = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 7);
-			var calField2 = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 11);
+			var calField1 = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.ApplicationRate);
+			var calField2 = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.AreaToTreat);
 			if (calField1 != null && calField1.CurrentValue != null && calField2 != null && calField2.CurrentValue != null) {
 				decimal calFieldOneValue = 0;
 				// Unparsable text counts as zero, so the result then becomes zero.

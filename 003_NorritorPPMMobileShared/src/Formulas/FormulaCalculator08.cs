@@ -31,8 +31,8 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
 			string result = "Unable to Calculate";
 			// Field 7 and field 15 must both be present, otherwise "Unable to Calculate" is
 			// returned.
-			var calField1 = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 7);
-			var calField2 = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 15);
+			var calField1 = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.ApplicationRate);
+			var calField2 = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.NumberOfTreatment);
 			if (calField1 != null && calField1.CurrentValue != null && calField2 != null && calField2.CurrentValue != null) {
 				decimal calFieldOneValue = 0;
 				// A failed parse sets the value to zero, so any unreadable entry yields "0".

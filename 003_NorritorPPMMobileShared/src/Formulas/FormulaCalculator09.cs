@@ -31,8 +31,8 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
 			string result = "Unable to Calculate";
 			// Field 16 and field 7 must both be present, otherwise "Unable to Calculate" is
 			// returned.
-			var calField1 = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 16);
-			var calField2 = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 7);
+			var calField1 = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.NumberOfBaitStationsInput);
+			var calField2 = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.ApplicationRate);
 			if (calField1 != null && calField1.CurrentValue != null && calField2 != null && calField2.CurrentValue != null) {
 				decimal calFieldOneValue = 0;
 				// An unparsable value leaves zero, so the product becomes zero rather than an

@@ -29,8 +29,8 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
         {
             string result = "Unable to Calculate";
 
-            var numberOfBaitStations = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 16);
-            var numberOfBlocksPerBaitStation = calculationFields.FirstOrDefault(x => x.CalculationFieldId == 17);
+            var numberOfBaitStations = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.NumberOfBaitStationsInput);
+            var numberOfBlocksPerBaitStation = calculationFields.FirstOrDefault(x => x.CalculationFieldId == (int)Constants.CalculationField.NumberOfBlocksPerBaitStation);
 
             // Both fields must exist, or the result is "Unable to Calculate".
             if (numberOfBaitStations != null && numberOfBlocksPerBaitStation != null)

@@ -30,9 +30,9 @@ namespace Norritor.PPM.Mobile.Shared.Formulas
 			string result = "Unable to Calculate";
 			// Fields 7, 8 and 6 are all required before any arithmetic runs.
 			try {
-				var calField1 = calculationFields.FirstOrDefault (x => x.CalculationFieldId == 7);
-				var calField2 = calculationFields.FirstOrDefault (x => x.CalculationFieldId == 8);
-				var calField3 = calculationFields.FirstOrDefault (x => x.CalculationFieldId == 6);
+				var calField1 = calculationFields.FirstOrDefault (x => x.CalculationFieldId == (int)Constants.CalculationField.ApplicationRate);
+				var calField2 = calculationFields.FirstOrDefault (x => x.CalculationFieldId == (int)Constants.CalculationField.PerimeterApplicationVolume);
+				var calField3 = calculationFields.FirstOrDefault (x => x.CalculationFieldId == (int)Constants.CalculationField.TankSize);
 				if (calField1 != null && calField1.CurrentValue != null && calField2 != null && calField2.CurrentValue != null && calField3 != null) {
 					decimal calFieldOneValue = 0;
 					decimal.TryParse (calField1.CurrentValue.Value, out calFieldOneValue);
