@@ -152,7 +152,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 			
             // Returns before any local save: a country id of 1 or an email containing
             // "norritor.com" gets the server response back but is not signed in on this device.
-            if (user.CountryId == 1 || user.EmailAddress.Contains("norritor.com"))
+            if (user.CountryId == (int)Constants.CountryType.NA || user.EmailAddress.Contains("norritor.com"))
             {
                 return result;
             }
@@ -498,7 +498,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 					userBusiness = database.Table<Business>().ToList();
                     // Country 1 keeps every business; other countries filter by the user's
                     // language.
-                    if(currentCountryId != 1)
+                    if(currentCountryId != (int)Constants.CountryType.NA)
                     {
                         // When the user's language is the country's own language, businesses with
                         // no LanguageId are kept too; otherwise only exact language matches stay.

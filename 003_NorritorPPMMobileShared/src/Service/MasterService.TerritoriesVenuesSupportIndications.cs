@@ -62,13 +62,13 @@ namespace Norritor.PPM.Mobile.Shared.Service
         /// <returns>The territory managers.</returns>
         public List<TerritoryManager> GetTerritoryManagers(string zipcode, int stateId)
         {
-            var territoryScheduleConfigs = new List<TerritoryManager>();
+            var territoryManagers = new List<TerritoryManager>();
             Execute((database) =>
             {
-                territoryScheduleConfigs = database.Table<TerritoryManager>().ToList<TerritoryManager>();
+                territoryManagers = database.Table<TerritoryManager>().ToList<TerritoryManager>();
                 // The search: an empty code or state id 0 does not narrow the list.
                 var stateManagerIds = database.Table<TerritoryManagerState>().Where(x => x.StateId == stateId).ToList().Select(x => x.TerritoryManagerId).ToList();
-                territoryScheduleConfigs = territoryScheduleConfigs.Where(x => (string.IsNullOrEmpty(zipcode) || x.ZipCode == zipcode) && (stateId == 0 || stateManagerIds.Contains(x.Id))).ToList();
+                territoryManagers = territoryManagers.Where(x => (string.IsNullOrEmpty(zipcode) || x.ZipCode == zipcode) && (stateId == 0 || stateManagerIds.Contains(x.Id))).ToList();
             });
 
             // Language filter used by every Get method below: country 1 gets every row unfiltered;
@@ -76,19 +76,19 @@ namespace Norritor.PPM.Mobile.Shared.Service
             // language (null, or -1 for territory managers) are kept as well as rows in that
             // language, and when it differs only rows in the preferred language are kept.
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
-            var user = CountryService.Instance.GetUserPreference()?.CountryId;
-            if (user == null || user == 1)
-                return territoryScheduleConfigs;
+            var countryId = CountryService.Instance.GetUserPreference()?.CountryId;
+            if (countryId == null || countryId == (int)Constants.CountryType.NA)
+                return territoryManagers;
             // The cast needs a non-null country; a missing user preference returns above unfiltered.
-            var userLanguage = CountryService.Instance.GetById((int)user).LanguageId;
+            var countryLanguageId = CountryService.Instance.GetById((int)countryId).LanguageId;
             // Territory managers mark "any language" with -1 rather than null, so a manager row
             // with a null language is never returned outside country 1.
-            if (userLanguage == currentLanguageId)
-                territoryScheduleConfigs = territoryScheduleConfigs.Where(x => x.LanguageId == -1 || x.LanguageId == currentLanguageId).ToList();
+            if (countryLanguageId == currentLanguageId)
+                territoryManagers = territoryManagers.Where(x => x.LanguageId == -1 || x.LanguageId == currentLanguageId).ToList();
             else
-                territoryScheduleConfigs = territoryScheduleConfigs.Where(x => x.LanguageId == currentLanguageId).ToList();
+                territoryManagers = territoryManagers.Where(x => x.LanguageId == currentLanguageId).ToList();
 
-            return territoryScheduleConfigs;
+            return territoryManagers;
         }
 
         /// <summary>
@@ -182,11 +182,11 @@ namespace Norritor.PPM.Mobile.Shared.Service
             });
 
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
-            var user = CountryService.Instance.GetUserPreference()?.CountryId;
-            if (user == null || user == 1)
+            var countryId = CountryService.Instance.GetUserPreference()?.CountryId;
+            if (countryId == null || countryId == (int)Constants.CountryType.NA)
                 return AccountTypeSources;
-            var userLanguage = CountryService.Instance.GetById((int)user).LanguageId;
-            if (userLanguage == currentLanguageId)
+            var countryLanguageId = CountryService.Instance.GetById((int)countryId).LanguageId;
+            if (countryLanguageId == currentLanguageId)
                 AccountTypeSources = AccountTypeSources.Where(x => (x.LanguageId == null || x.LanguageId == currentLanguageId)).ToList();
             else
                 AccountTypeSources = AccountTypeSources.Where(x => (x.LanguageId == currentLanguageId)).ToList();
@@ -248,11 +248,11 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 tankSizes = database.Table<TankSize>().ToList().OrderBy(x => x.Key).ToList();
             });
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
-            var user = CountryService.Instance.GetUserPreference()?.CountryId;
-            if (user == null || user == 1)
+            var countryId = CountryService.Instance.GetUserPreference()?.CountryId;
+            if (countryId == null || countryId == (int)Constants.CountryType.NA)
                 return tankSizes;
-            var userLanguage = CountryService.Instance.GetById((int)user).LanguageId;
-            if (userLanguage == currentLanguageId)
+            var countryLanguageId = CountryService.Instance.GetById((int)countryId).LanguageId;
+            if (countryLanguageId == currentLanguageId)
                 tankSizes = tankSizes.Where(x => (x.LanguageId == null || x.LanguageId == currentLanguageId)).ToList();
             else
                 tankSizes = tankSizes.Where(x => (x.LanguageId == currentLanguageId)).ToList();
@@ -319,11 +319,11 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 venues = database.Table<Venue>().ToList();
             });
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
-            var user = CountryService.Instance.GetUserPreference()?.CountryId;
-            if (user == null || user == 1)
+            var countryId = CountryService.Instance.GetUserPreference()?.CountryId;
+            if (countryId == null || countryId == (int)Constants.CountryType.NA)
                 return venues;
-            var userLanguage = CountryService.Instance.GetById((int)user).LanguageId;
-            if (userLanguage == currentLanguageId)
+            var countryLanguageId = CountryService.Instance.GetById((int)countryId).LanguageId;
+            if (countryLanguageId == currentLanguageId)
                 venues = venues.Where(x => (x.LanguageId == null || x.LanguageId == currentLanguageId)).ToList();
             else
                 venues = venues.Where(x => (x.LanguageId == currentLanguageId)).ToList();
@@ -414,12 +414,12 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 supportContactList = database.Table<SupportContact>().ToList();
             });
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
-            var user = CountryService.Instance.GetUserPreference()?.CountryId;
+            var countryId = CountryService.Instance.GetUserPreference()?.CountryId;
             // For country 1 the first row in table order is returned, whatever its language.
-            if (user == null || user == 1)
+            if (countryId == null || countryId == (int)Constants.CountryType.NA)
                 return supportContact = supportContactList.FirstOrDefault();
-            var userLanguage = CountryService.Instance.GetById((int)user).LanguageId;
-            if (userLanguage == currentLanguageId)
+            var countryLanguageId = CountryService.Instance.GetById((int)countryId).LanguageId;
+            if (countryLanguageId == currentLanguageId)
                 supportContact = supportContactList.Where(x => (x.LanguageId == null || x.LanguageId == currentLanguageId)).FirstOrDefault();
             else
                 supportContact = supportContactList.Where(x => (x.LanguageId == currentLanguageId)).FirstOrDefault();
@@ -469,13 +469,13 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 IndicationTypes = database.Table<IndicationType>().ToList();
             });
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
-            var user = CountryService.Instance.GetUserPreference()?.CountryId;
-            if (user == null || user == 1)
+            var countryId = CountryService.Instance.GetUserPreference()?.CountryId;
+            if (countryId == null || countryId == (int)Constants.CountryType.NA)
                 return IndicationTypes;
-            var userLanguage = CountryService.Instance.GetById((int)user).LanguageId;
+            var countryLanguageId = CountryService.Instance.GetById((int)countryId).LanguageId;
             // Same filter as the other lists, returned directly instead of stored in the local
             // first.
-            return userLanguage == currentLanguageId ? IndicationTypes.Where(x => (x.LanguageId == null || x.LanguageId == currentLanguageId)).ToList()
+            return countryLanguageId == currentLanguageId ? IndicationTypes.Where(x => (x.LanguageId == null || x.LanguageId == currentLanguageId)).ToList()
                 : IndicationTypes.Where(x => (x.LanguageId == currentLanguageId)).ToList();
         }
 

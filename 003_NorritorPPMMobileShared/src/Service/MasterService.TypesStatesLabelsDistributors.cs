@@ -112,7 +112,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             // A null preference makes countryId null, so this test is false and
             // GetById(countryId.Value) below throws; a stored preference is a precondition for
             // this method.
-            if (countryId == 1)
+            if (countryId == (int)Constants.CountryType.NA)
             {
                 return result;
             }
@@ -286,7 +286,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
             var countryId = CountryService.Instance.GetUserPreference()?.CountryId;
             // Same country and language rules as GetProductTypes.
-            if (countryId == 1)
+            if (countryId == (int)Constants.CountryType.NA)
             {
                 return result;
             }
@@ -386,7 +386,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
             var countryId = CountryService.Instance.GetUserPreference()?.CountryId;
             // Same country and language rules as GetProductTypes.
-            if (countryId == 1)
+            if (countryId == (int)Constants.CountryType.NA)
             {
                 return result;
             }
@@ -456,7 +456,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             var currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
 
             var countryId = CountryService.Instance.GetUserPreference()?.CountryId;
-            if (countryId == 1)
+            if (countryId == (int)Constants.CountryType.NA)
             {
                 return result;
             }
@@ -556,7 +556,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             var countryId = CountryService.Instance.GetUserPreference()?.CountryId;
             // Country 1 takes the first stored territory whatever its language; other countries
             // take the first one passing the language rule used by the list getters.
-            if (countryId == 1)
+            if (countryId == (int)Constants.CountryType.NA)
             {
                 result = territoryList.FirstOrDefault();
             }

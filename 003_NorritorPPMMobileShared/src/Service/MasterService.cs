@@ -27,7 +27,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
             // Country 1 gets the full server list with no language filter; every other country is
             // narrowed to the current language.
-            if (countryId == 1)
+            if (countryId == (int)Constants.CountryType.NA)
                 return data;
 
             else
@@ -49,7 +49,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
         public System.Collections.Generic.List<SecurityQuestion> GetSecurityQuestions(int countryId, int currentLanguageId)
         {
             var data = HttpClient.GetJson<List<SecurityQuestion>>($"/Master/SecurityQuestions/{countryId}");
-            if (countryId == 1)
+            if (countryId == (int)Constants.CountryType.NA)
                 return data;
 
             else
@@ -111,7 +111,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
             int? _countryID = CountryService.Instance.GetUserPreference()?.CountryId;
             // Country 1, or no stored preference, gets every stored method with no language filter.
-            if (_countryID == null || _countryID == 1)
+            if (_countryID == null || _countryID == (int)Constants.CountryType.NA)
                 return applicationMetdhods;
             else
             {
@@ -209,7 +209,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             });
             // This uses the same country and language rule as GetBusinesses, but applies it to the
             // local copy.
-            if (countryId == 1)
+            if (countryId == (int)Constants.CountryType.NA)
                 return businesses;
             else
             {
@@ -314,7 +314,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             // GetApplicationMethods.
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
             int? _countryID = CountryService.Instance.GetUserPreference()?.CountryId;
-            if (_countryID == null || _countryID == 1)
+            if (_countryID == null || _countryID == (int)Constants.CountryType.NA)
                 return result;
             else
             {
@@ -396,7 +396,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             // GetApplicationMethods.
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
             int? _countryID = CountryService.Instance.GetUserPreference()?.CountryId;
-            if (_countryID == null || _countryID == 1)
+            if (_countryID == null || _countryID == (int)Constants.CountryType.NA)
                 return result;
             else
             {

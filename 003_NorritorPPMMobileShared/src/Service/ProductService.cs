@@ -309,7 +309,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             int? countryId = CountryService.Instance.GetUserPreference()?.CountryId;
             // Country id 1 returns every product in all languages, and also skips the type, pest
             // and state filters.
-            if (countryId == 1)
+            if (countryId == (int)Constants.CountryType.NA)
             {
                 return result;
             }

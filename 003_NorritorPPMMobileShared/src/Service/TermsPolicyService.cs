@@ -107,7 +107,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 			if (privacyPolicyList.Any())
 			{
 				// Country 1 takes the first policy returned, whatever its language.
-				if (country == 1)
+				if (country == (int)Constants.CountryType.NA)
 					return privacyPolicyList.FirstOrDefault();
 				// When the user's language is the country's own language, a policy with no
 				// LanguageId also matches, and the first such entry wins in list order; otherwise
@@ -149,7 +149,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 			var termsPolicyList = HttpClient.GetJson<List<TermAndCondition>>("/Master/GetTermsConditions?countryId=" + country);
 			if (termsPolicyList.Any())
 			{
-				if (country == 1)
+				if (country == (int)Constants.CountryType.NA)
 					return termsPolicyList.FirstOrDefault();
 				if (CountryService.Instance.GetById(country).LanguageId == currentLanguageId)
 				{
@@ -210,7 +210,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 			var countryId = CountryService.Instance.GetUserPreference()?.CountryId;
 			// Same selection rules as GetPolicy, applied to the local cache instead of the server
 			// list.
-			if (countryId == 1)
+			if (countryId == (int)Constants.CountryType.NA)
 			{
 				return listPrivacy.FirstOrDefault();
 			}
@@ -318,7 +318,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 			var countryId = CountryService.Instance.GetUserPreference()?.CountryId;
 			// Unlike LoadPrivacy, this assigns and falls through, with the same outcome for
 			// country 1.
-			if (countryId == 1)
+			if (countryId == (int)Constants.CountryType.NA)
 			{
 				terms = listTerms.FirstOrDefault();
 			}

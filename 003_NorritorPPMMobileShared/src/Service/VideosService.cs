@@ -369,7 +369,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
                         // The notification request is sent for every country except the one with
                         // id 1, and its result is not awaited.
-                        if (CountryService.Instance.GetUserPreference()?.CountryId != 1)
+                        if (CountryService.Instance.GetUserPreference()?.CountryId != (int)Constants.CountryType.NA)
                         {
                             var user = AccountService.Instance.GetCurrentUser();
                             if (user != null)
