@@ -214,28 +214,22 @@ namespace Norritor.PPM.Mobile.Android.Activities
         /// </summary>
         protected bool ValidatePassword(string password)
         {
-            var lowerCaseChars = new Regex("[0-9]+");
+            var numberChars = new Regex("[0-9]+");
             var upperCaseChars = new Regex("[A-Z]+");
-            var numberChars = new Regex("[a-z]+");
+            var lowerCaseChars = new Regex("[a-z]+");
             var minEightChars = new Regex(@".{8,}");
             var specialChars = new Regex(@"[#%/'\\?]+");
-            var isValidated = lowerCaseChars.IsMatch(password) && numberChars.IsMatch(password) && upperCaseChars.IsMatch(password) && minEightChars.IsMatch(password) && !specialChars.IsMatch(password);
-
-            return isValidated;
+            return numberChars.IsMatch(password) && lowerCaseChars.IsMatch(password) && upperCaseChars.IsMatch(password) && minEightChars.IsMatch(password) && !specialChars.IsMatch(password);
         }
         protected bool ValidateNonNAPassword(string password)
         {
-            var lowerCaseChars = new Regex(@"[#%/'\\?]+");
-            var isValidated = !lowerCaseChars.IsMatch(password);
-
-            return isValidated;
+            var specialChars = new Regex(@"[#%/'\\?]+");
+            return !specialChars.IsMatch(password);
         }
         protected bool ValidateZipCode(string zipcode)
         {
-            var lowerCaseChars = new Regex("^[A-Z]{1,2}[0-9R][0-9A-Z]? [0-9][ABD-HJLNP-UW-Z]{2}$");
-            var isValidated = !lowerCaseChars.IsMatch(zipcode);
-
-            return isValidated;
+            var ukPostcode = new Regex("^[A-Z]{1,2}[0-9R][0-9A-Z]? [0-9][ABD-HJLNP-UW-Z]{2}$");
+            return !ukPostcode.IsMatch(zipcode);
         }
 
         protected bool CheckCommonNamePassword(TextView textView, string password, string firstName = "", string lastName = "", string emailId = "", bool isValid = false)

@@ -162,14 +162,14 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
             if (remoteResult != null)
             {
-                var curentPests = new List<int>();
+                var currentIndicationTypeIds = new List<int>();
                 Execute(database =>
                 {
-                    curentPests = database.Table<IndicationType>().ToList().Select(x => x.Id).ToList();
+                    currentIndicationTypeIds = database.Table<IndicationType>().ToList().Select(x => x.Id).ToList();
                 });
 
                 // Removes local indication types the server no longer lists as active.
-                var unwanted = curentPests.Except(remoteResult.ActiveEntities).ToList();
+                var unwanted = currentIndicationTypeIds.Except(remoteResult.ActiveEntities).ToList();
                 foreach (var itm in unwanted)
                 {
                     if (itm > 0)
@@ -206,14 +206,14 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
             if (remoteResult != null)
             {
-                var curentPests = new List<int>();
+                var currentBusinessIds = new List<int>();
                 Execute(database =>
                 {
-                    curentPests = database.Table<Business>().ToList().Select(x => x.Id).ToList();
+                    currentBusinessIds = database.Table<Business>().ToList().Select(x => x.Id).ToList();
                 });
 
                 // Removes local business types the server no longer lists as active.
-                var unwanted = curentPests.Except(remoteResult.ActiveEntities).ToList();
+                var unwanted = currentBusinessIds.Except(remoteResult.ActiveEntities).ToList();
                 foreach (var itm in unwanted)
                 {
                     if (itm > 0)
@@ -250,14 +250,14 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
             if (remoteResult != null)
             {
-                var curentPests = new List<int>();
+                var currentApplicationMethodIds = new List<int>();
                 Execute(database =>
                 {
-                    curentPests = database.Table<ApplicationMetdhod>().ToList().Select(x => x.Id).ToList();
+                    currentApplicationMethodIds = database.Table<ApplicationMetdhod>().ToList().Select(x => x.Id).ToList();
                 });
 
                 // Removes local application methods the server no longer lists as active.
-                var unwanted = curentPests.Except(remoteResult.ActiveEntities).ToList();
+                var unwanted = currentApplicationMethodIds.Except(remoteResult.ActiveEntities).ToList();
                 foreach (var itm in unwanted)
                 {
                     if (itm > 0)
@@ -294,14 +294,14 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
             if (remoteResult != null)
             {
-                var curentPests = new List<int>();
+                var currentInfestationLevelIds = new List<int>();
                 Execute(database =>
                 {
-                    curentPests = database.Table<InfestationLevel>().ToList().Select(x => x.Id).ToList();
+                    currentInfestationLevelIds = database.Table<InfestationLevel>().ToList().Select(x => x.Id).ToList();
                 });
 
                 // Removes local infestation levels the server no longer lists as active.
-                var unwanted = curentPests.Except(remoteResult.ActiveEntities).ToList();
+                var unwanted = currentInfestationLevelIds.Except(remoteResult.ActiveEntities).ToList();
                 foreach (var itm in unwanted)
                 {
                     if (itm > 0)
