@@ -512,7 +512,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             var pestObj = MasterService.Instance.GetPestById(treatmentReport.TargetPestId, null, null);
             if (pestObj != null)
             {
-                selectedPestId = (int)pestObj.Id;
+                selectedPestId = pestObj.Id;
                 selectPest.Text = pestObj.Name;
                 pestProducts = pestObj.Products;
                 this.treatmentProducts = treatmentReport.TreatmentProducts;

@@ -70,7 +70,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                     }
                     else if (AddImagePathList[position].Contains("storage") && !AddImagePathList[position].StartsWith("content://", StringComparison.OrdinalIgnoreCase))
                     {
-                        global::Android.Net.Uri uri = global::Android.Net.Uri.FromFile(new File((string)AddImagePathList[position]));
+                        global::Android.Net.Uri uri = global::Android.Net.Uri.FromFile(new File(AddImagePathList[position]));
                         Glide.With(context).Load(uri).FitCenter().Into(holder.ImageItemView);
                     }
                     else

@@ -35,7 +35,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
             var context = holder.ImageItemView.Context;
             // The ?. only guards against a null list entry; a null Image path still reaches the
             // File constructor.
-            global::Android.Net.Uri fileUri = global::Android.Net.Uri.FromFile(new File((string)(SectionImageList[position]?.Image)));
+            global::Android.Net.Uri fileUri = global::Android.Net.Uri.FromFile(new File(SectionImageList[position]?.Image));
             Picasso.With(context).Load(fileUri).Into(holder.ImageItemView);
         }
 

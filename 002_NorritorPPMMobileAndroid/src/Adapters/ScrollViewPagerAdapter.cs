@@ -40,7 +40,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
         {
             ImageView scrollViewImage = new ImageView(context);
 
-            Uri fileUri = Uri.FromFile(new File((string)(SectionImageList[position])));
+            Uri fileUri = Uri.FromFile(new File(SectionImageList[position]));
             // CenterInside comes after FitCenter, so the later transform decides the scaling.
             Glide.With(context).Load(fileUri).FitCenter().CenterInside().Into(scrollViewImage);
 
