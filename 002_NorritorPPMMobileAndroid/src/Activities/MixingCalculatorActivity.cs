@@ -56,7 +56,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
                 currentProductId = Intent.GetIntExtra("ProductId", -1);
                 // The product preset is applied only when the first field has CalculationFieldId
                 // 1, which is taken as the product field. An empty field list throws here.
-                if (currentProductId != -1 && applicationCalculationRateModel.CalculationFields[0].CalculationFieldId == 1)
+                if (currentProductId != -1 && applicationCalculationRateModel.CalculationFields[0].CalculationFieldId == (int)Shared.Constants.CalculationField.Product)
                 {
                     applicationCalculationRateModel.SetProductFieldValue(currentProductId);
                 }
@@ -169,7 +169,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             }
             // When the product field changes, its Key is parsed as the product id; a key that is
             // not a number, or no selection, gives -1 and hides the videos button.
-            if (applicationCalculationRateModel.CalculationFields[fieldIndex].CalculationFieldId == 1)
+            if (applicationCalculationRateModel.CalculationFields[fieldIndex].CalculationFieldId == (int)Shared.Constants.CalculationField.Product)
             {
                 CalculationFieldItem selectedField = applicationCalculationRateModel.CalculationFields[fieldIndex].CurrentValue;
                 try

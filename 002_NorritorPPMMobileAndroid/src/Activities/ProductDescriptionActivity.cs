@@ -95,7 +95,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
 
 
 
-                if (notifId == 5)
+                if (notifId == (int)AppConstants.NotificationTypeId.Product)
                 {
                     var listId = "-1";
                     // Every extra is read as a string for logging; non-string extras log an empty

@@ -54,7 +54,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             SetScreenNameAnalytics(this, ScreenName);
             this.mProductListAdapter = new ProductListAdapter();
             // Item type 0 selects the plain product row layout in the adapter.
-            this.mProductListAdapter.ItemType = 0;
+            this.mProductListAdapter.ItemType = ProductListAdapter.TypeProduct;
             var layoutManager = new LinearLayoutManager(this);
             this.mProductRecyclerView.SetLayoutManager(layoutManager);
             this.mProductListAdapter.ItemClick += this.OnListItemClick;

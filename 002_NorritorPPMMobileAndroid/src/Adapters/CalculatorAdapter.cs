@@ -45,12 +45,12 @@ namespace Norritor.PPM.Mobile.Android.Adapters
             RecyclerView.ViewHolder viewHolder = null;
             switch (viewType)
             {
-                case 1:
-                case 2:
+                case (int)Shared.Constants.CalculationFieldType.Dropdown:
+                case (int)Shared.Constants.CalculationFieldType.DropdownWithMasterData:
                     itemView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.CalculatorDropDownLayout, parent, false);
                     viewHolder = new DropDownRecyclerAdapterViewHolder(itemView, OnClick);
                     break;
-                case 3:
+                case (int)Shared.Constants.CalculationFieldType.Text:
                     itemView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.CalculatorTextFieldLayout, parent, false);
                     viewHolder = new TextFieldRecyclerAdapterViewHolder(itemView, OnTextFieldSubmit);
                     break;
@@ -79,11 +79,11 @@ namespace Norritor.PPM.Mobile.Android.Adapters
 
             switch (calculatorField.CalculationFieldTypeId)
             {
-                case 1:
-                case 2:
+                case (int)Shared.Constants.CalculationFieldType.Dropdown:
+                case (int)Shared.Constants.CalculationFieldType.DropdownWithMasterData:
                     InitDropDownWithData(holder as DropDownRecyclerAdapterViewHolder, position);
                     break;
-                case 3:
+                case (int)Shared.Constants.CalculationFieldType.Text:
                     InitInputWithData(holder as TextFieldRecyclerAdapterViewHolder, position);
                     break;
                 default:

@@ -176,7 +176,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
             infoItemAdapter.ProductSpecialLabelsList = ProductSpecialLabelsList;
             infoItemAdapter.AdditionalDocuments = AdditionalDocuments;
 
-            infoItemAdapter.ItemType = InfoItemChildAdapter.ViewLabeledPests;
+            infoItemAdapter.ItemType = InfoItemAdapter.TypeProduct;
             infoItemAdapter.ItemClick += SpecialDocumentItemClick;
 
             // VisibilityStatusList is passed as shown, with four false entries followed by

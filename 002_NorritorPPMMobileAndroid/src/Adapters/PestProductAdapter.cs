@@ -267,7 +267,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
 
             var infoItemAdapter = new InfoItemAdapter(context);
             // Adapter Type
-            infoItemAdapter.ItemType = 1;
+            infoItemAdapter.ItemType = InfoItemAdapter.TypePest;
             // There is one flag per dictionary entry, and every entry starts collapsed.
             var visiblityList = new List<bool>();
 

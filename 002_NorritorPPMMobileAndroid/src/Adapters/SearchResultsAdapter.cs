@@ -208,8 +208,8 @@ namespace Norritor.PPM.Mobile.Android.Adapters
             // Link codes are shared across both holders: 1 and 2 are the two mail/website views, 3
             // the phone button and 4 the e-mail button. Handlers must read Link to choose the
             // action.
-            phoneButon.Click += (sender, e) => clickListener(new SearchResultsAdapterClickEventArgs { View = itemView, Position = AdapterPosition, Link = 3 });
-            emailButon.Click += (sender, e) => clickListener(new SearchResultsAdapterClickEventArgs { View = itemView, Position = AdapterPosition, Link = 4 });
+            phoneButon.Click += (sender, e) => clickListener(new SearchResultsAdapterClickEventArgs { View = itemView, Position = AdapterPosition, Link = UITextViewLinkType.TELEPHONE });
+            emailButon.Click += (sender, e) => clickListener(new SearchResultsAdapterClickEventArgs { View = itemView, Position = AdapterPosition, Link = UITextViewLinkType.EMAIL });
 
 
         }
@@ -242,8 +242,8 @@ namespace Norritor.PPM.Mobile.Android.Adapters
             // a recycled holder reports its current row.
             mailTextView1.Click += (sender, e) => clickListener(new SearchResultsAdapterClickEventArgs { View = itemView, Position = AdapterPosition, Link = 1 });
             mailTextView2.Click += (sender, e) => clickListener(new SearchResultsAdapterClickEventArgs { View = itemView, Position = AdapterPosition, Link = 2 });
-            phoneButon.Click += (sender, e) => clickListener(new SearchResultsAdapterClickEventArgs { View = itemView, Position = AdapterPosition, Link = 3 });
-            emailButon.Click += (sender, e) => clickListener(new SearchResultsAdapterClickEventArgs { View = itemView, Position = AdapterPosition, Link = 4 });
+            phoneButon.Click += (sender, e) => clickListener(new SearchResultsAdapterClickEventArgs { View = itemView, Position = AdapterPosition, Link = UITextViewLinkType.TELEPHONE });
+            emailButon.Click += (sender, e) => clickListener(new SearchResultsAdapterClickEventArgs { View = itemView, Position = AdapterPosition, Link = UITextViewLinkType.EMAIL });
 
         }
     }

@@ -324,7 +324,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
             var protocolListViewAdapter = new InfoItemAdapter(context);
             protocolListViewAdapter.OutDoorProtocolDistionary = OutDoorProtocolDistionary;
             // The value 1 is passed through to InfoItemAdapter, whose code is not shown here.
-            protocolListViewAdapter.ItemType = 1;
+            protocolListViewAdapter.ItemType = InfoItemAdapter.TypePest;
             var visibilityStatus = new List<bool>();
             // One flag is added per protocol key, all false, so the list keeps the same length as
             // the dictionary.

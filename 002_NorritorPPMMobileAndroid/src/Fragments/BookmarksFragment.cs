@@ -47,7 +47,7 @@ namespace Norritor.PPM.Mobile.Android.Fragments
             mBookmarkRecyclerView = view.FindViewById<RecyclerView>(Resource.Id.bookmarks_recycler_view);
             mProductListAdapter = new ProductListAdapter();
             // Item type 2 selects the adapter's bookmark layout.
-            mProductListAdapter.ItemType = 2;
+            mProductListAdapter.ItemType = ProductListAdapter.TypeBookMarks;
             mBookmarkRecyclerView.SetLayoutManager(new LinearLayoutManager(this.Activity));
             mProductListAdapter.ItemClick += OnBookMarkProductClick;
             mBookmarkRecyclerView.SetAdapter(mProductListAdapter);

@@ -39,7 +39,7 @@ namespace Norritor.PPM.Mobile.Android.Fragments
 
             // Item type 1 selects the distributor layout; the adapter shares this fragment's list,
             // so clicks and rows use the same indices.
-            mSearchResultsAdapter = new SearchResultsAdapter() { ItemType = 1, MDistributorsList = this.mDistributorsList };
+            mSearchResultsAdapter = new SearchResultsAdapter() { ItemType = SearchResultsAdapter.TypeDistributor, MDistributorsList = this.mDistributorsList };
             this.mSearchResultsAdapter.ItemClick += OnLinkClick;
             mDistribitionRecyclerView.SetLayoutManager(new LinearLayoutManager(Activity));
             this.mDistribitionRecyclerView.SetAdapter(mSearchResultsAdapter);
@@ -63,14 +63,14 @@ namespace Norritor.PPM.Mobile.Android.Fragments
             // Link codes: 3 phone, 4 mail, 1 and 2 website; other codes do nothing.
             switch (args.Link)
             {
-                case 3:
+                case UITextViewLinkType.TELEPHONE:
                     string mobileNumberToCall = dist.Phone;
 
 
                     AppUtils.MakePhoneCall((BaseActivity)Activity, mobileNumberToCall);
 
                     break;
-                case 4:
+                case UITextViewLinkType.EMAIL:
                     AppUtils.SendMail((BaseActivity)Activity, dist.Email);
                     break;
                 case 1:

@@ -95,7 +95,7 @@ namespace Norritor.PPM.Mobile.Android.Fragments
             mVideosAdapter.MoreIconClick += OnMoreIconClick;
             // Item type 1 together with the false constructor argument selects the adapter's
             // rendering for this screen.
-            mVideosAdapter.ItemType = 1;
+            mVideosAdapter.ItemType = VideosAdapter.TypeMyVideo;
             mVideosRecyclerView.SetAdapter(mVideosAdapter);
         }
 

@@ -100,13 +100,13 @@ namespace Norritor.PPM.Mobile.Android.Fragments
 				mVideosAdapter.PestPartnerVideosList = pestPartnervideoDetails;
 				// ItemType 2 is pest partner, 3 mixing and 0 general, matching the branch that
 				// sets it.
-				mVideosAdapter.ItemType = 2;
+				mVideosAdapter.ItemType = VideosAdapter.TypePestPartnerVideo;
 			}
             else if (fromMixingVideo)
             {
                 mMixingVideos = VideosService.Instance.GetVideosByProductId(MixinVideosProductId);
                 mVideosAdapter.MixingVideosList = mMixingVideos;
-                mVideosAdapter.ItemType = 3;
+                mVideosAdapter.ItemType = VideosAdapter.TypeMixingVideo;
             }
 			else
 			{
@@ -123,7 +123,7 @@ namespace Norritor.PPM.Mobile.Android.Fragments
 				mVideosRecyclerView.Visibility = ViewStates.Visible;
 
 				mVideosAdapter.VideosList = videoDetails;
-				mVideosAdapter.ItemType = 0;
+				mVideosAdapter.ItemType = VideosAdapter.TypeVideo;
 				mNoVideosFoundView.Visibility = ViewStates.Gone;
 			}
 

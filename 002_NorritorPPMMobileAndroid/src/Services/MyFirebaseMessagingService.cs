@@ -103,15 +103,15 @@ namespace Norritor.PPM.Mobile.Android.Services
             SharedPreferenceUtils.WriteBoolean(ApplicationContext, "isBannerNotification", true);
             switch (notificationTypeId)
             {
-                case 1:
+                case (int)AppConstants.NotificationTypeId.NorritorVideoAdded:
                     return new Intent(this, typeof(YouTubeVideosActivity));
-                case 2:
+                case (int)AppConstants.NotificationTypeId.PPMVideoAdded:
                     return new Intent(this, typeof(HomeActivity));
-                case 3:
+                case (int)AppConstants.NotificationTypeId.Text:
                     return new Intent(this, typeof(NotificationActivity));
-                case 4:
+                case (int)AppConstants.NotificationTypeId.SupportResponse:
                     return new Intent(this, typeof(SupportRequestActivity));
-                case 5:
+                case (int)AppConstants.NotificationTypeId.Product:
                     return new Intent(this, typeof(ProductDescriptionActivity));
                 default:
                     return new Intent(this, typeof(HomeActivity));
