@@ -40,8 +40,7 @@ namespace DallaLia.Portable.RestClient.Client
             IEnumerable<KeyValuePair<string, string>> parameters = null,
             IEnumerable<KeyValuePair<string, string>> headers = null)
         {
-            var result = await ExecuteHttpRequestAsync(httpMethod, endpoint, parameters, headers).ConfigureAwait(false);
-            return result;
+            return await ExecuteHttpRequestAsync(httpMethod, endpoint, parameters, headers).ConfigureAwait(false);
         }
 
         public async Task<ApiResponse> SendRequestAsync<T>(ApiEndpoint endpoint, HttpMethod httpMethod, T data,

@@ -266,12 +266,11 @@ namespace Norritor.PPM.Mobile.Android.Activities
         private async void DownloadDBFile()
         {
             bool isSuccess = await DataService.Instance.DownLoadContent(this);
-            bool result = isSuccess;
             this.RunOnUiThread(() =>
             {
                 this.HideProgress();
 
-                if (result == true)//If Success
+                if (isSuccess == true)//If Success
                 {
                     //Need to set isLanguageSelected As TRUE
                     SharedPreferenceUtils.WriteBoolean(this.ApplicationContext, "isLanguageSelected", true);

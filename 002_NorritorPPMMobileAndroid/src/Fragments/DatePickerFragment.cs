@@ -32,8 +32,7 @@ namespace Norritor.PPM.Mobile.Android.Fragments
             DateTime currently = DateTime.Now;
             // DatePickerDialog takes a zero-based month, so January is passed as 0; the dialog
             // opens on today's date.
-            DatePickerDialog dialog = new DatePickerDialog(Activity, this, currently.Year, currently.Month - 1, currently.Day);
-            return dialog;
+            return new DatePickerDialog(Activity, this, currently.Year, currently.Month - 1, currently.Day);
         }
 
         public void OnDateSet(DatePicker view, int year, int monthOfYear, int dayOfMonth)

@@ -42,8 +42,7 @@ namespace Norritor.PPM.Mobile.Android.Fragments
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var view = inflater.Inflate(Resource.Layout.fragment_support_territory_manager_detail, container, false);
-            return view;
+            return inflater.Inflate(Resource.Layout.fragment_support_territory_manager_detail, container, false);
         }
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)

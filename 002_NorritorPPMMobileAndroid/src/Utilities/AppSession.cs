@@ -41,8 +41,7 @@ namespace Norritor.PPM.Mobile.Android.Utilities
         {
             if (dictionary.Keys.Contains(key))
             {
-                Object obj = dictionary[key];
-                return (T)obj;
+                return (T)dictionary[key];
             }
             return default(T);
         }

@@ -75,9 +75,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
         public IndicationType GetIndicationTypeById(int Id)
         {
-            var indicationType = HttpClient.GetJson<IndicationType>("Master/GetIndicationTypeById" + Id.ToString());
-
-            return indicationType;
+            return HttpClient.GetJson<IndicationType>("Master/GetIndicationTypeById" + Id.ToString());
         }
 
         #region Application Methods
