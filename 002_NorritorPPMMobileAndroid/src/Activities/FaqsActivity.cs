@@ -14,7 +14,6 @@ using static Norritor.PPM.Mobile.Android.NorritorApplication;
 using Google.Android.Material.BottomNavigation;
 using static Google.Android.Material.BottomNavigation.BottomNavigationView;
 using Android.Views;
-using ButtonView = Google.Android.Material.Button.MaterialButton;
 using static Android.Content.PM.PackageManager;
 using System.Reflection.Emit;
 using Java.Chrono;

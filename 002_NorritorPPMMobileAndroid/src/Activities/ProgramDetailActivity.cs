@@ -16,7 +16,6 @@ using Android.Content.PM;
 using Norritor.PPM.Mobile.Shared.Service;
 using Android.Content;
 using Norritor.PPM.Mobile.Android.Utilities;
-using AnalyticsService = Norritor.PPM.Mobile.Shared.Service;
 
 namespace Norritor.PPM.Mobile.Android.Activities
 {

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;
 using System;
-using AndroidResourceHelper = Norritor.PPM.Mobile.Android.Resource;
 using AndroidX.AppCompat.App;
 
 namespace Norritor.PPM.Mobile.Android.Adapters

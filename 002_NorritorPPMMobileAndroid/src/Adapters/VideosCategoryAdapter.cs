@@ -9,7 +9,6 @@ using Java.IO;
 using Java.Util;
 using Square.Picasso;
 using Norritor.PPM.Mobile.Shared.Models;
-using AndroidApp = Android.App;
 
 namespace Norritor.PPM.Mobile.Android.Adapters
 {

@@ -111,16 +111,6 @@ namespace Google.Android.Material.BottomNavigation
     }
 }
 
-namespace Google.Android.Material.Button
-{
-    public class MaterialButton : global::Android.Widget.Button
-    {
-        public MaterialButton(Context context) : base(context) { }
-        public MaterialButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public MaterialButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-    }
-}
-
 namespace Google.Android.Material.FloatingActionButton
 {
     public class FloatingActionButton : ImageView
