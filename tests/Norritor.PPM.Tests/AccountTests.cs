@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Norritor.PPM.Tests
 {
-    // J06-J16: the account jobs run on the device against the server stand-in.
+    // The account jobs run on the device against the server stand-in.
     [Collection("AppSession")]
     public class AccountTests
     {

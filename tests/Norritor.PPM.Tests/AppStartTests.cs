@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Norritor.PPM.Tests
 {
-    // J01-J05: the app starts on the device and runs its first screens against the server stand-in.
+    // The app starts on the device and runs its first screens against the server stand-in.
     [Collection("AppSession")]
     public class AppStartTests
     {

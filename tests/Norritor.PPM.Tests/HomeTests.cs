@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Norritor.PPM.Tests
 {
-    // J17-J19: the first data download, the background sync pass and Home, on the device against the server stand-in.
+    // The first data download, the background sync pass and Home, on the device against the server stand-in.
     [Collection("AppSession")]
     public class HomeTests
     {

@@ -6,7 +6,7 @@ using static Norritor.PPM.Tests.SupportTests;
 
 namespace Norritor.PPM.Tests
 {
-    // J56-J59: push notifications, the notification list and bell, network changes and the UI language.
+    // Push notifications, the notification list and bell, network changes and the UI language.
     [Collection("AppSession")]
     public class NotificationNetworkLanguageTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Norritor.PPM.Tests
 {
-    // J28-J32: pests, their products and filters, and the two calculators, run on the device.
+    // Pests, their products and filters, and the two calculators, run on the device.
     [Collection("AppSession")]
     public class PestCalculatorTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Norritor.PPM.Tests
 {
-    // J42-J49: Pest Partners 365 and Secure Choice, the US (North America) tiles of Home, for a signed-in user.
+    // Pest Partners 365 and Secure Choice, the US (North America) tiles of Home, for a signed-in user.
     [Collection("AppSession")]
     public class PestPartnerSecureChoiceTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Norritor.PPM.Tests
 {
-    // J20-J27: products, labels, label documents, bookmarks, downloads and the PDF viewers, run on the device.
+    // Products, labels, label documents, bookmarks, downloads and the PDF viewers, run on the device.
     [Collection("AppSession")]
     public class ProductTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Norritor.PPM.Tests
 {
-    // J50-J55: the support screens, run on the device by a signed-in user.
+    // The support screens, run on the device by a signed-in user.
     [Collection("AppSession")]
     public class SupportTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Norritor.PPM.Tests
 {
-    // J33-J36: treatment reports, made, listed, edited, viewed and mailed on the device by a signed-in user.
+    // Treatment reports, made, listed, edited, viewed and mailed on the device by a signed-in user.
     [Collection("AppSession")]
     public class TreatmentReportTests
     {

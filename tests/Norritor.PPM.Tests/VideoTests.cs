@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Norritor.PPM.Tests
 {
-    // J37-J41: video categories and a category's videos, the player, the video filters, uploading a
+    // Video categories and a category's videos, the player, the video filters, uploading a
     // video and the user's own videos, on the device against the server stand-in.
     [Collection("AppSession")]
     public class VideoTests
