@@ -836,8 +836,8 @@ namespace Norritor.PPM.Mobile.Android.Activities
             var display = windowManager.DefaultDisplay;
             var outSize = new Point();
             display.GetSize(outSize);
-            int width = outSize.Y;
-            return width;
+            int height = outSize.Y;
+            return height;
         }
 
         public int GetDisplayWidth()
@@ -965,12 +965,12 @@ namespace Norritor.PPM.Mobile.Android.Activities
         public bool CheckCallSetting()
         {
             List<string> listPermissionsNeeded = new List<string>();
-            foreach (var needCamera in CALL_PERMISSIONS)
+            foreach (var permission in CALL_PERMISSIONS)
             {
-                Permission camera = ContextCompat.CheckSelfPermission(this, needCamera);
-                if (camera != Permission.Granted)
+                Permission permissionState = ContextCompat.CheckSelfPermission(this, permission);
+                if (permissionState != Permission.Granted)
                 {
-                    listPermissionsNeeded.Add(needCamera);
+                    listPermissionsNeeded.Add(permission);
                 }
             }
             return listPermissionsNeeded.Count > 0;
@@ -1001,12 +1001,12 @@ namespace Norritor.PPM.Mobile.Android.Activities
         public bool CheckStorageSetting()
         {
             List<string> listPermissionsNeeded = new List<string>();
-            foreach (var needRead in READ_STORAGE_PERMISSIONS)
+            foreach (var permission in READ_STORAGE_PERMISSIONS)
             {
-                Permission readPoints = ContextCompat.CheckSelfPermission(this, needRead);
-                if (readPoints != Permission.Granted)
+                Permission permissionState = ContextCompat.CheckSelfPermission(this, permission);
+                if (permissionState != Permission.Granted)
                 {
-                    listPermissionsNeeded.Add(needRead);
+                    listPermissionsNeeded.Add(permission);
                 }
             }
             return listPermissionsNeeded.Count > 0;
@@ -1027,12 +1027,12 @@ namespace Norritor.PPM.Mobile.Android.Activities
         public bool CheckPhoneStateSetting()
         {
             List<string> listPermissionsNeeded = new List<string>();
-            foreach (var needCamera in READ_PHONE_STATE_PERMISSIONS)
+            foreach (var permission in READ_PHONE_STATE_PERMISSIONS)
             {
-                Permission camera = ContextCompat.CheckSelfPermission(this, needCamera);
-                if (camera != Permission.Granted)
+                Permission permissionState = ContextCompat.CheckSelfPermission(this, permission);
+                if (permissionState != Permission.Granted)
                 {
-                    listPermissionsNeeded.Add(needCamera);
+                    listPermissionsNeeded.Add(permission);
                 }
             }
             return listPermissionsNeeded.Count > 0;
@@ -1041,12 +1041,12 @@ namespace Norritor.PPM.Mobile.Android.Activities
         public bool CheckNotificaitonStateSetting()
         {
             List<string> listPermissionsNeeded = new List<string>();
-            foreach (var needCamera in NOTIFICATION_PERMISSIONS)
+            foreach (var permission in NOTIFICATION_PERMISSIONS)
             {
-                Permission camera = ContextCompat.CheckSelfPermission(this, needCamera);
-                if (camera != Permission.Granted)
+                Permission permissionState = ContextCompat.CheckSelfPermission(this, permission);
+                if (permissionState != Permission.Granted)
                 {
-                    listPermissionsNeeded.Add(needCamera);
+                    listPermissionsNeeded.Add(permission);
                 }
             }
             return listPermissionsNeeded.Count > 0;
@@ -1063,16 +1063,16 @@ namespace Norritor.PPM.Mobile.Android.Activities
                     {
                         if (grantResults.Length > 0)
                         {
-                            int issuepermission = 0;
+                            int deniedCount = 0;
                             foreach (var item in permissions)
                             {
                                 if (grantResults[0] == Permission.Denied)
                                 {
-                                    issuepermission++;
+                                    deniedCount++;
                                 }
                             }
 
-                            if (issuepermission == 0)
+                            if (deniedCount == 0)
                             {
                                 isCallPermissionGranted?.Invoke(true);
                             }
@@ -1088,16 +1088,16 @@ namespace Norritor.PPM.Mobile.Android.Activities
                     {
                         if (grantResults.Length > 0)
                         {
-                            int issuepermission = 0;
+                            int deniedCount = 0;
                             foreach (var item in permissions)
                             {
                                 if (grantResults[0] == Permission.Denied)
                                 {
-                                    issuepermission++;
+                                    deniedCount++;
                                 }
                             }
 
-                            if (issuepermission == 0)
+                            if (deniedCount == 0)
                             {
                                 isNotificationPermissionGranted?.Invoke(true);
                             }
@@ -1113,16 +1113,16 @@ namespace Norritor.PPM.Mobile.Android.Activities
                     {
                         if (grantResults.Length > 0)
                         {
-                            int issuepermission = 0;
+                            int deniedCount = 0;
                             foreach (var item in permissions)
                             {
                                 if (grantResults[0] == Permission.Denied)
                                 {
-                                    issuepermission++;
+                                    deniedCount++;
                                 }
                             }
 
-                            if (issuepermission == 0)
+                            if (deniedCount == 0)
                             {
                                 isStoragePermissionGranted?.Invoke(true);
                             }
@@ -1138,16 +1138,16 @@ namespace Norritor.PPM.Mobile.Android.Activities
                     {
                         if (grantResults.Length > 0)
                         {
-                            int issuepermission = 0;
+                            int deniedCount = 0;
                             foreach (var item in permissions)
                             {
                                 if (grantResults[0] == Permission.Denied)
                                 {
-                                    issuepermission++;
+                                    deniedCount++;
                                 }
                             }
 
-                            if (issuepermission == 0)
+                            if (deniedCount == 0)
                             {
                                 isPhoneStatePermissionGranted?.Invoke(true);
                             }
@@ -1216,11 +1216,11 @@ namespace Norritor.PPM.Mobile.Android.Activities
             }
             else
             {
-                var old = new Intent(this, typeof(MixingCalculatorActivity));
-                old.PutExtra("isFromHome", true);
-                old.PutExtra("is_default_menu_item", false);
-                old.AddFlags(ActivityFlags.ClearTop);
-                StartActivityForResult(old, (int)mMenuItemEnum);
+                var legacyCalculatorIntent = new Intent(this, typeof(MixingCalculatorActivity));
+                legacyCalculatorIntent.PutExtra("isFromHome", true);
+                legacyCalculatorIntent.PutExtra("is_default_menu_item", false);
+                legacyCalculatorIntent.AddFlags(ActivityFlags.ClearTop);
+                StartActivityForResult(legacyCalculatorIntent, (int)mMenuItemEnum);
             }
         }
 
