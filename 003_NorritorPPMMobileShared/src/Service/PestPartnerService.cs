@@ -110,16 +110,16 @@ namespace Norritor.PPM.Mobile.Shared.Service
                             rebate.Name = rebate.Name + " ($" + rebate.MinAmount.ToString() + "-$" + rebate.MaxAmount.ToString() + ")";
 
                         database.Insert(rebate);
-                        foreach (var item in rebate.PestPartnerRebateCategories)
+                        foreach (var rebateCategory in rebate.PestPartnerRebateCategories)
                         {
                             // Categories and products get the parent programme's Id copied in.
                             // This lets Delete remove them by PestPartnerId alone.
-                            item.PestPartnerId = pest.Id;
-                            database.Insert(item);
-                            foreach (var category in item.PestPartnerRebateProducts)
+                            rebateCategory.PestPartnerId = pest.Id;
+                            database.Insert(rebateCategory);
+                            foreach (var rebateProduct in rebateCategory.PestPartnerRebateProducts)
                             {
-                                category.PestPartnerId = pest.Id;
-                                database.Insert(category);
+                                rebateProduct.PestPartnerId = pest.Id;
+                                database.Insert(rebateProduct);
                             }
                         }
                         
@@ -128,12 +128,12 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     {
                         database.Insert(keyprogramdDate);
                     }
-                    foreach (var bannerImages in pest.BannerImages)
+                    foreach (var bannerImage in pest.BannerImages)
                     {
                         // Banner, section and summer-pay images are stored as local paths, each
                         // built with its own prefix.
-                        bannerImages.Image = GetLocalPath("ppbannerimage", bannerImages.Image);
-                        database.Insert(bannerImages);
+                        bannerImage.Image = GetLocalPath("ppbannerimage", bannerImage.Image);
+                        database.Insert(bannerImage);
                     }
 
                     foreach (var programOverview in pest.ProgramOverviews)
@@ -199,14 +199,14 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
                     database.Insert(rebate);
 
-                    foreach (var item in rebate.PestPartnerRebateCategories)
+                    foreach (var rebateCategory in rebate.PestPartnerRebateCategories)
                     {
-                        item.PestPartnerId = pest.Id;
-                        database.Insert(item);
-                        foreach (var category in item.PestPartnerRebateProducts)
+                        rebateCategory.PestPartnerId = pest.Id;
+                        database.Insert(rebateCategory);
+                        foreach (var rebateProduct in rebateCategory.PestPartnerRebateProducts)
                         {
-                            category.PestPartnerId = pest.Id;
-                            database.Insert(category);
+                            rebateProduct.PestPartnerId = pest.Id;
+                            database.Insert(rebateProduct);
                         }
                     }
 
@@ -216,10 +216,10 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     database.Insert(keyprogramdDate);
                 }
 
-                foreach (var bannerImages in pest.BannerImages)
+                foreach (var bannerImage in pest.BannerImages)
                 {
-                    bannerImages.Image = GetLocalPath("ppbannerimage", bannerImages.Image);
-                    database.Insert(bannerImages);
+                    bannerImage.Image = GetLocalPath("ppbannerimage", bannerImage.Image);
+                    database.Insert(bannerImage);
                 }
 
                 foreach (var programOverview in pest.ProgramOverviews)
