@@ -284,19 +284,19 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
                     if (data != null && data.Result != null && data.Result.Any())
                     {
-                        foreach (var i in data.Result)
+                        foreach (var country in data.Result)
                         {
                             // Each country from the server replaces the row with the same id,
                             // keeping the local IsSelected and IsLanguageShow flags.
                             // CountryLanguage rows are not touched here.
-                            var local = GetById(i.Id);
+                            var local = GetById(country.Id);
                             if (local != null)
                             {
-                                i.IsSelected = local.IsSelected;
-                                i.IsLanguageShow = local.IsLanguageShow;
+                                country.IsSelected = local.IsSelected;
+                                country.IsLanguageShow = local.IsLanguageShow;
                             }
-                            DeleteCountry(i.Id);
-                            AddCountry(i);
+                            DeleteCountry(country.Id);
+                            AddCountry(country);
                         }
                     }
                     else
@@ -535,21 +535,21 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 // The language and country tables are repopulated before the user's country is
                 // selected, so that country's row exists when UpdateSelectedCountry looks it up.
                 LanguageService.Instance.GetLanguagesList();
-                List<Country> country = HttpClient.GetJson<List<Country>>("/Account/Countries");
+                List<Country> countries = HttpClient.GetJson<List<Country>>("/Account/Countries");
                
-                if (country != null)
+                if (countries != null)
                 {
-                    foreach (var i in country)
+                    foreach (var country in countries)
                     {
-                        AddCountry(i);
-                        if (i.CountryLanguages != null)
+                        AddCountry(country);
+                        if (country.CountryLanguages != null)
                         {
-                            if (i.CountryLanguages.Count > 1)
+                            if (country.CountryLanguages.Count > 1)
                             {
-                                i.IsLanguageShow = true;
-                                AddCountry(i);
+                                country.IsLanguageShow = true;
+                                AddCountry(country);
                             }
-                            foreach (var lan in i.CountryLanguages)
+                            foreach (var lan in country.CountryLanguages)
                             {
                                 AddCountryLanguage(lan);
                             }
