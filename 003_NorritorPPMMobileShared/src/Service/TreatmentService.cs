@@ -383,11 +383,11 @@ namespace Norritor.PPM.Mobile.Shared.Service
         public List<TreatmentReport> GetTreatmentsByUser()
         {
 
-            var ojb = HttpClient.GetJson<List<TreatmentReport>>("/Treatment/GetByUser");
+            var treatmentReports = HttpClient.GetJson<List<TreatmentReport>>("/Treatment/GetByUser");
             // Replaces every local treatment row with the server list, discarding any unsynced
             // local reports.
-            Instance.AddAllTreatments(ojb);
-            return ojb;
+            Instance.AddAllTreatments(treatmentReports);
+            return treatmentReports;
         }
 
         #region Delete
@@ -568,17 +568,17 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
                         }
                         result.TreatmentUserProducts = database.Table<TreatmentUserProduct>().ToList().Where(x => x.TreatmentUniqueId.ToLower() == result.UniqueId.ToLower()).ToList();
-                        foreach (var userProducts in result.TreatmentUserProducts)
+                        foreach (var userProduct in result.TreatmentUserProducts)
                         {
-                            userProducts.IsDeleted = true;
-                            AddTreatmentUserProduct(userProducts);
+                            userProduct.IsDeleted = true;
+                            AddTreatmentUserProduct(userProduct);
 
                         }
                         result.TreatmentMethods = database.Table<TreatmentMethod>().ToList().Where(x => x.TreatmentUniqueId.ToLower() == result.UniqueId.ToLower()).ToList();
-                        foreach (var manageMnets in result.TreatmentMethods)
+                        foreach (var treatmentMethod in result.TreatmentMethods)
                         {
-                            manageMnets.IsDeleted = true;
-                            AddTreatmentMethod(manageMnets);
+                            treatmentMethod.IsDeleted = true;
+                            AddTreatmentMethod(treatmentMethod);
 
                         }
                     }
@@ -605,45 +605,45 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 // left or the server confirms none of them.
                 while (true)
                 {
-                    List<TreatmentReport> treatmentReport = new List<TreatmentReport>();
+                    List<TreatmentReport> treatmentReports = new List<TreatmentReport>();
                     UserExecute(database =>
                     {
-                        treatmentReport = database.Table<TreatmentReport>().Where(x => x.IsDeleted == true).ToList();
+                        treatmentReports = database.Table<TreatmentReport>().Where(x => x.IsDeleted == true).ToList();
                     });
-                    if (treatmentReport.Count == 0)
+                    if (treatmentReports.Count == 0)
                     {
                         break;
                     }
                     bool purged = false;
-                    foreach (var treport in treatmentReport)
+                    foreach (var report in treatmentReports)
                     {
 
                         // break leaves only the foreach, not the outer while loop.
-                        if (treport == null)
+                        if (report == null)
                         {
                             break;
                         }
                         UserExecute(database =>
                         {
-                            trtAbout = database.Table<TreatmentAbout>().Where(x => x.UniqueId == treport.TreatmentAboutUniqueId).FirstOrDefault();
-                            lstproducts = database.Table<TreatmentProduct>().ToList().Where(x => x.TreatmentUniqueId.ToLower() == treport.UniqueId.ToLower()).ToList();
-                            lstTreatmentImage = database.Table<TreatmentImage>().ToList().Where(x => x.TreatmentUniqueId.ToLower() == treport.UniqueId.ToLower()).ToList();
-                            lstTreatmentUserProduct = database.Table<TreatmentUserProduct>().ToList().Where(x => x.TreatmentUniqueId.ToLower() == treport.UniqueId.ToLower()).ToList();
-                            lstTreatmentMethods = database.Table<TreatmentMethod>().ToList().Where(x => x.TreatmentUniqueId.ToLower() == treport.UniqueId.ToLower()).ToList();
+                            trtAbout = database.Table<TreatmentAbout>().Where(x => x.UniqueId == report.TreatmentAboutUniqueId).FirstOrDefault();
+                            lstproducts = database.Table<TreatmentProduct>().ToList().Where(x => x.TreatmentUniqueId.ToLower() == report.UniqueId.ToLower()).ToList();
+                            lstTreatmentImage = database.Table<TreatmentImage>().ToList().Where(x => x.TreatmentUniqueId.ToLower() == report.UniqueId.ToLower()).ToList();
+                            lstTreatmentUserProduct = database.Table<TreatmentUserProduct>().ToList().Where(x => x.TreatmentUniqueId.ToLower() == report.UniqueId.ToLower()).ToList();
+                            lstTreatmentMethods = database.Table<TreatmentMethod>().ToList().Where(x => x.TreatmentUniqueId.ToLower() == report.UniqueId.ToLower()).ToList();
                         });
 
 
-                        treport.TreatmentAbout = trtAbout;
-                        treport.TreatmentProducts = lstproducts;
-                        treport.TreatmentUserProducts = lstTreatmentUserProduct;
-                        treport.TreatmentImages = lstTreatmentImage;
-                        treport.TreatmentMethods = lstTreatmentMethods;
+                        report.TreatmentAbout = trtAbout;
+                        report.TreatmentProducts = lstproducts;
+                        report.TreatmentUserProducts = lstTreatmentUserProduct;
+                        report.TreatmentImages = lstTreatmentImage;
+                        report.TreatmentMethods = lstTreatmentMethods;
 
                     }
-                    string json = JsonConvert.SerializeObject(treatmentReport);
+                    string json = JsonConvert.SerializeObject(treatmentReports);
                     // Only reports the server returns with a non-blank UniqueId are purged
                     // locally; the rest stay flagged and are resent on the next pass.
-                    foreach (var result in HttpClient.PostJson<List<TreatmentReport>, List<TreatmentReport>>("/Treatment/SyncDeleteTreatmentReport", treatmentReport))
+                    foreach (var result in HttpClient.PostJson<List<TreatmentReport>, List<TreatmentReport>>("/Treatment/SyncDeleteTreatmentReport", treatmentReports))
                     {
                         if (!String.IsNullOrWhiteSpace(result.UniqueId))
                         {
