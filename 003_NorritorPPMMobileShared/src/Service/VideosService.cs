@@ -167,15 +167,15 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 dataBase.Table<PPMVideo>().Delete(x => true);
 
                 dataBase.BeginTransaction();
-                foreach (PPMVideo videoCategory in userVideos)
+                foreach (PPMVideo userVideo in userVideos)
                 {
-                    if (string.IsNullOrWhiteSpace(videoCategory.UniqueVideoId))
+                    if (string.IsNullOrWhiteSpace(userVideo.UniqueVideoId))
                     {
                         // Server videos with no unique id fall back to their numeric Id, keeping
                         // UniqueVideoId usable as a lookup key.
-                        videoCategory.UniqueVideoId = videoCategory.Id.ToString();
+                        userVideo.UniqueVideoId = userVideo.Id.ToString();
                     }
-                    dataBase.InsertOrReplace(videoCategory);
+                    dataBase.InsertOrReplace(userVideo);
                 }
                 dataBase.Commit();
             });
