@@ -204,27 +204,27 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
         public UserLoginResponse UpdateIsNotificationAllow(NotificationAllow notificationAllow)
         {
-            var appUser = new UserLoginResponse();
+            var loginResponse = new UserLoginResponse();
             try
             {
-                appUser = HttpClient.PostJson<NotificationAllow, UserLoginResponse>("/Account/UpdateUserNotificationAllow", notificationAllow);
+                loginResponse = HttpClient.PostJson<NotificationAllow, UserLoginResponse>("/Account/UpdateUserNotificationAllow", notificationAllow);
 
                 // On failure nothing local changes and the server response is returned as is.
-                if (appUser.IsSuccess)
+                if (loginResponse.IsSuccess)
                 {
                     AppUser currentUser = new AppUser()
                     {
-                        Id = appUser.AppUserId,
-                        FirstName = appUser.FirstName,
-                        LastName = appUser.LastName,
-                        CountryId = appUser.CountryId,
-                        CountryCode = appUser.CountryCode,
-                        AccessToken = appUser.AccessToken,
-                        CountryName = appUser.CountryName,
-                        IsNotificationAllow = appUser.IsNotificationAllow ?? true,
-                        LanguageId = appUser.LanguageId,
-                        IsPrivacyPolicyExists = appUser.IsPrivacyPolicyExists,
-                        EmailAddress = appUser.EmailAddress
+                        Id = loginResponse.AppUserId,
+                        FirstName = loginResponse.FirstName,
+                        LastName = loginResponse.LastName,
+                        CountryId = loginResponse.CountryId,
+                        CountryCode = loginResponse.CountryCode,
+                        AccessToken = loginResponse.AccessToken,
+                        CountryName = loginResponse.CountryName,
+                        IsNotificationAllow = loginResponse.IsNotificationAllow ?? true,
+                        LanguageId = loginResponse.LanguageId,
+                        IsPrivacyPolicyExists = loginResponse.IsPrivacyPolicyExists,
+                        EmailAddress = loginResponse.EmailAddress
                     };
                     // InsertOrReplace here, unlike Update in UpdateUser, also creates the row when
                     // no local user exists with this Id.
@@ -235,7 +235,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 }
                 else
                 {
-                    return appUser;
+                    return loginResponse;
                 }
             }
             catch (Exception ex)
@@ -243,13 +243,13 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 LogService.Instance.LogException(ex);
             }
 
-            return appUser;
+            return loginResponse;
         }
 
 		//Update Account
 		public bool UpdateUser(AppUser user)
 		{
-            var appUser = new UserLoginResponse();
+            var loginResponse = new UserLoginResponse();
             var appUserMarketsList = new List<AppUserMarkets>();
 			if (user != null)
 			{
@@ -288,29 +288,29 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     }
                 }
 
-				appUser = HttpClient.PostJson<AppUser, UserLoginResponse>("/Account/UpdateAppUser", user);
+				loginResponse = HttpClient.PostJson<AppUser, UserLoginResponse>("/Account/UpdateAppUser", user);
 
-				if (appUser.IsSuccess)
+				if (loginResponse.IsSuccess)
 				{
                     // The selected language is applied locally before the user row is saved, using
                     // the language the server returns.
-                    if (appUser.LanguageId != null)
+                    if (loginResponse.LanguageId != null)
                     {
-                        CountryService.Instance.UpdateSelectedLanguage(appUser.LanguageId.Value);
+                        CountryService.Instance.UpdateSelectedLanguage(loginResponse.LanguageId.Value);
                     }
                     var currentUser = new AppUser()
                     {
-                        Id = appUser.AppUserId,
-                        FirstName = appUser.FirstName,
-                        LastName = appUser.LastName,
-                        CountryId = appUser.CountryId,
-                        CountryCode = appUser.CountryCode,
-                        AccessToken = appUser.AccessToken,
-                        CountryName = appUser.CountryName,
-                        IsNotificationAllow = appUser.IsNotificationAllow ?? true,
-                        LanguageId = appUser.LanguageId,
-                        IsPrivacyPolicyExists = appUser.IsPrivacyPolicyExists,
-                        EmailAddress = appUser.EmailAddress
+                        Id = loginResponse.AppUserId,
+                        FirstName = loginResponse.FirstName,
+                        LastName = loginResponse.LastName,
+                        CountryId = loginResponse.CountryId,
+                        CountryCode = loginResponse.CountryCode,
+                        AccessToken = loginResponse.AccessToken,
+                        CountryName = loginResponse.CountryName,
+                        IsNotificationAllow = loginResponse.IsNotificationAllow ?? true,
+                        LanguageId = loginResponse.LanguageId,
+                        IsPrivacyPolicyExists = loginResponse.IsPrivacyPolicyExists,
+                        EmailAddress = loginResponse.EmailAddress
                     };
 					UserExecute(database =>
 					{
@@ -331,23 +331,23 @@ namespace Norritor.PPM.Mobile.Shared.Service
 		//Update Password
 		public UserLoginResponse UpdatePassword(UpdatePassword pwdData)
 		{
-            var appUser = HttpClient.PostJson<UpdatePassword, UserLoginResponse>("/Account/UpdateAppUserPassword", pwdData);
+            var loginResponse = HttpClient.PostJson<UpdatePassword, UserLoginResponse>("/Account/UpdateAppUserPassword", pwdData);
 
-			if (appUser.IsSuccess)
+			if (loginResponse.IsSuccess)
 			{
                 var currentUser = new AppUser()
                 {
-                    Id = appUser.AppUserId,
-                    FirstName = appUser.FirstName,
-                    LastName = appUser.LastName,
-                    CountryId = appUser.CountryId,
-                    CountryCode = appUser.CountryCode,
-                    CountryName = appUser.CountryName,
-                    AccessToken = appUser.AccessToken,
-                    IsNotificationAllow = appUser.IsNotificationAllow ?? true,
-                    LanguageId = appUser.LanguageId ?? 1,
-                    IsPrivacyPolicyExists = appUser.IsPrivacyPolicyExists,
-                    EmailAddress = appUser.EmailAddress
+                    Id = loginResponse.AppUserId,
+                    FirstName = loginResponse.FirstName,
+                    LastName = loginResponse.LastName,
+                    CountryId = loginResponse.CountryId,
+                    CountryCode = loginResponse.CountryCode,
+                    CountryName = loginResponse.CountryName,
+                    AccessToken = loginResponse.AccessToken,
+                    IsNotificationAllow = loginResponse.IsNotificationAllow ?? true,
+                    LanguageId = loginResponse.LanguageId ?? 1,
+                    IsPrivacyPolicyExists = loginResponse.IsPrivacyPolicyExists,
+                    EmailAddress = loginResponse.EmailAddress
                 };
                 UserExecute(database =>
                 {
@@ -357,7 +357,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 });
 			}
 
-			return appUser;
+			return loginResponse;
 		}
 
 		/// <summary>
@@ -394,34 +394,34 @@ namespace Norritor.PPM.Mobile.Shared.Service
 		//Edit Profile
 		public AppUser UserProfileDetails(string email)
 		{
-			var appUser = new UserLoginResponse();
+			var loginResponse = new UserLoginResponse();
 			var user = new AppUser();
             try
             {
-                appUser = HttpClient.GetJson<UserLoginResponse>("/Account/UserPersonalInformation?email=" + email);
+                loginResponse = HttpClient.GetJson<UserLoginResponse>("/Account/UserPersonalInformation?email=" + email);
 
-                if (appUser.IsSuccess)
+                if (loginResponse.IsSuccess)
                 {
                     // This record also carries address, business and language lists, and replaces
                     // the stored user row with those values.
                     user = new AppUser()
                     {
-                        Id = appUser.AppUserId,
-                        FirstName = appUser.FirstName,
-                        LastName = appUser.LastName,
-                        CountryId = appUser.CountryId,
-                        CountryCode = appUser.CountryCode,
-                        AccessToken = appUser.AccessToken,
-                        CountryName = appUser.CountryName,
-                        IsNotificationAllow = appUser.IsNotificationAllow ?? true,
-                        LanguageId = appUser.LanguageId ?? 1,
-                        IsPrivacyPolicyExists = appUser.IsPrivacyPolicyExists,
-                        EmailAddress = appUser.EmailAddress,
-                        Zip = appUser.Zip,
-                        State = appUser.State,
-                        BusinessId = appUser.BusinessId,
-                        Businesses = GetAppUserBusiness(appUser.BusinessId, appUser.AppUserMarkets),
-                        Languages = CountryService.Instance.GetLanguages(appUser.CountryId)
+                        Id = loginResponse.AppUserId,
+                        FirstName = loginResponse.FirstName,
+                        LastName = loginResponse.LastName,
+                        CountryId = loginResponse.CountryId,
+                        CountryCode = loginResponse.CountryCode,
+                        AccessToken = loginResponse.AccessToken,
+                        CountryName = loginResponse.CountryName,
+                        IsNotificationAllow = loginResponse.IsNotificationAllow ?? true,
+                        LanguageId = loginResponse.LanguageId ?? 1,
+                        IsPrivacyPolicyExists = loginResponse.IsPrivacyPolicyExists,
+                        EmailAddress = loginResponse.EmailAddress,
+                        Zip = loginResponse.Zip,
+                        State = loginResponse.State,
+                        BusinessId = loginResponse.BusinessId,
+                        Businesses = GetAppUserBusiness(loginResponse.BusinessId, loginResponse.AppUserMarkets),
+                        Languages = CountryService.Instance.GetLanguages(loginResponse.CountryId)
                     };
                     UserExecute(database =>
                     {
@@ -479,7 +479,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
 			{
                 // Language 1 is used when there is no stored user preference.
                 deviceModel.LanguageId = CountryService.Instance.GetUserPreference() == null ? 1 : CountryService.Instance.GetUserPreference().LanguageId;
-				var appUser = HttpClient.PostJson<DeviceModel, UserLoginResponse>("/Account/RegisterDevice", deviceModel);
+				var loginResponse = HttpClient.PostJson<DeviceModel, UserLoginResponse>("/Account/RegisterDevice", deviceModel);
 			}
 		}
 
@@ -541,8 +541,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
 		//Delete registered device
 		public bool DeleteRegisteredDevice(string email)
 		{
-			var resource = HttpClient.GetJson<UserLoginResponse>("/Account/UnRegisteredDevice?email=" + email);
-			if (resource.IsSuccess)
+			var response = HttpClient.GetJson<UserLoginResponse>("/Account/UnRegisteredDevice?email=" + email);
+			if (response.IsSuccess)
 			{
 				return true;
 			}
