@@ -201,9 +201,9 @@ namespace Norritor.PPM.Mobile.Shared.Helpers
                         {
                             if (message.StatusCode == System.Net.HttpStatusCode.OK)
                             {
-                                var input = await message.Content.ReadAsStringAsync();
+                                var responseJson = await message.Content.ReadAsStringAsync();
 
-                                return JsonConvert.DeserializeObject<T2>(input);
+                                return JsonConvert.DeserializeObject<T2>(responseJson);
                             }
                             return default(T2);
                         }
@@ -273,9 +273,9 @@ namespace Norritor.PPM.Mobile.Shared.Helpers
                         {
                             if (message.StatusCode == System.Net.HttpStatusCode.OK)
                             {
-                                var input = await message.Content.ReadAsStringAsync();
+                                var responseJson = await message.Content.ReadAsStringAsync();
 
-                                return JsonConvert.DeserializeObject<T2>(input);
+                                return JsonConvert.DeserializeObject<T2>(responseJson);
                             }
                             return default(T2);
                         }
@@ -337,9 +337,9 @@ namespace Norritor.PPM.Mobile.Shared.Helpers
                         {
                             if (message.StatusCode == System.Net.HttpStatusCode.OK)
                             {
-                                var input = await message.Content.ReadAsStringAsync();
+                                var responseJson = await message.Content.ReadAsStringAsync();
 
-                                return JsonConvert.DeserializeObject<T1>(input);
+                                return JsonConvert.DeserializeObject<T1>(responseJson);
                             }
                             return default(T1);
                         }
