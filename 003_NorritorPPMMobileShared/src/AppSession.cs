@@ -34,7 +34,7 @@ namespace Norritor.PPM.Mobile.Shared
         /// <summary>
         /// Default country code
         /// </summary>
-        private readonly string global = "Global";
+        private readonly string globalCountryCode = "Global";
 
         /// <summary>
         /// The platform specific instance
@@ -118,7 +118,7 @@ namespace Norritor.PPM.Mobile.Shared
             }
             else
             {
-                this.InitializeCountry(this.global, false);
+                this.InitializeCountry(this.globalCountryCode, false);
             }
         }
 
@@ -180,7 +180,7 @@ namespace Norritor.PPM.Mobile.Shared
             this.APIBaseUrl = string.Format(EnvironmentSettings.GetAPIBaseUrlFormat("https://pest-app.example/api/{0}"), countryCode);
             Task task = null;
             // Ordinal, case-sensitive match, so "global" takes the country branch.
-            if (countryCode == this.global)
+            if (countryCode == this.globalCountryCode)
             {
                 task = TranslationService.Instance.GetTranslationsByLanguage("EN");
             }
