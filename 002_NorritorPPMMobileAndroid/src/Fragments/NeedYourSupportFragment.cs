@@ -39,10 +39,10 @@ namespace Norritor.PPM.Mobile.Android.Fragments
         private int selectedBusinessId = -1;
         bool isMarketsAvailable = false;
         ScrollView parentScrollView;
-        SupportRequestForm testsupport;
+        SupportRequestForm editedSupportRequest;
         string uniqueid;
         bool isEditSupport = false;
-        int market = 0;
+        int marketCount = 0;
         bool validData;
         private EditText editText;
         private string oldPhoneNumber;
@@ -59,9 +59,9 @@ namespace Norritor.PPM.Mobile.Android.Fragments
             SetDataToViews(view);
             if (uniqueid != null)
             {
-                testsupport = SupportService.Instance.GetSupportRequestFormByUniqueId(uniqueid);
+                editedSupportRequest = SupportService.Instance.GetSupportRequestFormByUniqueId(uniqueid);
                 // An unknown id gives no request, and the form then opens empty.
-                if (testsupport != null)
+                if (editedSupportRequest != null)
                 {
                     SetCustomExpandViews();
                     isEditSupport = true;
@@ -74,23 +74,23 @@ namespace Norritor.PPM.Mobile.Android.Fragments
         {
             // When the UniqueId is empty there is no saved record to show, so the fields stay as
             // SetDataToViews filled them.
-            if (testsupport.UniqueId != "")
+            if (editedSupportRequest.UniqueId != "")
             {
-                phoneNumberEt.Text = testsupport.Phone;
-                requestEt.Text = testsupport.Request;
-                Product product = products.Where(x => x.Id == testsupport.ProductId).ToList().FirstOrDefault();
+                phoneNumberEt.Text = editedSupportRequest.Phone;
+                requestEt.Text = editedSupportRequest.Request;
+                Product product = products.Where(x => x.Id == editedSupportRequest.ProductId).ToList().FirstOrDefault();
                 if (product != null)
                 {
                     selectProduct.Text = product.Name;
                     selectedProductId = product.Id;
                 }
-                Pest pest = pests.Where(x => x.Id == testsupport.PestId).ToList().FirstOrDefault();
+                Pest pest = pests.Where(x => x.Id == editedSupportRequest.PestId).ToList().FirstOrDefault();
                 if (pest != null)
                 {
                     selectPest.Text = pest.Name;
                     selectedPestId = pest.Id;
                 }
-                Business business = businesses.Where(x => x.Id == testsupport.BusinessId).ToList().FirstOrDefault();
+                Business business = businesses.Where(x => x.Id == editedSupportRequest.BusinessId).ToList().FirstOrDefault();
                 if (business != null)
                 {
                     selectBusinessMarket.Text = business.Name;
@@ -116,8 +116,8 @@ namespace Norritor.PPM.Mobile.Android.Fragments
                             // The markets saved with the request are shown pre-selected. Markets
                             // then refers to the saved list, so ticking or unticking a market here
                             // edits that list directly.
-                            bool isMarketSelected = testsupport.Markets.Where(x => x.MarketId == market.Id).FirstOrDefault() != null;
-                            Markets = testsupport.Markets;
+                            bool isMarketSelected = editedSupportRequest.Markets.Where(x => x.MarketId == market.Id).FirstOrDefault() != null;
+                            Markets = editedSupportRequest.Markets;
                             if (isMarketSelected)
                             {
                                 marketTv.Selected = true;
@@ -261,7 +261,7 @@ namespace Norritor.PPM.Mobile.Android.Fragments
             selectedBusinessId = business.Id;
             // This count tells validation whether at least one market must be chosen. It is set
             // only here, not when a saved request is loaded.
-            market =business.Markets.Count;
+            marketCount =business.Markets.Count;
             if (business.Markets.Count == 0)
             {
                 businessTypeMarketsLL.Visibility = ViewStates.Gone;
@@ -332,7 +332,7 @@ namespace Norritor.PPM.Mobile.Android.Fragments
                 // This shows the markets message, but only the final assignment of
                 // businessTypeError.Visibility further down decides whether it is visible. That
                 // assignment is what sets validData.
-                businessTypeError.Visibility = GetVisibilityStatus((Markets.Count == 0 && market>0));
+                businessTypeError.Visibility = GetVisibilityStatus((Markets.Count == 0 && marketCount>0));
                 businessTypeError.Text = TranslationService.Instance.GetByKey("account.signup.pleaseselectmarkets");
             }
 
@@ -366,10 +366,10 @@ namespace Norritor.PPM.Mobile.Android.Fragments
             firstNameError.Visibility = GetVisibilityStatus(TextUtils.IsEmpty(firstNameEt.Text), firstNameEt);
             productError.Visibility = GetVisibilityStatus(selectedProductId == -1);
             pestError.Visibility = GetVisibilityStatus(selectedPestId == -1);
-            // market holds the market count of the business type last picked from the dialog. When
+            // marketCount holds the market count of the business type last picked from the dialog. When
             // that count is positive, at least one market must be ticked; otherwise only a chosen
             // business type is required.
-            if (market > 0) { 
+            if (marketCount > 0) { 
             businessTypeError.Visibility = GetVisibilityStatus(Markets.Count == 0);
             }
             else
@@ -406,10 +406,10 @@ namespace Norritor.PPM.Mobile.Android.Fragments
                 SupportRequestForm.ModifiedOn = DateTime.UtcNow;
                 // When the screen was opened to edit a saved request, reusing its UniqueId lets
                 // the save apply to that record instead of creating another one.
-                if (testsupport != null)
+                if (editedSupportRequest != null)
                 {
-                    SupportRequestForm.UniqueId = testsupport.UniqueId;
-                    testsupport = null;
+                    SupportRequestForm.UniqueId = editedSupportRequest.UniqueId;
+                    editedSupportRequest = null;
                 }
                 var suppoData = JsonConvert.SerializeObject(SupportRequestForm);
 
