@@ -67,11 +67,11 @@ namespace Norritor.PPM.Mobile.Android.Services
                 };
                 // The language is optional; without a saved preference the model leaves LanguageId
                 // unset.
-                var languageId = CountryService.Instance.GetUserPreference();
+                var userPreference = CountryService.Instance.GetUserPreference();
 
-                if (languageId != null)
+                if (userPreference != null)
                 {
-                    deviceModel.LanguageId = languageId.LanguageId;
+                    deviceModel.LanguageId = userPreference.LanguageId;
                 }
 
                 try
