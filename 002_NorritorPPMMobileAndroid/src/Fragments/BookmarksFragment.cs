@@ -62,14 +62,14 @@ namespace Norritor.PPM.Mobile.Android.Fragments
             // Position indexes mBookmarkedProductList, which must be the same list the adapter
             // shows.
             Product prod = mBookmarkedProductList[position];
-            Intent findActivity = new Intent(this.Activity, typeof(ProductDescriptionActivity));
-            findActivity.PutExtra("ProductId", prod.Id);
-            findActivity.PutExtra("isFromBookmark", true);
+            Intent productIntent = new Intent(this.Activity, typeof(ProductDescriptionActivity));
+            productIntent.PutExtra("ProductId", prod.Id);
+            productIntent.PutExtra("isFromBookmark", true);
 
             // ReorderToFront brings an existing description activity forward instead of stacking
             // another copy.
-            findActivity.AddFlags(ActivityFlags.ReorderToFront);
-            StartActivity(findActivity); 
+            productIntent.AddFlags(ActivityFlags.ReorderToFront);
+            StartActivity(productIntent); 
         }
 
         public void LoadData()

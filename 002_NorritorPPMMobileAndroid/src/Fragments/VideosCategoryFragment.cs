@@ -84,10 +84,10 @@ namespace Norritor.PPM.Mobile.Android.Fragments
 
         public void OnListItemClick(object obj,CategoryClickEventArgs eventArgs)
         {
-            Intent rssIntent = new Intent(this.Activity, typeof(NorritorVideosActivity));
+            Intent categoryVideosIntent = new Intent(this.Activity, typeof(NorritorVideosActivity));
             // The extra carries the category's ParentId, not its own id.
-            rssIntent.PutExtra("video_category_id", mVideoFilters[eventArgs.Position].ParentId);
-            StartActivity(rssIntent);
+            categoryVideosIntent.PutExtra("video_category_id", mVideoFilters[eventArgs.Position].ParentId);
+            StartActivity(categoryVideosIntent);
         }
     }
 }
