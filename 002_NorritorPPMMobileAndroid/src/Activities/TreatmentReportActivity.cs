@@ -85,7 +85,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
         int PICK_IMAGE = 99;
         bool isEditTreatment = false;
         bool isMyProduct = true;
-        int isNewProduct = 0;
+        int pestChangeCount = 0;
 
         TextView customerHeaderTv, applicationHeaderTv, inspectionHeaderTv, treatmentHeaderTv, recommendationsHeaderTv;
         ImageView customerHeaderIv, applicationHeaderIv, inspectionHeaderIv, treatmentHeaderIv, recommendationsHeaderIv;
@@ -781,7 +781,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
 
         /// <summary>
         /// Changing the pest clears all chosen catalogue and user products, because they belong to
-        /// the previous pest. isNewProduct counts pest changes so that SetMyProducts attaches its
+        /// the previous pest. pestChangeCount counts pest changes so that SetMyProducts attaches its
         /// click handlers only on the first change.
         /// </summary>
         void PestSelected(object obj, AdapterView.ItemClickEventArgs eventArgs)
@@ -809,7 +809,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
                 myProductOptionsLL.RemoveAllViews();
                 myProductOptionsLL.RemoveAllViewsInLayout();
                 isMyProduct = false;
-                isNewProduct += 1;
+                pestChangeCount += 1;
                 SetPestProducts();
             }
         }
@@ -1327,16 +1327,16 @@ namespace Norritor.PPM.Mobile.Android.Activities
             var myProductsTv = FindViewById<TextView>(Resource.Id.my_products_tv);
             myProductsTv.Tag = 99;
             myProductsTv.Text = TranslationService.Instance.GetByKey("treatmentReport.myProducts");
-            // Handlers are attached only when isNewProduct is exactly 1, the first pest change,
+            // Handlers are attached only when pestChangeCount is exactly 1, the first pest change,
             // because later calls would stack duplicate handlers on the same views.
-            if (isNewProduct == 1)
+            if (pestChangeCount == 1)
             {
                 myProductsTv.Click += MyProductCheckBoxClick;
             }
             myProductsTv.Enabled = true;
             myProductOptionsLL.Visibility = ViewStates.Gone;
             myProductsBtn.Text = "+" + TranslationService.Instance.GetByKey("treatmentReport.myProducts");
-            if (isNewProduct == 1)
+            if (pestChangeCount == 1)
             {
                 myProductsBtn.Click += (sender, e) =>
                 {
