@@ -64,11 +64,11 @@ namespace Norritor.PPM.Mobile.Android.Activities
         private void OnPartnerSelected(object obj, ItemClickEventArgs eventArgs)
         {
             String itemSelected = eventArgs.Parent.GetItemAtPosition(eventArgs.Position).ToString();
-            Intent services = new Intent(this, typeof(PestPartnerProductActivity));
-            services.PutExtra("Rebate_id", currentRebateId);
-            services.PutExtra("Rebate_category_name", pestPartnerRebatCategories[eventArgs.Position].CategoryName);
-            services.PutExtra("Rebate_category_id", pestPartnerRebatCategories[eventArgs.Position].PestPartnerCategoryId);
-            StartActivity(services);
+            Intent intent = new Intent(this, typeof(PestPartnerProductActivity));
+            intent.PutExtra("Rebate_id", currentRebateId);
+            intent.PutExtra("Rebate_category_name", pestPartnerRebatCategories[eventArgs.Position].CategoryName);
+            intent.PutExtra("Rebate_category_id", pestPartnerRebatCategories[eventArgs.Position].PestPartnerCategoryId);
+            StartActivity(intent);
         }
 
         public void OnClick()

@@ -32,7 +32,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
         /// <summary>
         /// Holds a spinner position, not an id; it indexes rebats and starts at the first entry.
         /// </summary>
-        int selectedRebateId=0;
+        int selectedRebateIndex=0;
         List<Shared.Models.PestPartnerRebetCategory> pestPartnerRebatCategories = new List<Shared.Models.PestPartnerRebetCategory>();
         private BottomNavigationView bottomNavigation;
         private int currentRebateId;
@@ -69,7 +69,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
         /// </summary>
         private void SetPestPartnerList()
         {
-            currentRebateId = rebats[selectedRebateId].Id;
+            currentRebateId = rebats[selectedRebateIndex].Id;
             pestPartnerRebatCategories = PestPartnerService.Instance.GetPestPartnerRebetCategoriesByRebetId(currentRebateId);
             List<string> partnerList = new List<string>();
             foreach(PestPartnerRebetCategory pestPartnerRebetCategory in pestPartnerRebatCategories)
@@ -82,7 +82,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             listView.ItemClick += OnPartnerSelected;
             listView.Adapter = listViewAdapter;
             TextView banerText = FindViewById<TextView>(Resource.Id.rebateText);
-            banerText.Text = rebats[selectedRebateId].Description;
+            banerText.Text = rebats[selectedRebateIndex].Description;
         }
 
         private void GetPestPartnerDetails()
@@ -114,7 +114,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
                
                 var rebatesAdapter = new ArrayAdapter<string>(this, Resource.Layout.AllCompositionsCustomCell, Resource.Id.soilTypeNames, items);
                 // Setting the adapter fires ItemSelected for position 0, which keeps
-                // selectedRebateId at the first rebate.
+                // selectedRebateIndex at the first rebate.
                 spinner.ItemSelected += OnRebateSelected;
                 spinner.Adapter = rebatesAdapter;
                 rebatesAdapter.SetDropDownViewResource(Resource.Layout.AllCompositionsCustomCell);
@@ -127,7 +127,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             // Skips the placeholder row, whose position has no matching rebate.
             if (rebats != null && rebats.Count > 0)
             {
-                selectedRebateId = eventArgs.Position;
+                selectedRebateIndex = eventArgs.Position;
             }
         }
 
@@ -135,12 +135,12 @@ namespace Norritor.PPM.Mobile.Android.Activities
         {
             if (rebats != null && rebats.Count > 0)
             {
-                Intent services = new Intent(this, typeof(PestPartnersListActivity));
-                services.PutExtra("Rebate_id", rebats[selectedRebateId].Id);
+                Intent intent = new Intent(this, typeof(PestPartnersListActivity));
+                intent.PutExtra("Rebate_id", rebats[selectedRebateIndex].Id);
                 // The rebate description is passed under the category-name key; the list screen
                 // shows it as its banner.
-                services.PutExtra("Rebate_category_name", rebats[selectedRebateId].Description);
-                StartActivity(services);
+                intent.PutExtra("Rebate_category_name", rebats[selectedRebateIndex].Description);
+                StartActivity(intent);
             }
             else
             {
@@ -153,20 +153,20 @@ namespace Norritor.PPM.Mobile.Android.Activities
         /// </summary>
         private void DoYouHaveOneClick(object obj, EventArgs args)
         {
-            Intent services = new Intent(this, typeof(PestPartnersVideoActivity));
-            StartActivity(services);
+            Intent intent = new Intent(this, typeof(PestPartnersVideoActivity));
+            StartActivity(intent);
         }
 
         private void OnPartnerSelected(object obj, ItemClickEventArgs eventArgs)
         {
             String itemSelected = eventArgs.Parent.GetItemAtPosition(eventArgs.Position).ToString();
-            Intent services = new Intent(this, typeof(PestPartnerProductActivity));
-            services.PutExtra("Rebate_id", currentRebateId);
+            Intent intent = new Intent(this, typeof(PestPartnerProductActivity));
+            intent.PutExtra("Rebate_id", currentRebateId);
             // The list position is used as the index, which holds because partnerList was built in
             // the same order as pestPartnerRebatCategories.
-            services.PutExtra("Rebate_category_name", pestPartnerRebatCategories[eventArgs.Position].CategoryName);
-            services.PutExtra("Rebate_category_id", pestPartnerRebatCategories[eventArgs.Position].PestPartnerCategoryId);
-            StartActivity(services);
+            intent.PutExtra("Rebate_category_name", pestPartnerRebatCategories[eventArgs.Position].CategoryName);
+            intent.PutExtra("Rebate_category_id", pestPartnerRebatCategories[eventArgs.Position].PestPartnerCategoryId);
+            StartActivity(intent);
         }
 
         public void OnClick()
