@@ -152,25 +152,25 @@ namespace Norritor.PPM.Mobile.Android.Activities
 
         public void CheckAnyFiltersIsSeleted()
         {
-            bool toggle = false;
+            bool anyFilterSelected = false;
 
             // Only IsSelected counts here; a filter that is only marked deselected does not enable
             // the buttons.
-            var selectedAndDeselectedAccountType = mFiltersAccountFragement.Filters.Where(x => x.IsSelected).ToList();
-            if (selectedAndDeselectedAccountType.Any())
+            var selectedAccountTypes = mFiltersAccountFragement.Filters.Where(x => x.IsSelected).ToList();
+            if (selectedAccountTypes.Any())
             {
-                toggle = true;
+                anyFilterSelected = true;
             }
-            var selectedAndDeselectedVenue = mFiltersVenueFragement.Filters.Where(x => x.IsSelected).ToList();
-            if (selectedAndDeselectedVenue.Any())
+            var selectedVenues = mFiltersVenueFragement.Filters.Where(x => x.IsSelected).ToList();
+            if (selectedVenues.Any())
             {
-                toggle = true;
+                anyFilterSelected = true;
             }
 
 
             // The click handlers are removed first and then added, so repeated calls never attach
             // a handler twice.
-            if (toggle)
+            if (anyFilterSelected)
             {
                 ResetButton.SetTextColor(Resources.GetColor(Resource.Color.red));
                 // Without this removal, each check that finds a selection would add another

@@ -167,26 +167,26 @@ namespace Norritor.PPM.Mobile.Android.Activities
         /// </summary>
         public void checkAnyFiltersIsSeleted()
         {
-            bool resetBtn = false;
+            bool anyFilterSelected = false;
             List<Filter> productTypeList = mFiltersProductsFragement.Filters.Where(x => x.IsSelected && x.IsDeSelected==false).ToList();
             if (productTypeList.Any())
             {
-                resetBtn = true;
+                anyFilterSelected = true;
             }
 
             List<Filter> productPestList = mFiltersPestsFragement.Filters.Where(x => x.IsSelected && x.IsDeSelected == false).ToList();
             if (productPestList.Any())
             {
-                resetBtn = true;
+                anyFilterSelected = true;
             }
 
             List<Filter> productStateList = mFiltersStateFragement.Filters.Where(x => x.IsSelected && x.IsDeSelected == false).ToList();
             if (productStateList.Any())
             {
-                resetBtn = true;
+                anyFilterSelected = true;
             }
 
-            if (resetBtn)
+            if (anyFilterSelected)
             {
                 ResetButton.SetTextColor(this.Resources.GetColor(Resource.Color.White));
                 // Handlers are removed before they are added again, so repeated calls never attach
