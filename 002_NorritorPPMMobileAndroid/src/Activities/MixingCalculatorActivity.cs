@@ -99,10 +99,10 @@ namespace Norritor.PPM.Mobile.Android.Activities
         {
             if (mixingVideos.Count != 0)
             {
-                Intent dashboardIntent = new Intent(this, typeof(PestPartnersVideoActivity));
-                dashboardIntent.PutExtra("isFromMixingCalculation", true);
-                dashboardIntent.PutExtra("ProductId", currentProductId);
-                StartActivity(dashboardIntent);
+                Intent mixingVideosIntent = new Intent(this, typeof(PestPartnersVideoActivity));
+                mixingVideosIntent.PutExtra("isFromMixingCalculation", true);
+                mixingVideosIntent.PutExtra("ProductId", currentProductId);
+                StartActivity(mixingVideosIntent);
             }
             else
             {
