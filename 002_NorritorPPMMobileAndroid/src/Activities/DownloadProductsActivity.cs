@@ -140,9 +140,9 @@ namespace Norritor.PPM.Mobile.Android.Activities
         public void OnClick()
         {
             AccountService.Instance.LogoutUser(new AndroidPlatformSpecific());
-            Intent negetiveActivity = new Intent(this, typeof(LoginActivity));
-            negetiveActivity.AddFlags(ActivityFlags.ClearTask | ActivityFlags.NewTask);
-            StartActivity(negetiveActivity);
+            Intent loginIntent = new Intent(this, typeof(LoginActivity));
+            loginIntent.AddFlags(ActivityFlags.ClearTask | ActivityFlags.NewTask);
+            StartActivity(loginIntent);
         }
 
         public void OnStatusChanged(string statusMsg)
