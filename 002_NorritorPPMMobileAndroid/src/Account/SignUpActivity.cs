@@ -360,9 +360,9 @@ namespace Norritor.PPM.Mobile.Android.Account
                 return;
             }
             List<string> strings = new List<string>();
-            foreach (SecurityQuestion b in securityQuestions)
+            foreach (SecurityQuestion question in securityQuestions)
             {
-                strings.Add(b.QuestionDescription.Trim());
+                strings.Add(question.QuestionDescription.Trim());
             }
             if (strings.Count > 0)
             {
@@ -442,14 +442,14 @@ namespace Norritor.PPM.Mobile.Android.Account
         private void SecurityChoiceQuestionClicked(object obj, AdapterView.ItemClickEventArgs eventArgs)
         {
             dialog.Dismiss();
-            SecurityQuestion b = securityQuestions[eventArgs.Position];
+            SecurityQuestion question = securityQuestions[eventArgs.Position];
             securityQuestionEt.Enabled = true;
             securityQuestionEt.Text = "";
             SecurityAnswer securityAnswer = new SecurityAnswer();
-            securityAnswer.SecurityQuestionId = b.Id;
+            securityAnswer.SecurityQuestionId = question.Id;
             SecurityAnswers.Clear();
             SecurityAnswers.Add(securityAnswer);
-            securityQuestion.Text = b.QuestionDescription.Trim();
+            securityQuestion.Text = question.QuestionDescription.Trim();
         }
 
         /// <summary>
@@ -735,9 +735,9 @@ namespace Norritor.PPM.Mobile.Android.Account
                 // see the dialog.
                 case Resource.Id.btnTerms:
                     alertTerms.Dismiss();
-                    Intent t = new Intent(this, typeof(TermsAndPrivacyActivity));
-                    t.PutExtra("isTermsOnDemand", true);
-                    StartActivityForResult(t, 999);
+                    Intent termsIntent = new Intent(this, typeof(TermsAndPrivacyActivity));
+                    termsIntent.PutExtra("isTermsOnDemand", true);
+                    StartActivityForResult(termsIntent, 999);
                     break;
                 case Resource.Id.btnPolicy:
                     alertTerms.Dismiss();
