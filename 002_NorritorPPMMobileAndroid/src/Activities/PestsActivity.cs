@@ -83,10 +83,10 @@ namespace Norritor.PPM.Mobile.Android.Activities
         /// </summary>
         public void OnListItemClick(object obj, PestsListAdapterClickEventArgs eventArgs)
         {
-            int temp = eventArgs.Position;
+            int position = eventArgs.Position;
 
             var intent = new Intent(this, typeof(PestDetailsActivity));
-            intent.PutExtra("pestId", pests[temp].Id);
+            intent.PutExtra("pestId", pests[position].Id);
             // Tells the details screen it was opened from this list rather than from another entry
             // point.
             intent.PutExtra("isFromPest", true);

@@ -90,12 +90,12 @@ namespace Norritor.PPM.Mobile.Android.Activities
         public void OnListItemClick(object obj, PestsListAdapterClickEventArgs eventArgs)
         {
             var position = eventArgs.Position;
-            SecureChoiceAssurancePest obj1 = mSecureChoices[position];
+            SecureChoiceAssurancePest assurancePest = mSecureChoices[position];
             Intent intent = new Intent(this, typeof(SecureChoiceDetailsActivity));
             // False tells the details screen it was opened from the secure-choice list rather than
             // from a pest.
             intent.PutExtra("isFromPest", false);
-            intent.PutExtra("Secure_choice_assurance_id", obj1.SecureChoiceAssuranceId);
+            intent.PutExtra("Secure_choice_assurance_id", assurancePest.SecureChoiceAssuranceId);
             this.StartActivity(intent);
         }
     }
