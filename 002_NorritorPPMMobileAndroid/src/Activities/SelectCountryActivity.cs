@@ -89,11 +89,11 @@ namespace Norritor.PPM.Mobile.Android.Activities
             var next = FindViewById<ImageView>(Resource.Id.textViewNext);
             next.Click += OnNextClick;
             var chooseCountryTextViewView = FindViewById<TextView>(Resource.Id.chooseCountryTextView);
-            var tras = TranslationService.Instance.GetByKey("country.selectcountry.chooseyourcountry.text");
-            if (tras.Equals("country.selectcountry.chooseyourcountry.text"))
+            var translatedTitle = TranslationService.Instance.GetByKey("country.selectcountry.chooseyourcountry.text");
+            if (translatedTitle.Equals("country.selectcountry.chooseyourcountry.text"))
                 chooseCountryTextViewView.Text = "Choose Your Country";
             else
-                chooseCountryTextViewView.Text = tras;
+                chooseCountryTextViewView.Text = translatedTitle;
             mNotFoundTextViewView = FindViewById<TextView>(Resource.Id.notFoundTextView);
             searchEditText = FindViewById<EditText>(Resource.Id.searchEditText);
             var back = TranslationService.Instance.GetByKey("country.selectcountry.country.text");

@@ -74,11 +74,11 @@ namespace Norritor.PPM.Mobile.Android.Activities
             var next = FindViewById<ImageView>(Resource.Id.textViewNext);
             next.Click += OnNextClick;
             var selecctLanguageTextViewView = FindViewById<TextView>(Resource.Id.selectLanguageTextView);
-            var tras = TranslationService.Instance.GetByKey("country.selectlanguage.text");
-            if (tras.Equals("country.selectlanguage.text"))
+            var translatedTitle = TranslationService.Instance.GetByKey("country.selectlanguage.text");
+            if (translatedTitle.Equals("country.selectlanguage.text"))
                 selecctLanguageTextViewView.Text = "Select Your Language";
             else
-                selecctLanguageTextViewView.Text = tras;
+                selecctLanguageTextViewView.Text = translatedTitle;
         }
         private void GetLanguageList()
         {
