@@ -228,20 +228,20 @@ namespace Norritor.PPM.Mobile.Android.Activities
             RunOnUiThread(() =>
             {
                 AlertDialog.Builder alertbuilder = new AlertDialog.Builder(this);
-                AlertDialog dia = alertbuilder.Create();
-                dia.SetMessage(TranslationService.Instance.GetByKey("pestmanagers.message.alert"));
-                dia.SetCancelable(false);
+                AlertDialog alert = alertbuilder.Create();
+                alert.SetMessage(TranslationService.Instance.GetByKey("pestmanagers.message.alert"));
+                alert.SetCancelable(false);
 
 
-                dia.SetButton(TranslationService.Instance.GetByKey("alert.ok"), (c, ev) =>
+                alert.SetButton(TranslationService.Instance.GetByKey("alert.ok"), (c, ev) =>
                 {
-                    Task yourTask = new Task(() =>
+                    Task logoutTask = new Task(() =>
                     {
                         AccountService.Instance.DeleteRegisteredDevice(appUser.EmailAddress);
                         AccountService.Instance.LogoutUser(new AndroidPlatformSpecific());
                         AppSession.Instance.Initialize(new AndroidPlatformSpecific());
                     });
-                    yourTask.Start();
+                    logoutTask.Start();
                     SharedUtils shared = new SharedUtils(this);
                     shared.ClearPreferences();
                     Intent intent = new Intent(this, typeof(Account.MainActivity));
@@ -249,7 +249,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
                     StartActivity(intent);
                 });
                 if (!IsFinishing)
-                    dia.Show();
+                    alert.Show();
             });
         }
 
