@@ -63,8 +63,8 @@ namespace Norritor.PPM.Mobile.Android.Activities
 
             // The duration is read first and fails if the "videoUrl" extra gives no readable
             // duration, because long.Parse throws on null.
-            string durationz = ConvertMillisToMinutes(GetDurationFromVideoUri());
-            mVideoDuration.Text = durationz;
+            string duration = ConvertMillisToMinutes(GetDurationFromVideoUri());
+            mVideoDuration.Text = duration;
 
             // The MediaStore thumbnail for "video_id" is tried first; a missing id defaults to 0,
             // and only a null result falls back to decoding a frame from the URI.
