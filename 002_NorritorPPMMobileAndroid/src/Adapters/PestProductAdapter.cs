@@ -50,12 +50,12 @@ namespace Norritor.PPM.Mobile.Android.Adapters
         /// </summary>
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
         {
-            var item = GetItemViewType(position);
-            switch (item)
+            var viewType = GetItemViewType(position);
+            switch (viewType)
             {
                 // Secure choice info
                 case TypeSecureChoiceInfo:
-                    var PestSecureChoicesItem = (Pests)GetObject(item, position);
+                    var PestSecureChoicesItem = (Pests)GetObject(viewType, position);
                     var pestSecureChoicesViewHolder = holder as PestProductViewHolder;
                     var contextInfo = pestSecureChoicesViewHolder.PestNameTextView.Context;
 
@@ -96,7 +96,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
 
                 //Video details
                 case TypeVideoList:
-                    var videoItem = (TrainingVideos)GetObject(item, position);
+                    var videoItem = (TrainingVideos)GetObject(viewType, position);
                     var videoHolder = holder as PestVideoViewHolder;
                     var context = videoHolder.VideoImageView.Context;
                     videoHolder.VideoNameTextView.Text = videoItem.VIDEONAME;
@@ -120,7 +120,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                 //Pdf details
                 case TypePdfList:
                     var pdfViewHolder = holder as PestPdfViewHolder;
-                    var pdfItem = (SecureChoiceDetails)GetObject(item, position);
+                    var pdfItem = (SecureChoiceDetails)GetObject(viewType, position);
                     pdfViewHolder.PestNameTextView.Text = pdfItem.DocumentName;
                     pdfViewHolder.PestDescTextView.Text = "";
                     break;
