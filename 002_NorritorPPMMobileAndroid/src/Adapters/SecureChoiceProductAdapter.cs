@@ -181,8 +181,8 @@ namespace Norritor.PPM.Mobile.Android.Adapters
             // Last video position equals the protocol row count plus the video count. Example:
             // protocols present and 2 videos give videos at positions 2 and 3, so any position up
             // to 3 counts as a video.
-            var type1Size = (OutDoorProtocolDistionary.Count > 0 ? 1 : 0) + Videos.Count;
-            if (type1Size >= position)
+            var lastVideoPosition = (OutDoorProtocolDistionary.Count > 0 ? 1 : 0) + Videos.Count;
+            if (lastVideoPosition >= position)
                 return true;
             return false;
         }
