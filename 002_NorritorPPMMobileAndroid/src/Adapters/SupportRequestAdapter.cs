@@ -170,11 +170,11 @@ namespace Norritor.PPM.Mobile.Android.Adapters
         /// </summary>
         class ClickListener : Java.Lang.Object, View.IOnClickListener
         {
-            private SupportRequestForm customer;
+            private SupportRequestForm supportRequest;
             private int position;
-            public ClickListener(SupportRequestForm customer, int position)
+            public ClickListener(SupportRequestForm supportRequest, int position)
             {
-                this.customer = customer;
+                this.supportRequest = supportRequest;
                 this.position = position;
             }
             public void OnClick(View v)
@@ -193,7 +193,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                         // Asks the server whether the request is still live before editing or
                         // deleting it. The dialog branch below handles the case where the server
                         // no longer has it.
-                        if (!SupportService.Instance.GetSupportIsDeletedOrNot(customer.UniqueId))
+                        if (!SupportService.Instance.GetSupportIsDeletedOrNot(supportRequest.UniqueId))
                         {
 
                             ((BaseActivity)v.Context).RunOnUiThread(() =>
@@ -204,11 +204,11 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                                     // The id and position are saved in shared preferences as well
                                     // as passed as extras, so the support screen can read them
                                     // either way.
-                                    SharedPreferenceUtils.WriteString(v.Context, "uniqueid", customer.UniqueId);
+                                    SharedPreferenceUtils.WriteString(v.Context, "uniqueid", supportRequest.UniqueId);
                                     SharedPreferenceUtils.WriteInt(v.Context, "position", position);
                                     Intent intent = new Intent(v.Context, typeof(SupportActivity));
                                     intent.PutExtra("is_need_your_support", true);
-                                    intent.PutExtra("obj", customer.UniqueId);
+                                    intent.PutExtra("obj", supportRequest.UniqueId);
                                     v.Context.StartActivity(intent);
                                 }
 
@@ -220,7 +220,7 @@ namespace Norritor.PPM.Mobile.Android.Adapters
                                     // front and passes it the id to delete, instead of stacking
                                     // another copy.
                                     intent.AddFlags(ActivityFlags.ClearTop);
-                                    intent.PutExtra("uniqueid", customer.UniqueId);
+                                    intent.PutExtra("uniqueid", supportRequest.UniqueId);
                                     v.Context.StartActivity(intent);
                                 }
                             });
