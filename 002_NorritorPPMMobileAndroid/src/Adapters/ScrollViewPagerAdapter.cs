@@ -50,10 +50,10 @@ namespace Norritor.PPM.Mobile.Android.Adapters
 
         public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
         {
-            ViewPager v = ((ViewPager)container);
-            View va = ((View)@object);
+            ViewPager viewPager = ((ViewPager)container);
+            View pageView = ((View)@object);
             // Removing the view that InstantiateItem added keeps only the pages in range attached.
-            v.RemoveView(va);
+            viewPager.RemoveView(pageView);
         }
     }
 }
