@@ -36,14 +36,14 @@ namespace Norritor.PPM.Mobile.Android.Utilities
             try
             {
 
-                bool isKitKatx = Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat;
+                bool isKitKat = Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat;
 
                 string selection = null;
                 string[] selectionArgs = null;
 
                 // Document Uris from the system picker carry an id instead of a path, so each
                 // known provider is turned into a queryable content Uri first.
-                if (isKitKatx && DocumentsContract.IsDocumentUri(context.ApplicationContext, uri))
+                if (isKitKat && DocumentsContract.IsDocumentUri(context.ApplicationContext, uri))
                 {
 
                     if (isExternalStorageDocument(uri))
@@ -137,13 +137,13 @@ namespace Norritor.PPM.Mobile.Android.Utilities
 
             try
             {
-                bool isKitKatx = Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat;
+                bool isKitKat = Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat;
 
                 string selection = null;
                 string[] selectionArgs = null;
                 string id = null;
 
-                if (isKitKatx && DocumentsContract.IsDocumentUri(context.ApplicationContext, uri))
+                if (isKitKat && DocumentsContract.IsDocumentUri(context.ApplicationContext, uri))
                 {
 
                     if (isExternalStorageDocument(uri))
@@ -154,10 +154,10 @@ namespace Norritor.PPM.Mobile.Android.Utilities
                     }
                     else if (isDownloadsDocument(uri))
                     {
-                        String di = DocumentsContract.GetDocumentId(uri);
+                        String docId = DocumentsContract.GetDocumentId(uri);
                         var contentUri = ContentUris.WithAppendedId(
                                 Uri.Parse("content://downloads/public_downloads"),
-                                (long)Java.Lang.Long.ValueOf(di));
+                                (long)Java.Lang.Long.ValueOf(docId));
                         uri = contentUri;
                     }
                     else if (isMediaDocument(uri))
