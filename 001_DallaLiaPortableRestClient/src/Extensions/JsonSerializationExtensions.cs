@@ -18,23 +18,23 @@ namespace DallaLia.Portable.RestClient.Extensions
         /// </summary>
         private static IDictionary<Type, Delegate> NewJsonDeserializationFuncsMap()
         {
-            var directory = new Dictionary<Type, Delegate>();
-            directory.Add(typeof(string), 
+            var parsers = new Dictionary<Type, Delegate>();
+            parsers.Add(typeof(string), 
                           new Func<string, string>((serializedData) => serializedData));
-            directory.Add(typeof(bool), 
+            parsers.Add(typeof(bool), 
                           new Func<string, bool>(bool.Parse));
-            directory.Add(typeof(short), 
+            parsers.Add(typeof(short), 
                           new Func<string, short>(short.Parse));
-            directory.Add(typeof(int), 
+            parsers.Add(typeof(int), 
                           new Func<string, int>(int.Parse));
-            directory.Add(typeof(long), 
+            parsers.Add(typeof(long), 
                           new Func<string, long>(long.Parse));
-            directory.Add(typeof(float), 
+            parsers.Add(typeof(float), 
                           new Func<string, float>(float.Parse));
-            directory.Add(typeof(double), 
+            parsers.Add(typeof(double), 
                           new Func<string, double>(double.Parse));
 
-            return directory;
+            return parsers;
         }
 
         public static string SerializeToJson<T>(this T target) where T : class
