@@ -836,8 +836,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             var display = windowManager.DefaultDisplay;
             var outSize = new Point();
             display.GetSize(outSize);
-            int height = outSize.Y;
-            return height;
+            return outSize.Y;
         }
 
         public int GetDisplayWidth()
@@ -847,8 +846,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             var display = windowManager.DefaultDisplay;
             var outSize = new Point();
             display.GetSize(outSize);
-            int width = outSize.X;
-            return width;
+            return outSize.X;
         }
 
         /// <summary>
