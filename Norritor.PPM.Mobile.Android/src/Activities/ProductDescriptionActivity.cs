@@ -17,6 +17,7 @@ using Norritor.PPM.Mobile.Shared.Models;
 using Norritor.PPM.Mobile.Shared.Service;
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace Norritor.PPM.Mobile.Android.Activities
 {
@@ -156,20 +157,23 @@ namespace Norritor.PPM.Mobile.Android.Activities
             Intent = intent;
 
             Product = ProductService.Instance.GetById(intent.GetIntExtra("ProductId", 0));
-            SetTitle(Product.Name);
+            if (Product != null)
+            {
+                SetTitle(Product.Name);
+            }
             SetViewPagerAdapter();
         }
 
         /// <summary>
         /// setting up ui tab names
         /// </summary>
-        private void SetViewPagerAdapter()
+        private async void SetViewPagerAdapter()
         {
             mOverViewFragment = new OverViewFragment();
             Product OverViewProduct = new Product();
 
-            // Products that are not stored locally are fetched on demand and get only the overview
-            // tab; this needs a network connection.
+            // Products that are not stored locally are fetched on demand, off the UI thread, and get
+            // only the overview tab; this needs a network connection.
             if (IsProductSynced == false || IsFromDeeplink == true)
             {
                 RunOnUiThread(() => ShowProgress());
@@ -182,7 +186,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
                     return;
                 }
 
-                OverViewProduct = ProductService.Instance.GetOnDemandProduct(mProductId);
+                OverViewProduct = await Task.Run(() => ProductService.Instance.GetOnDemandProduct(mProductId));
                 mOverViewFragment.Product = OverViewProduct;
                 mOverViewFragment.IsProductSynced = IsProductSynced;
                 RunOnUiThread(() => HideProgress());
