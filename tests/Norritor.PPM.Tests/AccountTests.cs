@@ -199,7 +199,9 @@ namespace Norritor.PPM.Tests
             {
                 app.Register("ann@example.fr", false, languageId: 1);
                 app.Run(LogIn("ann@example.fr"));
-                var screen = app.Run("tap ic_user_account_icon", "wait", "tap change_password_layout", "wait", "type answer Max", "tap btn_submit", "wait", "screen");
+                // Offline the question cannot be fetched, so nothing can be answered.
+                Assert.DoesNotContain("btn_submit", app.Run("tap ic_user_account_icon", "wait", "net off", "tap change_password_layout", "wait", "screen"));
+                var screen = app.Run("tap \"OK\"", "back", "net on", "tap change_password_layout", "wait", "type answer Max", "tap btn_submit", "wait", "screen");
                 Assert.Contains("securityQuestion  EditText  \"What was the name of your first pet?\"", screen);
                 Assert.Contains("toast: Security Answer Failure", screen);
                 screen = app.Run("type answer Rex", "tap btn_submit", "wait", "type changePasswordCurrentPasswordEt Secret12", "type changePasswordNewPasswordEt NewPass123",

@@ -67,17 +67,16 @@ namespace Norritor.PPM.Mobile.Android.Activities
 			// Runs on a background task; everything that touches views is posted through
 			// RunOnUiThread.
 			appUser = AccountService.Instance.GetCurrentUser();
+			mForgotPasswordResponse = AccountService.Instance.ValidateEmail(appUser.EmailAddress, appUser.CountryCode);
 			RunOnUiThread(() =>
 			{
-				// This service call runs inside the UI-thread block, so the UI thread waits while
-				// it runs.
-				mForgotPasswordResponse = AccountService.Instance.ValidateEmail(appUser.EmailAddress, appUser.CountryCode);
 				HideProgress();
-				securityQuestionLayout.Visibility = ViewStates.Visible;
-				btnSubmit.Visibility = ViewStates.Visible;
-				// On a null response the layout is still shown, just with no question text.
+				// On a null response the layout stays hidden, so no answer can be sent without a
+				// question.
 				if (mForgotPasswordResponse != null)
 				{
+					securityQuestionLayout.Visibility = ViewStates.Visible;
+					btnSubmit.Visibility = ViewStates.Visible;
 					securityQuestionEt.Text = mForgotPasswordResponse.SecurityQuestion;
 				}
 			});
