@@ -134,7 +134,10 @@ namespace Norritor.PPM.Tests
             using (var app = new AppTestHost())
             {
                 var token = SignIn(app);
-                app.Run("item tabLayout 1", "wait", "tap upload_video_layout", "wait", "pick " + Clip(app, 1000), "wait");
+                // A file whose duration cannot be read shows a zero duration.
+                var plain = Path.Combine(app.Server.StateDir, "plain.mp4");
+                File.WriteAllBytes(plain, new byte[1000]);
+                Assert.Contains("video_duration  TextView  \"00:00\"", app.Run("item tabLayout 1", "wait", "tap upload_video_layout", "wait", "pick " + plain, "wait", "screen"));
                 Assert.Contains("message: Empty Title", app.Run("tap done_tv", "screen"));
                 Assert.Contains("message: Select Category", app.Run("tap \"OK\"", "type videoTitleTextView My clip", "tap done_tv", "screen"));
                 var screen = app.Run("tap \"OK\"", "tap categoryType", "item listview 0", "tap done_tv", "screen");

@@ -61,8 +61,8 @@ namespace Norritor.PPM.Mobile.Android.Activities
             mDone.Visibility = ViewStates.Visible;
             mDone.Click += DoneClick;
 
-            // The duration is read first and fails if the "videoUrl" extra gives no readable
-            // duration, because long.Parse throws on null.
+            // The duration is read first; a "videoUrl" extra with no readable duration shows
+            // "00:00".
             string duration = ConvertMillisToMinutes(GetDurationFromVideoUri());
             mVideoDuration.Text = duration;
 
@@ -285,7 +285,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
             MediaMetadataRetriever retriever = new MediaMetadataRetriever();
             retriever.SetDataSource(this, uri);
             string time = retriever.ExtractMetadata(MetadataKey.Duration);
-            long timeInmillisec = long.Parse(time);
+            long.TryParse(time, out long timeInmillisec);
             
             retriever.Release();
         
