@@ -4,14 +4,12 @@ using System;
 namespace Norritor.PPM.Mobile.Android.Model
 {
     /// <summary>
-    /// Both ID and ProductId carry PrimaryKey and AutoIncrement attributes, so this table is keyed
-    /// on both columns rather than on ID alone.
+    /// ID is the table's one auto-increment primary key.
     /// </summary>
     public class ProductAttributes : Java.Lang.Object
     {
         [PrimaryKey, AutoIncrement]
         public int ID { get; set; }
-        [PrimaryKey, AutoIncrement]
         public int ProductId { get; set; }
         public int AttributeId { get; set; }
         public string ProductImage { get; set; }
