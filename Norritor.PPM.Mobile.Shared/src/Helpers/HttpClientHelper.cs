@@ -256,13 +256,14 @@ namespace Norritor.PPM.Mobile.Shared.Helpers
                         int index = 0;
                         foreach (var fileName in fileNames)
                         {
-                            // Only non-null names add a part and move the index forward.
+                            // Only non-null names add a part; the index moves forward for every
+                            // name, so each file keeps its own content.
                             if (fileName != null)
                             {
                                 var fileContent = new StreamContent(memoryStreams[index] = new MemoryStream(fileContents[index]));
                                 content.Add(fileContent, "file" + (index + 1).ToString(), fileName);
-                                index++;
                             }
+                            index++;
                         }
                         if (formData != null)
                         {
