@@ -45,8 +45,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     // The lastUpdate argument is a null DateTime?, which concatenates as an empty
                     // string, so the server is asked for updates with no date.
                     var result = HttpClient.GetJson<DataResponseModel<int, List<Language>>>("/Account/GetLanguageUpdates?lastUpdate=" + default(DateTime?));
-                    // An empty or missing result clears the whole table rather than keeping the
-                    // cached languages.
+                    // A missing result (a failed request) keeps the cached languages; an empty
+                    // list, the answer to a request with no date, clears the whole table.
                     if (result?.Result != null && result.Result.Any())
                     {
                         foreach (var item in result.Result)
@@ -57,7 +57,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
                             AddLanguage(item);
                         }
                     }
-                    else
+                    else if (result?.Result != null)
                     {
                         DeleteLanguage(-1);
                     }
