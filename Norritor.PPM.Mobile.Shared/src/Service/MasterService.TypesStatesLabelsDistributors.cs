@@ -34,29 +34,29 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     result = database.Table<Pest>().FirstOrDefault(i => i.Id == id);
                 });
 
-            // The account-type filter only narrows Products to those linked to this pest in
-            // ProductPest; which filters are selected does not change the id set.
+            // The account-type filter keeps the products linked to a selected account type.
             if (accountType != null && accountType.Any())
             {
                 List<int> productIds = new List<int>();
+                var selectedAccountTypes = accountType.Select(x => x.ParentId).ToList();
 
                 Execute((SQLiteConnection database) =>
                 {
-                    productIds = database.Table<ProductPest>().Where(i => i.PestId == id).Select(x => x.ProductId).ToList();
+                    productIds = database.Table<ProductAccountType>().Where(i => selectedAccountTypes.Contains(i.AccountTypeId)).Select(x => x.ProductId).ToList();
                 });
 
                 result.Products = result.Products.Where(i => productIds.Contains(i.Id)).ToList();
             }
 
-            // Runs the same ProductPest lookup as the account-type block, so when both filter
-            // kinds have selections the second pass keeps the same products.
+            // The venue filter then keeps the products linked to a selected venue.
             if (venue != null && venue.Any())
             {
                 List<int> productIds = new List<int>();
+                var selectedVenues = venue.Select(x => x.ParentId).ToList();
 
                 Execute((SQLiteConnection database) =>
                 {
-                    productIds = database.Table<ProductPest>().Where(i => i.PestId == id).Select(x => x.ProductId).ToList();
+                    productIds = database.Table<ProductVenue>().Where(i => selectedVenues.Contains(i.VenueId)).Select(x => x.ProductId).ToList();
                 });
 
                 result.Products = result.Products.Where(i => productIds.Contains(i.Id)).ToList();
