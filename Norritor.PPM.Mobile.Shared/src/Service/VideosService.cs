@@ -298,8 +298,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
                     PPMVideo video = new PPMVideo();
                     UserExecute((dataBase) =>
                     {
-                        // Picks any unsynced video each pass; the loop ends only when none remain
-                        // or the device goes offline.
+                        // Picks any unsynced video each pass; the loop ends when none remain, the
+                        // device goes offline or a video cannot be sent to its end.
                         video = dataBase.Table<PPMVideo>().Where(x => !x.IsSynced).FirstOrDefault();
                     });
                     if (video == null || !AppSession.Instance.Platform.IsOnline())
@@ -328,8 +328,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
                         byte[] fileBytes = new byte[chunkSize];
                         int bytesRead = AppSession.Instance.Platform.ReadFile(video.LocalVideoPath, fileBytes, video.UploadedSize, chunkSize);
                         // A zero read or a lost connection leaves the video unsynced with its
-                        // progress saved; the outer loop then picks it up again and the
-                        // connectivity check ends the pass.
+                        // progress saved, and the pass ends below; a later VideoSync picks it up
+                        // again.
                         if (bytesRead == 0 || !AppSession.Instance.Platform.IsOnline())
                         {
                             break;
@@ -362,6 +362,12 @@ namespace Norritor.PPM.Mobile.Shared.Service
                         fileBytes = null;
                     }
 
+                    // An unfinished video would be picked again at once, so the pass ends here.
+                    if (video.TotalSize > video.UploadedSize)
+                    {
+                        break;
+                    }
+
                     if (video.TotalSize <= video.UploadedSize)
                     {
                         video.IsSynced = true;
@@ -382,11 +388,12 @@ namespace Norritor.PPM.Mobile.Shared.Service
             }
             catch (Exception e)
             {
+                isVideoSyncRunning = false;
                 throw e;
             }
             
-            // The flag is cleared only on normal exit; an exception rethrown above leaves it set,
-            // so later calls return false.
+            // The flag is cleared on normal exit and before an exception is rethrown, so a later
+            // call can sync again.
             isVideoSyncRunning = false;
             return true;
         }
