@@ -1,5 +1,7 @@
 using System.IO;
 using Android.StandIn;
+using Norritor.PPM.Mobile.Shared.Models;
+using Norritor.PPM.Mobile.Shared.Service;
 using Xunit;
 
 namespace Norritor.PPM.Tests
@@ -27,6 +29,12 @@ namespace Norritor.PPM.Tests
                 {
                     Assert.Contains(tile + "  ", screen);
                 }
+
+                // A programme held from before that the server no longer lists as active goes at the next update check.
+                PestPartnerService.Instance.AddPestPartner(new PestPartner { Id = 3, LanguageId = 1, KeyProgramDates = { new PestPartnerKeyProgramDate { Id = 301, PestPartnerId = 3 } } });
+                PestPartnerService.Instance.CheckForUpdates();
+                Assert.Empty(PestPartnerService.Instance.GetPestPartnerKeyProgramDates(3));
+                Assert.NotEmpty(PestPartnerService.Instance.GetPestPartnerKeyProgramDates(1));
             }
         }
 

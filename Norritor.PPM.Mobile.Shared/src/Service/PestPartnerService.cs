@@ -364,6 +364,12 @@ namespace Norritor.PPM.Mobile.Shared.Service
                 // after that.
                 if (response.ActiveEntities.Count == 0) //Remove disabled 
                     Delete(-1);
+                // A programme missing from a non-empty active set was disabled, so its local
+                // content is removed.
+                List<int> pestPartnerIds = new List<int>();
+                Execute(connection => { pestPartnerIds = connection.Table<PestPartner>().ToList().Select(x => x.Id).ToList(); });
+                foreach (var pestPartnerId in pestPartnerIds.Except(response.ActiveEntities).ToList())
+                    Delete(pestPartnerId);
                 if (response.Result != null && response.Result.Any())
                 {
                     foreach (var item in response.Result)

@@ -328,6 +328,17 @@ namespace Norritor.PPM.Mobile.Shared.Service
             {
                 Delete(-1);
             }
+            // A programme missing from a non-empty active set was disabled, so its local copy is
+            // removed.
+            if (secureChoice != null)
+            {
+                List<int> secureChoiceIds = new List<int>();
+                Execute((connection) => { secureChoiceIds = connection.Table<SecureChoice>().ToList().Select(x => x.Id).ToList(); });
+                foreach (var secureChoiceId in secureChoiceIds.Except(secureChoice.ActiveEntities).ToList())
+                {
+                    Delete(secureChoiceId);
+                }
+            }
             if (secureChoice?.Result != null && secureChoice.Result.Any())
             {
                 foreach (SecureChoice sc in secureChoice.Result)
