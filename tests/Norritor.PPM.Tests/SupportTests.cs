@@ -64,7 +64,8 @@ namespace Norritor.PPM.Tests
             using (var app = new AppTestHost())
             {
                 SignIn(app, "zoe@example.com");
-                MasterService.Instance.AddSupportContact(new SupportContact { Id = 2, Introduction = "Intro", Contact = "", Email = "", MailAddress = "", EmergencyContact = "15", LanguageId = 2 });
+                // Stored under a new id, as a later sync would, so it takes the place of the contact held before.
+                MasterService.Instance.AddSupportContact(new SupportContact { Id = 3, Introduction = "Intro", Contact = "", Email = "", MailAddress = "", EmergencyContact = "15", LanguageId = 2 });
                 Do(app, "tap support_navigation", "wait 2000");
                 var page = SupportPage();
                 Assert.DoesNotContain("Envoyer Mail", page);

@@ -376,8 +376,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
         /// <param name="supportContact">Support Contact.</param>
         public void AddSupportContact(SupportContact supportContact)
         {
-            // Deletes only the contact with id -1, then upserts the new one; earlier contacts with
-            // other ids stay and can still be returned by GetSupportContact.
+            // Deletes every stored contact, then upserts the new one, so GetSupportContact returns
+            // the new one.
             DeleteSupportContact(-1);
             if (supportContact != null)
             {
@@ -396,7 +396,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
         /// <param name="id">Support Contact identifier.</param>
         public void DeleteSupportContact(int id)
         {
-            Execute((database) => database.Table<SupportContact>().Delete(x => x.Id == id));
+            // -1 deletes every contact, as the other master tables' deletes do.
+            Execute((database) => database.Table<SupportContact>().Delete(x => id == -1 || x.Id == id));
         }
 
         /// <summary>
