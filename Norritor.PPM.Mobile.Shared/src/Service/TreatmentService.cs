@@ -334,12 +334,16 @@ namespace Norritor.PPM.Mobile.Shared.Service
                         {
                             treatmentImages = database.Table<TreatmentImage>().ToList().Where(x => x.TreatmentUniqueId.ToLower() == result.UniqueId.ToLower() && x.Image != string.Empty).ToList();
                         });
+                        bool isImageUploaded = true;
                         foreach (var img in treatmentImages)
                         {
                             // Uploads run one at a time and block this worker thread; a failed
-                            // upload returns false and is not checked, so the report is still
-                            // marked synced below.
-                            ImageUpload(img).Wait();
+                            // upload leaves the report unsynced below, so the next run sends the
+                            // image again.
+                            if (!ImageUpload(img).Result)
+                            {
+                                isImageUploaded = false;
+                            }
                         }
                         if (result.TreatmentAbout != null)
                         {
@@ -348,14 +352,14 @@ namespace Norritor.PPM.Mobile.Shared.Service
                             {
                                 trtAboutImage = database.Table<TreatmentAbout>().Where(x => x.UniqueId == result.TreatmentAbout.UniqueId && x.Logo != string.Empty).FirstOrDefault();
                             });
-                            if (trtAboutImage != null)
+                            if (trtAboutImage != null && !AboutImageUpload(trtAboutImage).Result)
                             {
-                                AboutImageUpload(trtAboutImage).Wait();
+                                isImageUploaded = false;
                             }
                         }
                         // The server's copy replaces the local row, so any fields the server
                         // returns override local edits made during the upload.
-                        result.IsSynced = true;
+                        result.IsSynced = isImageUploaded;
                         UpdateTreatment(result);
                     }
                     // The returned task is not awaited, so this line does not pause between posts.
