@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using Android.StandIn;
+using Norritor.PPM.Mobile.Shared.Service;
 using Xunit;
 
 namespace Norritor.PPM.Tests
@@ -70,9 +72,11 @@ namespace Norritor.PPM.Tests
             {
                 app.Run(MinimalReport);
                 app.Run("tap save_btn", "tap \"OK\"", "wait 2000", "tap ic_user_account_icon", "wait", "tap treatmentReports_layout", "wait");
+                // The report's pest has since left the master data: the report still shows, without its name.
+                MasterService.Instance.DeletePest(21);
                 var view = app.Run("tap view_iconview", "wait", "screen");
                 Assert.Contains("activity: TreatmentReportWebViewActivity", view);
-                Assert.Contains("web_view  WebView  html:", view);
+                Assert.Contains("<td>Dupont</td>", Host.RunOnUi(() => ((Android.Webkit.WebView)Screen.Find("web_view")).Html));
 
                 Assert.Contains("buttons: \"OK\" | \"Annuler\"", app.Run("back", "tap delete_iconview", "screen"));
                 Assert.Contains("treatment_product_name_textview  TextView  \"Dupont\"", app.Run("tap \"Annuler\"", "screen"));

@@ -222,7 +222,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
                             applicationMethodName = applicationMethodName + ", " + name;
                     });
 
-                    var infestationLevel = !treatmentReport.InfestationLevelId.HasValue ? string.Empty : MasterService.Instance.GetInfestationLevelById(treatmentReport.InfestationLevelId.Value).Name;
+                    var infestationLevel = !treatmentReport.InfestationLevelId.HasValue ? string.Empty : MasterService.Instance.GetInfestationLevelById(treatmentReport.InfestationLevelId.Value)?.Name;
                     // Empty free-text fields show as "--" so the report row is not left blank.
                     var inspectionFindings = string.IsNullOrEmpty(treatmentReport.InspectionDescription) ? "--" : treatmentReport.InspectionDescription;
                     var actionTaken = string.IsNullOrEmpty(treatmentReport.TreatmentDetails) ? "--" : treatmentReport.TreatmentDetails;
@@ -247,9 +247,9 @@ namespace Norritor.PPM.Mobile.Android.Activities
                     text = text.Replace("#DATE#", WebUtility.HtmlEncode(treatmentReport.Date.ToLongDateString()));
                     text = text.Replace("#INFESTATIONLEVEL#", WebUtility.HtmlEncode(infestationLevel));
                     text = text.Replace("#LABOURHR#", WebUtility.HtmlEncode(treatmentReport.LabourHours));
-                    // The pest lookup is not null-checked; a missing pest throws and the whole
-                    // page falls back to empty.
-                    text = text.Replace("#PESTNAME#", WebUtility.HtmlEncode(MasterService.Instance.GetPestById(treatmentReport.TargetPestId, null, null).Name));
+                    // A pest, product or infestation level no longer stored leaves its name empty
+                    // instead of emptying the whole page.
+                    text = text.Replace("#PESTNAME#", WebUtility.HtmlEncode(MasterService.Instance.GetPestById(treatmentReport.TargetPestId, null, null)?.Name));
                     text = text.Replace("#METHODNAME#", WebUtility.HtmlEncode(applicationMethodName));
                     text = text.Replace("#INSPECTIONFINDINGS#", WebUtility.HtmlEncode(inspectionFindings));
                     text = text.Replace("#ACTIONTAKEN#", WebUtility.HtmlEncode(actionTaken));
@@ -272,7 +272,7 @@ namespace Norritor.PPM.Mobile.Android.Activities
                             {
                                 singleProduct = productReader.ReadToEnd();
                             }
-                            singleProduct = singleProduct.Replace("#ProductName#", WebUtility.HtmlEncode(ProductService.Instance.GetById(treatmentProduct.ProductId).Name));
+                            singleProduct = singleProduct.Replace("#ProductName#", WebUtility.HtmlEncode(ProductService.Instance.GetById(treatmentProduct.ProductId)?.Name));
                             singleProduct = singleProduct.Replace("#Quantity#", WebUtility.HtmlEncode(treatmentProduct.Quantity));
                             productNames += singleProduct;
                         }
