@@ -362,12 +362,6 @@ namespace Norritor.PPM.Mobile.Shared.Service
                         fileBytes = null;
                     }
 
-                    // An unfinished video would be picked again at once, so the pass ends here.
-                    if (video.TotalSize > video.UploadedSize)
-                    {
-                        break;
-                    }
-
                     if (video.TotalSize <= video.UploadedSize)
                     {
                         video.IsSynced = true;
@@ -383,6 +377,11 @@ namespace Norritor.PPM.Mobile.Shared.Service
                                 HttpClient.GetJson<APIResponse>($@"/video/SendEmailNotification?email={user.EmailAddress}");
                             }
                         }
+                    }
+                    else
+                    {
+                        // An unfinished video would be picked again at once, so the pass ends here.
+                        break;
                     }
                 }
             }
