@@ -63,6 +63,20 @@ namespace Norritor.PPM.Tests
         }
 
         [Fact]
+        public void J21FiltersNarrowTheNorthAmericanListToo()
+        {
+            using (var app = new AppTestHost())
+            {
+                LogIn(app, false);
+                app.Run("tap products_layout", "wait", "tap iv_right", "wait");
+                // Product type Rodenticide: Rodex Blocks only.
+                var screen = app.Run("item productFilterRecyclerView 1", "tap filter_apply", "wait", "screen");
+                Assert.Contains("rodex.png", screen);
+                Assert.DoesNotContain("cyclone_gel.png", screen);
+            }
+        }
+
+        [Fact]
         public void J21PestAndStateFiltersCombineWithinAGroupByOr()
         {
             using (var app = new AppTestHost())

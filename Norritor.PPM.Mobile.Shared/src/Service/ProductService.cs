@@ -307,11 +307,10 @@ namespace Norritor.PPM.Mobile.Shared.Service
             });
             int? currentLanguageId = CountryService.Instance.GetUserPreference()?.LanguageId;
             int? countryId = CountryService.Instance.GetUserPreference()?.CountryId;
-            // Country id 1 returns every product in all languages, and also skips the type, pest
-            // and state filters.
+            // Country id 1 keeps every product in all languages; the type, pest and state filters
+            // below still apply.
             if (countryId == (int)Constants.CountryType.NA)
             {
-                return result;
             }
             else if (countryId.HasValue && CountryService.Instance.GetById(countryId.Value).LanguageId == currentLanguageId)
             {
