@@ -156,6 +156,13 @@ namespace Norritor.PPM.Tests
                 app.Run(PickClip(Clip(app, 1000)));
                 app.Run("tap done_tv", "wait 3000", "wait 3000");
                 Assert.Single(Rows(app, token, "video/GetByUser"));
+                // Offline, the failed delete keeps the video and tells of the missing connection.
+                Assert.DoesNotContain("error", app.Run("net off", "tap moreImageView", "item listView 0", "tap \"OK\""));
+                var offline = app.Run("wait", "screen");
+                Assert.Contains("message: No internet connection.", offline);
+                Assert.Contains("\"My clip\"", offline);
+                app.Run("tap \"OK\"", "net on");
+                Assert.Single(Rows(app, token, "video/GetByUser"));
                 Assert.Contains("\"Cancel\" | \"OK\"", app.Run("tap moreImageView", "item listView 0", "screen"));
 
                 var screen = app.Run("tap \"OK\"", "wait", "screen");

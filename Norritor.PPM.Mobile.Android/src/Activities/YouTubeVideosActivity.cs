@@ -132,8 +132,8 @@ namespace Norritor.PPM.Mobile.Android.Activities
                         RunOnUiThread(() =>
 
                         {
-                            // A null video from the service throws here; it is caught and the
-                            // progress hidden.
+                            // A failed fetch gives an empty video; any exception here is caught
+                            // and the progress hidden.
                             try
                             {
                                 mWebview.LoadUrl(videoOnDemand.URL);

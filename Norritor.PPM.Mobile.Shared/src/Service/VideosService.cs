@@ -345,7 +345,8 @@ namespace Norritor.PPM.Mobile.Shared.Service
                         var result = await HttpClient.UploadChunkFile<PPMVideo>($"/Video/UploadChunk", fileName, fileBytes);
                         // A null result on the last chunk still counts it as uploaded, so the
                         // video can be marked synced; a null result on any earlier chunk leaves
-                        // UploadedSize unchanged and the same offset is sent again.
+                        // UploadedSize unchanged and ends the pass, and a later VideoSync sends
+                        // the same offset again.
                         if (video.UploadedSize + bytesRead >= video.TotalSize && result == null)
                         {
                             video.UploadedSize += bytesRead;
@@ -358,6 +359,10 @@ namespace Norritor.PPM.Mobile.Shared.Service
                             video.Status = result.Status;
                             video.ModifiedOn = result.ModifiedOn;
                             UpdateVideoChange(video);
+                        }
+                        else if (video.TotalSize > video.UploadedSize)
+                        {
+                            break;
                         }
                         fileBytes = null;
                     }
@@ -427,7 +432,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
         public APIResponse DeleteMyVideo(int videoId = 0, string uniqueId = "")
         {
             var result = HttpClient.GetJson<APIResponse>($@"/video/Delete?id={videoId}&uniqueId={uniqueId}");
-            if (result.IsSuccess)
+            if (result?.IsSuccess == true)
             {
                 UserExecute((database) =>
                 {
@@ -503,14 +508,18 @@ namespace Norritor.PPM.Mobile.Shared.Service
 
         internal void CheckUpdates()
         {
+            // A failed request (null) keeps what is stored.
             List<VideoCategory> videoCategories = HttpClient.GetJson<List<VideoCategory>>("/video/GetCategories");
-            Instance.AddVideoCategories(videoCategories);
+            if (videoCategories != null)
+                Instance.AddVideoCategories(videoCategories);
 
             List<PPMVideoCategory> ppmVideoCategories = HttpClient.GetJson<List<PPMVideoCategory>>("/video/GetPPMCategories");
-            Instance.AddPPMVideoCategories(ppmVideoCategories);
+            if (ppmVideoCategories != null)
+                Instance.AddPPMVideoCategories(ppmVideoCategories);
 
             List<Video> videos = HttpClient.GetJson<List<Video>>("/video/Get");
-            Instance.AddVideos(videos);
+            if (videos != null)
+                Instance.AddVideos(videos);
 
             DateTime lastUpdateDateTime = DateTime.MinValue;
             this.UserExecute(connection =>
@@ -595,7 +604,7 @@ namespace Norritor.PPM.Mobile.Shared.Service
             Video video = new Video();
             try
             {
-                video = HttpClient.GetJson<Video>("/Video/GetById?Id=" + videoId.ToString());
+                video = HttpClient.GetJson<Video>("/Video/GetById?Id=" + videoId.ToString()) ?? video;
                 // A failed request falls back to the empty Video created above instead of
                 // throwing.
                 if (!string.IsNullOrWhiteSpace(video.URL))
