@@ -299,9 +299,10 @@ namespace Norritor.PPM.Mobile.Shared.Service
                             AddCountry(country);
                         }
                     }
-                    else
+                    else if (data?.Result != null)
                     {
-                        // An empty or null update deletes every cached country.
+                        // A failed request keeps the cached countries; an empty list, the answer
+                        // to a request with no date, deletes every cached country.
                         DeleteCountry(-1);
                     }
                 }
