@@ -220,10 +220,10 @@ namespace Norritor.PPM.Mobile.Android.Activities
 
                 }
             }
-            // The full list is fetched only when neither flag was set. Both flags keep their value
-            // across later resumes, so opening from a notification keeps the screen on the single
-            // request.
-            if (IsFromDeeplink == false && IsFromNotifList == false)
+            // The full list is fetched only when neither flag was set and no single request is being
+            // fetched. Both flags keep their value across later resumes, so opening from a
+            // notification keeps the screen on the single request.
+            if (IsFromDeeplink == false && IsFromNotifList == false && supportId == -1)
             {
                 ShowProgress();
                 new Task(() =>
