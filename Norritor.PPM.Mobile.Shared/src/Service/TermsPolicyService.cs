@@ -78,9 +78,11 @@ namespace Norritor.PPM.Mobile.Shared.Service
 					}
 					else
 					{
-						// An empty or missing response clears every cached policy, so the local
-						// table ends up empty rather than keeping stale rows.
-						DeletePolicy(-1);
+						// An empty response clears every cached policy, so the local table ends up
+						// empty rather than keeping stale rows; a missing one (a failed request)
+						// keeps them.
+						if (result?.Result != null)
+							DeletePolicy(-1);
 						AppSession.Instance.Platform.LogInfo("Privacy Policy null.");
 					}
 				}
@@ -387,8 +389,10 @@ namespace Norritor.PPM.Mobile.Shared.Service
 					}
 					else
 					{
-						// A missing or empty response wipes all cached terms.
-						DeleteTermsAndCondition(-1);
+						// An empty response wipes all cached terms; a missing one (a failed
+						// request) keeps them.
+						if (result?.Result != null)
+							DeleteTermsAndCondition(-1);
 						AppSession.Instance.Platform.LogInfo("Terms And Conditions null.");
 					}
 				}
